@@ -1,0 +1,33 @@
+using UnityEngine;
+
+public class FarmBounds : MonoBehaviour {
+
+	public static Bounds farmBoudns;
+    public Bounds theFarmBounds;
+    public static FarmBounds instance;
+	// Use this for initialization
+
+	void Awake() {
+        instance = this;
+        // Uses the handler's level 0 bounds when the handler already exists at this point,
+        // otherwise the serialized bounds.
+        if (FarmBoundsHandler.instance != null)
+        {
+            UpdateBounds(FarmBoundsHandler.instance.Level0Bounds);
+        }
+        else {
+            UpdateBounds(theFarmBounds);
+        }
+              
+	}
+    public void UpdateBounds(Bounds _farmBounds) {
+        // Extents are multiplied by 4, so every side grows fourfold, e.g. extents 10 become 40.
+        farmBoudns = new Bounds(_farmBounds.center, _farmBounds.extents * 4);
+        theFarmBounds = farmBoudns;
+    }
+
+    void OnDrawGizmosSelected() {
+        Gizmos.color = Color.green;
+        Gizmos.DrawWireCube(theFarmBounds.center, theFarmBounds.extents);
+    }
+}

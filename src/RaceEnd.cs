@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Holds nothing.
+/// </summary>
+public class RaceEnd
+{
+}

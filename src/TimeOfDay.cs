@@ -1,0 +1,24 @@
+using System.Diagnostics;
+
+public static class TimeOfDay
+	{
+	/// <summary>
+	/// Measures real time from first use of the class; it is not scaled, so pausing the game does
+	/// not stop it.
+	/// </summary>
+	private static readonly Stopwatch gameColck;
+
+		static TimeOfDay ()
+		{
+			gameColck = new Stopwatch ();
+			gameColck.Start ();
+		}
+
+		public static float TotalTimeInSeconds 
+		{
+			get
+			{   
+				return (float)gameColck.Elapsed.TotalSeconds;
+			}
+		}
+	}
