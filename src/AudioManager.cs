@@ -77,6 +77,8 @@ public class AudioManager : MonoBehaviour
     public static AudioManager instance;
 
     public enum AudioPerformerType {Chook, Speech, Building}
+    public enum UISound {Click}
+    public enum UIPanelSoundType {Submit}
 
     // Start is called before the first frame update
     void Start()
@@ -88,7 +90,7 @@ public class AudioManager : MonoBehaviour
 
         // The music source is looked up by tag at start, replacing any inspector value; PlayMusic
         // below needs it found or it throws.
-        MusicAudioSource = FindHelper.FindComponentOfTypeAndTag<AudioSource>("Music");
+        MusicAudioSource = (AudioSource)FindHelper.FindComponentOfTypeAndTag<AudioSource>("Music");
         if (MusicAudioSource)
             MusicAudioSource.enabled = true;
        
@@ -155,7 +157,7 @@ public class AudioManager : MonoBehaviour
     /// Picks a random sound for the type and hands it to the first free performer; chook and speech
     /// calls are ignored if a performer already follows that transform.
     /// </summary>
-    public void PlayAudioPerformer(Transform audioTransform, AudioPerformerType performerType, bool trackTransform)
+    public void PlayAudioPerformer(Transform audioTransform, AudioPerformerType performerType, bool trackTransform = true)
     {
         switch (performerType)
         {

@@ -259,7 +259,7 @@ public class ConstructionHandler : MonoBehaviour {
          return;
       }
 
-      AudioManager.instance.PlayUISound(AudioManager.UIPanelSoundType.Submit);
+      AudioManager.instance.PlayUISound((int)AudioManager.UIPanelSoundType.Submit);
 
       if(InConstructionMode) {
          ExitConstructionMode();

@@ -298,6 +298,7 @@ public class GlobalEventManager : MonoBehaviour
 
     public void DisplayEventInfo(IChickenEvent theEvent)
     {
+        currentEvent = theEvent;
         theEvent.DisplayEventInfo();
     }
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Linq;
-using Pathfinding;
 using Sirenix.OdinInspector;
 
 /// <summary>

@@ -72,7 +72,7 @@ public class PoolInteractionHelper : InteractionHelperBase {
 	/// Parents refresh their positions before the base picks the next point, then a child-holding
 	/// point is stripped again as in Start.
 	/// </summary>
-	protected override void UpdateNextPoint(InteractionPointColChecker collisionChecker){
+	public override void UpdateNextPoint(InteractionPointColChecker collisionChecker){
 		for(int i = 0; i < parents.Length; i ++ ){
 			parents[i].OnUpdatePosition();
 		}

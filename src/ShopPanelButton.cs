@@ -84,7 +84,7 @@ public class ShopPanelButton : MonoBehaviour, IPointerClickHandler
                     constructionHandler.StopBuilding(true);
                 }
 
-                constructionHandler.StartBuilding(buildingToBuyID, dynamicPlacementDecider: true);
+                constructionHandler.StartBuilding(buildingToBuyID, fromShop: true);
             }
             else
             {

@@ -3,7 +3,6 @@ using Sirenix.Serialization;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.Playables;
 
 [CreateAssetMenu(fileName = "Steam Achievement Scriptable Object", menuName = "DallaLix/Steam Achi SO")]
 public class SteamAchiSO : SerializedScriptableObject {

@@ -5,7 +5,6 @@ using TMPro;
 using Sirenix.Serialization;
 
 using Sirenix.OdinInspector;
-using DG.Tweening;
 
 using System;
 using System.Xml.Serialization;

@@ -148,7 +148,7 @@ public class UIHandlerTrainingCenter : MonoBehaviour
 
     public void PlaySound()
     {
-        AudioManager.instance.PlayUISound(UISound.Click);
+        AudioManager.instance.PlayUISound((int)AudioManager.UISound.Click);
     }
 
     /// <summary>

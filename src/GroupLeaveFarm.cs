@@ -1,0 +1,36 @@
+/// <summary>
+/// LeaveFarm for a group: each member books its own gate point, and cohesion and alignment keep
+/// the group together on the way. A member still waiting for a free gate point trails the one
+/// ahead of it.
+/// </summary>
+public class GroupLeaveFarm : LeaveFarm
+{
+	public static GroupLeaveFarm instance = new GroupLeaveFarm();
+
+	public GroupLeaveFarm() : base()
+	{
+		nameId = "GroupLeaveFarm";
+	}
+
+	public override void StartState(ChickenAI ai)
+	{
+		base.StartState(ai);
+		ai.ToggleSteeringBehaviour("Cohesion", true);
+		ai.ToggleSteeringBehaviour("Allignment", true);
+	}
+
+	public override void TickState(ChickenAI ai)
+	{
+		base.TickState(ai);
+		if (ai.CurrentInteractionPoint == null && !ai.MyGroup.isLeader)
+		{
+			ai.UpdateFollowPosition();
+		}
+	}
+
+	public override void EndState(ChickenAI ai)
+	{
+		ai.ToggleSteeringBehaviour("Cohesion", false);
+		base.EndState(ai);
+	}
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+
+/// <summary>
+/// A building component that hands out its interaction points to chickens, one chicken a point.
+/// </summary>
+public interface IInteractionHelper
+{
+	AIInteractionPoint[] Points { get; }
+	Transform thisTransform { get; }
+
+	void UpdatePointPoisitions();
+	bool RegisterAIToHelper(ChickenAI ai);
+	AIInteractionPoint GetPoint(ChickenAI ai);
+	void UnRegisterAIToHelper(ChickenAI ai);
+}

@@ -1,0 +1,4 @@
+/// <summary>
+/// The four grid neighbours of a node (Grid.GetNeighbourInDir).
+/// </summary>
+public enum NeighbourDirections { Left, Right, Forward, Back }

@@ -1,0 +1,10 @@
+// Stand-in for UnityEngine.Screen (Unity engine): the size of the player's window.
+namespace UnityEngine
+{
+    public static class Screen
+    {
+        public static int width { get { return 1920; } }
+
+        public static int height { get { return 1080; } }
+    }
+}
