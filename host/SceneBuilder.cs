@@ -142,6 +142,10 @@ namespace Host
 			{
 				Wire(component, all);
 			}
+			foreach (GameObject go in prefabs)
+			{
+				EngineLoop.MarkPrefab(go);
+			}
 			foreach (GameObject go in roots)
 			{
 				go.SetActive(true);

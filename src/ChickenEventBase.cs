@@ -9,9 +9,9 @@ public abstract class ChickenEventBase : IChickenEvent
 {
     public string nameID { get; protected set; }
 
-    // Events without a matching EventData entry keep this empty one, whose Chance of 0 never wins a
+    // Events without a matching EventData entry keep the default, whose Chance of 0 never wins a
     // roll.
-    public EventData data { get; set; } = new EventData();
+    public EventData data { get; set; }
 
     protected bool isActive;
     protected float timeEnd;

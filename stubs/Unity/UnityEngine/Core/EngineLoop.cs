@@ -87,7 +87,6 @@ namespace UnityEngine
             Time.unscaledFrameDelta = deltaTime;
             Time.frameDelta = deltaTime * Time.timeScale;
             Time.now += Time.frameDelta;
-            RunStarts();
             // Fixed steps catch up with the frame's time, at most a third of a second of them as in Unity.
             fixedBudget += Math.Min(Time.frameDelta, 1f / 3f);
             Time.inFixedStep = true;
@@ -132,7 +131,7 @@ namespace UnityEngine
             }
         }
 
-        // The end of the run: OnApplicationQuit to every running script, then everything is unloaded.
+        // The end of the run: OnApplicationQuit, once, to every script on an active object.
         public static void Quit()
         {
             QuitRequested = true;
@@ -148,14 +147,19 @@ namespace UnityEngine
                     Call(b, "OnApplicationQuit", null);
                 }
             }
-            DestroyAll();
         }
 
         // A fresh start for tests: everything unloaded, scene set-ups, time and input cleared, PlayerPrefs read
         // again from the data folder.
         public static void Reset()
         {
-            DestroyAll();
+            foreach (Object o in Object.all.ToArray())
+            {
+                if (o is GameObject && (object)((GameObject)o).transform.parent == null)
+                {
+                    DestroyNow(o);
+                }
+            }
             Object.all.Clear();
             behaviours.Clear();
             starts.Clear();
@@ -177,18 +181,6 @@ namespace UnityEngine
             FrameCount = 0;
             QuitRequested = quitting = false;
             BeforeFrame = null;
-        }
-
-        static void DestroyAll()
-        {
-            foreach (Object o in Object.all.ToArray())
-            {
-                if (o is GameObject && (object)((GameObject)o).transform.parent == null)
-                {
-                    DestroyNow(o);
-                }
-            }
-            Sweep();
         }
 
         internal static GameObject[] Roots(SceneData scene)

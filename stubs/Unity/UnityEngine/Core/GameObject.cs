@@ -38,7 +38,7 @@ namespace UnityEngine
 
         public bool activeInHierarchy
         {
-            get { return active && !dying && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
+            get { return active && !dying && ((object)transform.parentTransform == null || transform.parentTransform.gameObject.activeInHierarchy); }
         }
 
         // Active in a scene, so its scripts run (a prefab template never does).
@@ -242,7 +242,7 @@ namespace UnityEngine
             foreach (Object o in all)
             {
                 GameObject go = o as GameObject;
-                if ((object)go != null && go.alive && !go.destroyed && Matches(go.transform, name))
+                if ((object)go != null && go.alive && Matches(go.transform, name))
                 {
                     return go;
                 }
@@ -269,7 +269,7 @@ namespace UnityEngine
             foreach (Object o in all)
             {
                 GameObject go = o as GameObject;
-                if ((object)go != null && go.alive && !go.destroyed && go.tag == tag)
+                if ((object)go != null && go.alive && go.tag == tag)
                 {
                     found.Add(go);
                 }
