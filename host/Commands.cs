@@ -17,7 +17,7 @@ namespace Host
 	/// <summary>The player's commands: each acts on the loaded scenes and returns what it prints.</summary>
 	public static class Commands
 	{
-		public const string Help = "wait SECONDS | click PATH | toggle PATH | slide PATH VALUE | type PATH TEXT | tap X Y | mouse X Y | key NAME | call PATH:Component.Method [ARG] | screen | show PATH[:Component] | quit";
+		public const string Help = "wait SECONDS | click PATH | toggle PATH | slide PATH VALUE | type PATH TEXT | tap X Y | drag X1 Y1 X2 Y2 | pinch X Y D1 D2 | press PATH | release PATH | mouse X Y | key NAME | call PATH:Component.Method [ARG...] | screen | show PATH[:Component] | quit";
 
 		static IEnumerable<GameObject> Roots()
 		{
@@ -113,6 +113,30 @@ namespace Host
 						string[] xy = rest.Split(' ');
 						Tap(new Vector2(Number(xy[0]), Number(xy[1])));
 						break;
+					case "drag":
+						float[] d = rest.Split(' ').Select(Number).ToArray();
+						Touches(new Vector2(d[0], d[1]), new Vector2(d[2], d[3]), Vector2.zero);
+						break;
+					case "pinch":
+						float[] p = rest.Split(' ').Select(Number).ToArray();
+						Touches(new Vector2(p[0], p[1]), new Vector2(p[0], p[1]), new Vector2(p[2], p[3]));
+						break;
+					case "press":
+						foreach (IPointerDownHandler handler in Require(rest).GetComponents<IPointerDownHandler>())
+						{
+							handler.OnPointerDown(new PointerEventData(EventSystem.current));
+						}
+						output.WriteLine("pressed " + rest);
+						EngineLoop.Step();
+						break;
+					case "release":
+						foreach (IPointerUpHandler handler in Require(rest).GetComponents<IPointerUpHandler>())
+						{
+							handler.OnPointerUp(new PointerEventData(EventSystem.current));
+						}
+						output.WriteLine("released " + rest);
+						EngineLoop.Step();
+						break;
 					case "mouse":
 						string[] mxy = rest.Split(' ');
 						Input.SetMousePosition(new Vector3(Number(mxy[0]), Number(mxy[1]), 0f));
@@ -204,19 +228,45 @@ namespace Host
 			EngineLoop.Step();
 		}
 
+		/// <summary>A finger dragged from one point to another over ten frames, or two fingers about a centre
+		/// whose distance apart goes from spread.x to spread.y (a pinch).</summary>
+		public static void Touches(Vector2 from, Vector2 to, Vector2 spread)
+		{
+			const int steps = 10;
+			for (int i = 0; i <= steps + 1; i++)
+			{
+				TouchPhase phase = i == 0 ? TouchPhase.Began : (i > steps ? TouchPhase.Ended : TouchPhase.Moved);
+				float t = Mathf.Min(i, steps) / (float)steps, last = i == 0 || i > steps ? t : (i - 1) / (float)steps;
+				Vector2 at = Vector2.Lerp(from, to, t), delta = at - Vector2.Lerp(from, to, last);
+				Vector2 half = new Vector2(Mathf.Lerp(spread.x, spread.y, t) / 2f, 0f), halfDelta = half - new Vector2(Mathf.Lerp(spread.x, spread.y, last) / 2f, 0f);
+				Input.SetMousePosition(at);
+				Input.SetTouchesForFrame(spread == Vector2.zero
+					? new[] { new Touch { fingerId = 0, position = at, deltaPosition = delta, phase = phase } }
+					: new[] { new Touch { fingerId = 0, position = at - half, deltaPosition = delta - halfDelta, phase = phase }, new Touch { fingerId = 1, position = at + half, deltaPosition = delta + halfDelta, phase = phase } });
+				EngineLoop.Step();
+			}
+		}
+
 		static string Call(string rest)
 		{
-			string[] parts = rest.Split(' ', 2);
+			string[] parts = rest.Split(' ');
+			string[] words = parts.Skip(1).ToArray();
 			int colon = parts[0].LastIndexOf(':');
 			string[] target = parts[0].Substring(colon + 1).Split('.');
-			Component component = Component(Require(parts[0].Substring(0, colon)), target[0]);
+			UnityEngine.Object component = Target(parts[0].Substring(0, colon), target[0]);
+			// Each word is one argument; a one-argument method takes the rest of the line.
 			MethodInfo method = component.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
-				.Where(m => m.Name == target[1] && m.GetParameters().Length == (parts.Length > 1 ? 1 : 0)).FirstOrDefault();
+				.Where(m => m.Name == target[1] && (m.GetParameters().Length == words.Length || (m.GetParameters().Length == 1 && words.Length > 1)))
+				.OrderBy(m => m.GetParameters().Length != words.Length).FirstOrDefault();
 			if (method == null)
 			{
 				return "no method " + target[1];
 			}
-			object[] args = parts.Length > 1 ? new[] { Parse(parts[1], method.GetParameters()[0].ParameterType) } : new object[0];
+			if (method.GetParameters().Length != words.Length)
+			{
+				words = new[] { string.Join(" ", words) };
+			}
+			object[] args = method.GetParameters().Select((p, i) => Parse(words[i], p.ParameterType)).ToArray();
 			object result = method.Invoke(method.IsStatic ? null : component, args);
 			if (result is IEnumerator routine)
 			{
@@ -236,6 +286,27 @@ namespace Host
 				return text;
 			}
 			return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+		}
+
+		/// <summary>The named component of the object at PATH or, with no such object, the asset of that type and name
+		/// (FOLDER/NAME for one under Resources), made blank the first time, as a new asset is in the editor.</summary>
+		static UnityEngine.Object Target(string path, string type)
+		{
+			GameObject go = Find(path);
+			System.Type assetType = typeof(MainMenuController).Assembly.GetType(type);
+			if (go != null || assetType == null || !assetType.IsSubclassOf(typeof(ScriptableObject)))
+			{
+				return Component(Require(path), type);
+			}
+			int slash = path.LastIndexOf('/');
+			UnityEngine.Object asset = (slash < 0 ? Resources.FindObjectsOfTypeAll<ScriptableObject>() : Resources.LoadAll(path.Substring(0, slash), assetType))
+				.FirstOrDefault(a => a.name == path.Substring(slash + 1) && a.GetType() == assetType);
+			if (asset == null)
+			{
+				asset = ScriptableObject.CreateInstance(assetType);
+				asset.name = path;
+			}
+			return asset;
 		}
 
 		static Component Component(GameObject go, string name)
@@ -311,11 +382,12 @@ namespace Host
 		public static string Show(string rest)
 		{
 			int colon = rest.LastIndexOf(':');
-			GameObject go = Require(colon < 0 ? rest : rest.Substring(0, colon));
+			string path = colon < 0 ? rest : rest.Substring(0, colon);
+			GameObject go = colon < 0 ? Require(path) : Find(path);
 			StringBuilder text = new StringBuilder();
-			text.AppendLine(PathOf(go.transform) + (go.activeInHierarchy ? "" : " (hidden)") + " at " + go.transform.position);
-			IEnumerable<Component> components = colon < 0 ? go.GetComponents<Component>() : new[] { Component(go, rest.Substring(colon + 1)) };
-			foreach (Component component in components)
+			text.AppendLine(go == null ? path + " (asset)" : PathOf(go.transform) + (go.activeInHierarchy ? "" : " (hidden)") + " at " + go.transform.position);
+			IEnumerable<UnityEngine.Object> components = colon < 0 ? go.GetComponents<Component>() : new[] { Target(path, rest.Substring(colon + 1)) };
+			foreach (UnityEngine.Object component in components)
 			{
 				text.AppendLine("[" + component.GetType().Name + "]");
 				if (colon < 0 && component is Transform)

@@ -5,14 +5,14 @@ using UnityEngine;
 
 namespace Host
 {
-	/// <summary>The start: plays the engine's part. Loads build scene 0, runs the frames in real time and takes
+	/// <summary>The start: plays the engine's part. Loads build scene 0 (or the one given), runs the frames in real time and takes
 	/// the player's commands from standard input, one a line, until quit or the end of input.</summary>
 	public static class Program
 	{
 		public static int Main(string[] args)
 		{
 			Scenes.Register();
-			EngineLoop.LoadFirstScene(0);
+			EngineLoop.LoadFirstScene(args.Length > 0 ? int.Parse(args[0]) : 0);
 			BlockingCollection<string> lines = new BlockingCollection<string>();
 			Thread reader = new Thread(() =>
 			{

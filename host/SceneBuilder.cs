@@ -199,7 +199,7 @@ namespace Host
 		}
 
 		/// <summary>Reads a JSON value as the given type. A string for an engine object is the path of an object
-		/// made in this scene (PATH or PATH:Component).</summary>
+		/// made in this scene (PATH or PATH:Component), or for an asset its name.</summary>
 		object Convert(JsonElement json, Type type, object current)
 		{
 			if (json.ValueKind == JsonValueKind.Null)
@@ -256,6 +256,10 @@ namespace Host
 
 		UnityEngine.Object Reference(string path, Type type)
 		{
+			if (type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type))
+			{
+				return Blank(type, path);
+			}
 			string component = null;
 			int colon = path.IndexOf(':');
 			if (colon >= 0)
@@ -340,12 +344,14 @@ namespace Host
 				}
 				return go.GetComponent(type) ?? go.AddComponent(type);
 			}
-			if (type.IsAbstract)
-			{
-				return null;
-			}
+			return type.IsAbstract ? null : Blank(type, field.Name);
+		}
+
+		/// <summary>A blank asset (material, sprite, clip...) of that name, as missing art.</summary>
+		static UnityEngine.Object Blank(Type type, string name)
+		{
 			UnityEngine.Object blank = type.IsSubclassOf(typeof(ScriptableObject)) ? ScriptableObject.CreateInstance(type) : (UnityEngine.Object)Activator.CreateInstance(type, true);
-			blank.name = field.Name;
+			blank.name = name;
 			return blank;
 		}
 	}

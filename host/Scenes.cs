@@ -2,17 +2,28 @@ using UnityEngine;
 
 namespace Host
 {
-	/// <summary>The engine scenes, set up in their plainest working form (no art): one method a scene.</summary>
-	public static class Scenes
+	/// <summary>The engine scenes, set up in their plainest working form (no art): one method a scene. The
+	/// build order: 0 main menu, 1 egg-hatch showcase, 2 farm; the rest are loaded by name.</summary>
+	public static partial class Scenes
 	{
 		public const string MainMenu = "MainMenu";
-
-		public const string Farm = "Farm";
 
 		public static void Register()
 		{
 			EngineLoop.RegisterScene(MainMenu, 0, SetUpMainMenu);
+			RegisterFarm();
+			RegisterAI();
+			RegisterTraining();
+			RegisterOther();
 		}
+
+		static partial void RegisterFarm();
+
+		static partial void RegisterAI();
+
+		static partial void RegisterTraining();
+
+		static partial void RegisterOther();
 
 		/// <summary>Build scene 0: the main menu.</summary>
 		public static void SetUpMainMenu()

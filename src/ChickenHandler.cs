@@ -73,7 +73,7 @@ public class ChickenHandler : MonoBehaviour
     public int currentIncubatingGoldenEggs;
 
     /// <summary>
-    /// The slot index of the egg hatched most recently. It is passed to OnHatch listeners when
+    /// The slot index of the chicken hatched most recently. It is passed to OnHatch listeners when
     /// FinishedHatchingChicken runs.
     /// </summary>
     private int TempHatchedChickenID;
@@ -394,8 +394,6 @@ public class ChickenHandler : MonoBehaviour
                 break;
         }
 
-        TempHatchedChickenID = EggID;
-
         currentIncubatingEggs--;
         currentIncubatingFoodNeed -= IncubatingEggs[EggID].FoodNeeded;
         currentIncubatingWaterNeeded -= IncubatingEggs[EggID].WaterNeeded;
@@ -456,6 +454,7 @@ public class ChickenHandler : MonoBehaviour
             
             tempChickObj = AIManager.SpawnAI(tempChicken, ChickenPrefab, whatIncubator);
 
+            TempHatchedChickenID = i;
             InfoRing.ShowHatchedEggInfo(tempChicken, tempChickObj.GetComponent<ChickenAI>());
           
             tempChickObj.name = tempChickObj.name + " ID " + i;
@@ -545,6 +544,11 @@ public class ChickenHandler : MonoBehaviour
         GameController.Buildings[Chickens[ChickenID].AssignedCoopID].
             GrabGiveClass(Building.GiveType.Space).UsedAmount--;
 
+        // A chicken picked to leave that is removed first no longer leaves later.
+        if (ChickenID == LeaveChickenID)
+        {
+            WaitingForChickenToLeave = false;
+        }
 
         // The slot becomes reusable by AddChicken. Rarity is left as it was, so the count
         // decrement below still sees it.

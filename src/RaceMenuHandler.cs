@@ -44,10 +44,10 @@ public class RaceMenuHandler : MonoBehaviour
 
 
 	[ReadOnly]
-	public int CurrentTier = 1;
+	public int CurrentTier = 0;
 
 	[ReadOnly]
-	public int CurrentRace = 1;
+	public int CurrentRace = -1;
 
 	RaceMenuButton _selectedRaceMenuButton;
 
@@ -124,6 +124,7 @@ public class RaceMenuHandler : MonoBehaviour
 		}
 
 		InfoPanel.SetActive (false);
+		CurrentRace = -1;
 	}
 
 	public void SetInfoToRace(int _raceID, RaceMenuButton _raceButton)
@@ -242,10 +243,7 @@ public class RaceMenuHandler : MonoBehaviour
 				RacerButtonSlots [i].EmptySlotObject.SetActive (true);
 				RacerButtonSlots [i].RacerImage.color = Color.black;
 			}
-			if(i >= _amountOfPlayerChooks)
-			{
-				RacerButtonSlots [i].gameObject.SetActive (false);
-			}
+			RacerButtonSlots [i].gameObject.SetActive (i < _amountOfPlayerChooks);
 		}
 
 		if(AssignedRacerAmount == _amountOfPlayerChooks)

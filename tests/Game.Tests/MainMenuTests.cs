@@ -21,6 +21,13 @@ namespace Game.Tests
 			File.WriteAllText(play.DataPath + "\\" + "SaveData" + Environment.UserName + ".xml", "<UserData />");
 		}
 
+		int farmLoads;
+
+		void CountFarmLoads()
+		{
+			SceneManager.sceneLoaded += (scene, mode) => farmLoads += scene.name == Scenes.Farm ? 1 : 0;
+		}
+
 		[Fact]
 		public void StartShowsNewGameOrContinueBySaveAndSetsDefaultPrefs()
 		{
@@ -38,8 +45,7 @@ namespace Game.Tests
 		[Fact]
 		public void NewGameClearsFlagsAndLoadsTheFarmOnce()
 		{
-			int loads = 0;
-			EngineLoop.RegisterScene("FarmProbe", 2, () => loads++);
+			CountFarmLoads();
 			PlayerPrefs.SetInt("FirstLoad", 1);
 			PlayerPrefs.SetInt("FirstPlay", 1);
 
@@ -49,7 +55,7 @@ namespace Game.Tests
 
 			Assert.Equal(0, PlayerPrefs.GetInt("FirstLoad"));
 			Assert.Equal(0, PlayerPrefs.GetInt("FirstPlay"));
-			Assert.Equal(1, loads);
+			Assert.Equal(1, farmLoads);
 		}
 
 		[Fact]
@@ -57,8 +63,7 @@ namespace Game.Tests
 		{
 			WriteSave();
 			play.Restart();
-			int loads = 0;
-			EngineLoop.RegisterScene("FarmProbe", 2, () => loads++);
+			CountFarmLoads();
 			PlayerPrefs.SetInt("FirstLoad", 1);
 
 			play.Do("click Canvas/OptionsButton");
@@ -67,7 +72,7 @@ namespace Game.Tests
 			play.Frames(3);
 
 			Assert.Equal(0, PlayerPrefs.GetInt("FirstLoad"));
-			Assert.Equal(1, loads);
+			Assert.Equal(1, farmLoads);
 		}
 
 		[Fact]
