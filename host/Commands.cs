@@ -122,7 +122,7 @@ namespace Host
 						Touches(new Vector2(p[0], p[1]), new Vector2(p[0], p[1]), new Vector2(p[2], p[3]));
 						break;
 					case "press":
-						foreach (IPointerDownHandler handler in Require(rest).GetComponents<IPointerDownHandler>())
+						foreach (IPointerDownHandler handler in Handlers<IPointerDownHandler>(Require(rest)))
 						{
 							handler.OnPointerDown(new PointerEventData(EventSystem.current));
 						}
@@ -130,7 +130,7 @@ namespace Host
 						EngineLoop.Step();
 						break;
 					case "release":
-						foreach (IPointerUpHandler handler in Require(rest).GetComponents<IPointerUpHandler>())
+						foreach (IPointerUpHandler handler in Handlers<IPointerUpHandler>(Require(rest)))
 						{
 							handler.OnPointerUp(new PointerEventData(EventSystem.current));
 						}
@@ -173,6 +173,12 @@ namespace Host
 			return float.Parse(text, CultureInfo.InvariantCulture);
 		}
 
+		/// <summary>The object's pointer handlers that the event system sends to: those enabled.</summary>
+		static IEnumerable<T> Handlers<T>(GameObject go)
+		{
+			return go.GetComponents<T>().Where(h => !(h is Behaviour b) || b.isActiveAndEnabled);
+		}
+
 		/// <summary>Presses an object as a pointer would: its pointer handlers, then a Button's onClick.</summary>
 		public static string Click(GameObject go)
 		{
@@ -181,20 +187,20 @@ namespace Host
 				return go.name + " is not shown";
 			}
 			PointerEventData data = new PointerEventData(EventSystem.current);
-			foreach (IPointerDownHandler handler in go.GetComponents<IPointerDownHandler>())
+			foreach (IPointerDownHandler handler in Handlers<IPointerDownHandler>(go))
 			{
 				handler.OnPointerDown(data);
 			}
-			foreach (IPointerUpHandler handler in go.GetComponents<IPointerUpHandler>())
+			foreach (IPointerUpHandler handler in Handlers<IPointerUpHandler>(go))
 			{
 				handler.OnPointerUp(data);
 			}
-			foreach (IPointerClickHandler handler in go.GetComponents<IPointerClickHandler>())
+			foreach (IPointerClickHandler handler in Handlers<IPointerClickHandler>(go))
 			{
 				handler.OnPointerClick(data);
 			}
 			Button button = go.GetComponent<Button>();
-			string result = "clicked " + go.name;
+			string result = go.GetComponents<Behaviour>().Any(b => !b.enabled && (b is IPointerDownHandler || b is IPointerClickHandler)) ? go.name + " is not enabled" : "clicked " + go.name;
 			if (button != null)
 			{
 				if (!button.interactable || !button.enabled)
@@ -229,7 +235,7 @@ namespace Host
 		}
 
 		/// <summary>A finger dragged from one point to another over ten frames, or two fingers about a centre
-		/// whose distance apart goes from spread.x to spread.y (a pinch).</summary>
+		/// whose distance apart goes from spread.x to spread.y (a pinch); then a frame with the fingers lifted.</summary>
 		public static void Touches(Vector2 from, Vector2 to, Vector2 spread)
 		{
 			const int steps = 10;
@@ -245,6 +251,7 @@ namespace Host
 					: new[] { new Touch { fingerId = 0, position = at - half, deltaPosition = delta - halfDelta, phase = phase }, new Touch { fingerId = 1, position = at + half, deltaPosition = delta + halfDelta, phase = phase } });
 				EngineLoop.Step();
 			}
+			EngineLoop.Step();
 		}
 
 		static string Call(string rest)
@@ -419,6 +426,10 @@ namespace Host
 			if (value is IFormattable f && !(value is Enum) && value.GetType().IsPrimitive)
 			{
 				return f.ToString(null, CultureInfo.InvariantCulture);
+			}
+			if (value is IDictionary map)
+			{
+				return "{" + string.Join(", ", map.Keys.Cast<object>().Take(50).Select(k => Describe(k, depth + 1) + ": " + Describe(map[k], depth + 1))) + "}";
 			}
 			if (value is IEnumerable list)
 			{

@@ -19,21 +19,25 @@ namespace Host
 
 		public const string BorderScene = "FarmBorder";
 
-		// The project's user layers.
-		public const int GroundLayer = 8, BuildingsLayer = 9, ChickensLayer = 10, UnWalkableLayer = 11, InteractionLayer = 12, CheckerLayer = 13;
+		// The project's user layers (the game itself uses 13/19 for group triggers, 14 for pumpkins, 15 for flying).
+		public const int GroundLayer = 8, BuildingsLayer = 9, ChickensLayer = 10, UnWalkableLayer = 11, InteractionLayer = 12, PlacementLayer = 16, WallsLayer = 17;
+
+		static readonly string[] LayerNames = { "Ground", "Buildings", "Chickens", "UnWalkable", "Interaction", "ChickenGroup", "Pumpkin", "Flying", "Placement", "Walls", null, "FlyingGroup" };
 
 		static partial void RegisterFarm()
 		{
-			LayerMask.SetLayerName(GroundLayer, "Ground");
-			LayerMask.SetLayerName(BuildingsLayer, "Buildings");
-			LayerMask.SetLayerName(ChickensLayer, "Chickens");
-			LayerMask.SetLayerName(UnWalkableLayer, "UnWalkable");
-			LayerMask.SetLayerName(InteractionLayer, "Interaction");
-			LayerMask.SetLayerName(CheckerLayer, "Checker");
-			// The placement checkers see buildings and walls only, not the ground, chickens or interaction spots.
-			//XX Physics.IgnoreLayerCollision(CheckerLayer, GroundLayer);
-			//XX Physics.IgnoreLayerCollision(CheckerLayer, ChickensLayer);
-			//XX Physics.IgnoreLayerCollision(CheckerLayer, InteractionLayer);
+			for (int i = 0; i < LayerNames.Length; i++)
+			{
+				LayerMask.SetLayerName(GroundLayer + i, LayerNames[i]);
+			}
+			// The placement checkers meet only buildings and walls (the project's layer collision matrix).
+			for (int layer = 0; layer < 32; layer++)
+			{
+				if (layer != BuildingsLayer && layer != WallsLayer)
+				{
+					//XX Physics.IgnoreLayerCollision(PlacementLayer, layer);
+				}
+			}
 			EngineLoop.RegisterScene(Farm, 2, SetUpFarm);
 			for (int level = 0; level < 4; level++)
 			{
@@ -57,7 +61,7 @@ namespace Host
 			GraphicRaycaster raycaster = scene.Add<GraphicRaycaster>("Canvas");
 			FarmWorld(scene);
 
-			WeatherHandler weather = scene.Add<WeatherHandler>("WeatherHandler");
+			scene.Add<WeatherHandler>("WeatherHandler");
 			AudioManager audio = FarmAudio(scene);
 			ConstructionHandler construction = FarmConstruction(scene, camera, canvas);
 			scene.Add<InteractionPointManager>("InteractionPointManager");
@@ -87,15 +91,14 @@ namespace Host
 			game.GateHelperPoint = scene.Object("FarmBounds/Wall0/FarmGate/Point0").GetComponent<AIInteractionPoint>();
 			audio.gameController = game;
 
-			FarmUpgradePanel(scene, camera, canvas);
+			FarmInfoRing(scene, camera, canvas);
 			FarmEggShop(scene, ui);
 			FarmChickenMenu(scene, camera, canvas);
 			FarmShop(scene, ui, construction);
 			scene.Prefab("Prefabs");
 			FarmBuildings(scene);
 			AIPrefabs(scene);
-			GameObject chicken = scene.Object("Prefabs/Chicken");
-			chickens.ChickenPrefab = chicken.GetComponent<ChickenAI>();
+			chickens.ChickenPrefab = scene.Object("Prefabs/Chicken").GetComponent<ChickenAI>();
 			scene.Finish();
 		}
 
@@ -174,6 +177,7 @@ namespace Host
 			InteractionHelperBase gate = scene.Add<InteractionHelperBase>("FarmBounds/Wall0/FarmGate");
 			BoxCollider gateCollider = scene.Add<BoxCollider>("FarmBounds/Wall0/FarmGate");
 			gateCollider.gameObject.tag = "GateCollider";
+			gateCollider.gameObject.layer = WallsLayer;
 			gateCollider.size = new Vector3(0.1f, 1f, 5f);
 			gate.points = new[] { Spot(scene, "FarmBounds/Wall0/FarmGate/Point0", Vector3.zero) };
 		}
@@ -202,6 +206,7 @@ namespace Host
 						if (real)
 						{
 							scene.Add<BoxCollider>(parent + "/" + kind + i).center = new Vector3(0f, 0.6f, 0f);
+							wall.gameObject.layer = WallsLayer;
 						}
 					}
 				}
@@ -268,7 +273,8 @@ namespace Host
 				checker.isTrigger = true;
 				checker.enabled = false;
 				checker.gameObject.tag = "CollisionChecker";
-				checker.gameObject.layer = CheckerLayer;
+				checker.gameObject.layer = PlacementLayer;
+				checker.gameObject.AddComponent<Rigidbody>().isKinematic = true;
 			}
 			construction.interactionColChecker.triggerCollider.radius = 0.3f;
 
@@ -320,6 +326,8 @@ namespace Host
 			alerts.AlertAcceptButton = scene.Button("Canvas/AlertPopup/AcceptButton", alerts.DismissAlert).gameObject;
 			alerts.AlertStartEventButton = scene.Button("Canvas/AlertPopup/StartEventButton", alerts.StartPumpkinEvent).gameObject;
 			alerts.AlertDismissEventButton = scene.Button("Canvas/AlertPopup/DismissEventButton", alerts.DismissAlert).gameObject;
+			scene.Hidden("Canvas/AlertPopup/StartEventButton");
+			scene.Hidden("Canvas/AlertPopup/DismissEventButton");
 			alerts.ImportantAlertSideUI = scene.Button("Canvas/Alerts/Important", alerts.OpenImportantAlerts).gameObject;
 			alerts.TipsAlertSideUI = scene.Button("Canvas/Alerts/Tips", alerts.OpenTipsAlerts).gameObject;
 			alerts.InfoAlertSideUI = scene.Button("Canvas/Alerts/Info", alerts.OpenInfoAlerts).gameObject;
@@ -343,8 +351,7 @@ namespace Host
 			tutorial.IntentionPointerObject = scene.Hidden("Canvas/IntentionPointer");
 		}
 
-		/// <summary>The screen: counters and bars, the menu buttons, the farm info, options and event panels, the
-		/// info ring and the chicken popup. Returns the UIHandler.</summary>
+		/// <summary>The screen: counters and bars, the menu buttons, the farm info, options and event panels.</summary>
 		static UIHandler FarmHud(SceneBuilder scene, GameController game, ConstructionHandler construction, MissionsHandler missions, AlertManager alerts)
 		{
 			UIHandler ui = scene.Add<UIHandler>("UIHandler");
@@ -396,8 +403,9 @@ namespace Host
 		}
 
 		/// <summary>The info ring around the selected building (its buttons, quick info and construction-mode edit
-		/// buttons), the upgrade panel it opens and the popup above a tapped chicken.</summary>
-		static void FarmUpgradePanel(SceneBuilder scene, Camera camera, RectTransform canvas)
+		/// buttons), the upgrade panel it opens, the popup above a tapped chicken and the pool of egg buttons that
+		/// follow full coops.</summary>
+		static void FarmInfoRing(SceneBuilder scene, Camera camera, RectTransform canvas)
 		{
 			InfoRingHandler ring = scene.Add<InfoRingHandler>("Canvas/InfoRing");
 			ring.MainCamera = camera;
@@ -632,14 +640,14 @@ namespace Host
 			BuildingTemplate(scene, "Path", 1f, 1);
 			BuildingInScene perch = BuildingTemplate(scene, "Perch", 1.5f, 1);
 			perch.perchable = true;
-			Spots<InteractionHelperBase>(scene, perch, 3, 0.6f);
-			Spots<InteractionHelperBase>(scene, BuildingTemplate(scene, "BirdBath", 1.5f, 1), 3, 1f);
-			Spots<InteractionHelperBase>(scene, BuildingTemplate(scene, "ChessTable", 1.5f, 1), 2, 1f);
-			Spots<InteractionHelperBase>(scene, BuildingTemplate(scene, "ArcadeCabinet", 1f, 1), 1, 0.8f);
-			Spots<InteractionHelperBase>(scene, BuildingTemplate(scene, "Pond", 3f, 1), 4, 1.8f);
+			Spots<InteractionHelperBase>(scene, perch, 3, 1.2f);
+			Spots<InteractionHelperBase>(scene, BuildingTemplate(scene, "BirdBath", 1.5f, 1), 3, 1.2f);
+			Spots<InteractionHelperBase>(scene, BuildingTemplate(scene, "ChessTable", 1.5f, 1), 2, 1.2f);
+			Spots<InteractionHelperBase>(scene, BuildingTemplate(scene, "ArcadeCabinet", 1f, 1), 1, 0.95f);
+			Spots<InteractionHelperBase>(scene, BuildingTemplate(scene, "Pond", 3f, 1), 4, 1.95f);
 			Pool(scene, BuildingTemplate(scene, "Pool", 3f, 1));
-			Spots<InteractionHelperBase>(scene, BuildingTemplate(scene, "Park", 3f, 1), 4, 1.8f);
-			Spots<InteractionHelperBase>(scene, BuildingTemplate(scene, "Jukebox", 1f, 1), 3, 1.2f);
+			Spots<InteractionHelperBase>(scene, BuildingTemplate(scene, "Park", 3f, 1), 4, 1.95f);
+			Spots<InteractionHelperBase>(scene, BuildingTemplate(scene, "Jukebox", 1f, 1), 3, 0.95f);
 		}
 
 		/// <summary>A building template: BuildingInScene on its box collider (on the Buildings layer, clear of the
@@ -675,7 +683,7 @@ namespace Host
 			for (int i = 0; i < count; i++)
 			{
 				float angle = i * 2f * Mathf.PI / count;
-				helper.points[i] = Spot(scene, path + "/Point" + i, new Vector3(Mathf.Sin(angle) * distance, 0.5f, -Mathf.Cos(angle) * distance));
+				helper.points[i] = Spot(scene, path + "/Point" + i, new Vector3(Mathf.Sin(angle) * distance, 0f, -Mathf.Cos(angle) * distance));
 			}
 			return helper;
 		}
@@ -689,7 +697,7 @@ namespace Host
 			for (int i = 0; i < doors; i++)
 			{
 				string door = "Prefabs/" + name + "/Door" + i;
-				helper.points[i] = Spot(scene, door, new Vector3((i - (doors - 1) / 2f) * 0.8f, 0.5f, -width / 2f - 0.4f));
+				helper.points[i] = Spot(scene, door, new Vector3((i - (doors - 1) / 2f) * 0.8f, 0f, -width / 2f - 0.5f));
 				Spot(scene, door + "/Inside", new Vector3(0f, 0f, 0.8f));
 			}
 		}
@@ -727,9 +735,9 @@ namespace Host
 		/// <summary>The pool: spots in the water (carried back while the board is in use) and the jump board.</summary>
 		static void Pool(SceneBuilder scene, BuildingInScene pool)
 		{
-			PoolInteractionHelper helper = Spots<PoolInteractionHelper>(scene, pool, 4, 1f);
+			PoolInteractionHelper helper = Spots<PoolInteractionHelper>(scene, pool, 4, 1.95f);
 			helper.parents = helper.points;
-			helper.jumpBoard = Spot(scene, "Prefabs/" + pool.name + "/JumpBoard", new Vector3(0f, 0.8f, 1.8f));
+			helper.jumpBoard = Spot(scene, "Prefabs/" + pool.name + "/JumpBoard", new Vector3(0f, 0f, 2.2f));
 		}
 
 		static ShopPanelButton ShopButton(SceneBuilder scene, string path, UIHandler ui, ConstructionHandler construction, ShopPanelVars.ShopPanelType toPanel, int buildingID)

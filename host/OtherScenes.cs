@@ -69,5 +69,33 @@ namespace Host
 			}
 			scene.Finish();
 		}
+
+		/// <summary>The farm's small pieces: billboards on the buildings' alert and egg-ready marks and on their income
+		/// texts, spinners on the save and load panels, the camera-rotate dial, and the trigger round the middle of the
+		/// view that hands the chickens in it to the audio manager for their clucks.</summary>
+		static void FarmOther(SceneBuilder scene)
+		{
+			foreach (BuildingInScene building in scene.Object("Prefabs").GetComponentsInChildren<BuildingInScene>(true))
+			{
+				building.AlertCanvas.AddComponent<FaceCamera>();
+				building.CoopIncomeText.gameObject.AddComponent<LookAtCameraDirection>();
+				if (building.eggReadyCanvas != null)
+				{
+					building.eggReadyCanvas.AddComponent<FaceCamera>();
+				}
+			}
+			scene.Add<Rotate>("Canvas/SavePanel/Spinner");
+			scene.Add<Rotate>("Canvas/LoadPanel/Spinner");
+			RectTransform dialCentre = scene.Add<RectTransform>("Canvas/RotateDial");
+			scene.Add<Image>("Canvas/RotateDial");
+			CamRotatePointer dial = scene.Add<CamRotatePointer>("Canvas/RotateDial");
+			dial.pointerParent = dialCentre;
+			dial.toRotate = scene.Add<RectTransform>("Canvas/RotateDial/Pointer");
+			dial.mainCamera = scene.Add<Camera>("Main Camera");
+			SphereCollider zone = scene.Add<SphereCollider>("CameraHolder/AudioTargets");
+			zone.isTrigger = true;
+			zone.radius = 10f;
+			scene.Add<AudioTargetCollector>("CameraHolder/AudioTargets");
+		}
 	}
 }

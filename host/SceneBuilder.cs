@@ -210,6 +210,20 @@ namespace Host
 			{
 				return Reference(json.GetString(), type);
 			}
+			if (type == typeof(UnityEvent))
+			{
+				// The event's persistent calls, each "PATH:Component.Method" with no argument.
+				UnityEvent calls = new UnityEvent();
+				foreach (JsonElement call in json.EnumerateArray())
+				{
+					string text = call.GetString();
+					int dot = text.LastIndexOf('.');
+					Component target = (Component)Reference(text.Substring(0, dot), typeof(Component));
+					MethodInfo method = target.GetType().GetMethod(text.Substring(dot + 1), Type.EmptyTypes);
+					calls.AddListener(() => method.Invoke(target, null));
+				}
+				return calls;
+			}
 			if (type.IsEnum)
 			{
 				return json.ValueKind == JsonValueKind.String ? Enum.Parse(type, json.GetString()) : Enum.ToObject(type, json.GetInt32());

@@ -1,5 +1,6 @@
 using System;
 using System.Reflection;
+using Cinemachine;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
@@ -16,17 +17,15 @@ namespace Host
 
 		public const string RaceScene = "Race_Default";
 
-		// Racer slots (so also the longest race line-up and the results rows), kinds of feed, and the layer of the
-		// training centre's buildings (TrainingCenter.BuildingButtonMask).
+		// Racer slots (so also the longest race line-up and the results rows) and kinds of feed.
 		const int RacerSlots = 3;
 
 		const int FeedKinds = 2;
 
-		const int BuildingLayer = 8;
-
 		static partial void RegisterTraining()
 		{
 			EngineLoop.RegisterScene(TrainingCenterScene, 30, SetUpTrainingCenter);
+			EngineLoop.RegisterScene(RaceScene, 31, SetUpRace);
 		}
 
 		/// <summary>Scene 30: the training centre seen from above, its five buildings in a row along x (racers,
@@ -44,6 +43,7 @@ namespace Host
 			scene.Add<EventSystem>("TCEventSystem");
 			TrainingCenter center = scene.Add<TrainingCenter>("TrainingCenter");
 			center.MainCamera = camera;
+			center.BuildingButtonMask = 1 << BuildingsLayer;
 			center.CanvasRaycaster = scene.Add<GraphicRaycaster>("TCCanvas");
 			center.CashText = scene.Add<TextMeshProUGUI>("TCCanvas/CashText");
 			string[] buildings = { "RacerBuilding", "TrainingBuilding", "FeederBuilding", "RaceBuilding", "Gate" };
@@ -54,7 +54,7 @@ namespace Host
 				building.IsFeederBuilding = i == 2;
 				building.IsRaceBuilding = i == 3;
 				building.IsGate = i == 4;
-				building.gameObject.layer = BuildingLayer;
+				building.gameObject.layer = BuildingsLayer;
 				building.transform.position = new Vector3(5f * i - 10f, 0f, 0f);
 				scene.Add<BoxCollider>("TCBuildings/" + buildings[i]).size = new Vector3(2f, 2f, 2f);
 			}
@@ -113,6 +113,15 @@ namespace Host
 
 			string racePanel = "TCCanvas/RacePanel";
 			RaceMenuHandler races = scene.Add<RaceMenuHandler>(racePanel);
+			// The race assets (Resources/Races, read once into the presets) name their obstacle prefabs, which are
+			// made first, once, as assets are.
+			if (Resources.FindObjectsOfTypeAll<RaceWavePresets>().Length == 0)
+			{
+				SceneBuilder obstacles = new SceneBuilder();
+				Obstacle(obstacles, "RaceHurdle", new Vector3(0.2f, 0.6f, 1.2f));
+				Obstacle(obstacles, "RaceCrate", new Vector3(0.8f, 0.8f, 1.2f));
+				obstacles.Finish();
+			}
 			races._wavePresets = RaceWavePresets.Instance;
 			ui.RacePanel = Panel(scene, racePanel, ui.ToggleRacePanel);
 			races.TierButtons = new Button[4];
@@ -163,6 +172,79 @@ namespace Host
 			scene.Finish();
 			// The race buttons are made in the editor (RaceMenuHandler's inspector button) and kept in the scene.
 			races.CreateTierButtons();
+		}
+
+		/// <summary>Scene 31, added to the training centre for a race: the track (built by the race from its wave,
+		/// lanes along x from the origin, a lane every 1.5 along z), the camera that follows the leader from above,
+		/// the lane taps, the race info window and the coach chicken that shows race 0's tutorial prompts.</summary>
+		public static void SetUpRace()
+		{
+			SceneBuilder scene = new SceneBuilder();
+			Camera camera = scene.Add<Camera>("RaceMainCamera");
+			camera.gameObject.tag = "MainCamera";
+			camera.orthographic = true;
+			scene.Add<CinemachineBrain>("RaceMainCamera");
+			CinemachineVirtualCamera view = scene.Add<CinemachineVirtualCamera>("RaceVirtualCamera");
+			view.transform.position = new Vector3(0f, 20f, 2.25f);
+			view.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
+			view.m_Lens.OrthographicSize = 6f;
+			RacingTrack track = scene.Add<RacingTrack>("RacingTrack");
+			track.cam = view;
+			track.trackPiece = scene.Prefab("RaceTrackPiece");
+			track.trackPiece.layer = GroundLayer;
+			BoxCollider lane = scene.Add<BoxCollider>("RaceTrackPiece");
+			lane.center = new Vector3(0f, 0f, 5f);
+			lane.size = new Vector3(1.5f, 0.02f, 10f);
+			scene.Add<MeshRenderer>("RaceTrackPiece/Model");
+			track.backgrounds.Add(scene.Prefab("RaceBackground"));
+			scene.Add<MeshRenderer>("RaceBackground/Model");
+			track.foregrounds.Add(scene.Prefab("RaceForeground"));
+			scene.Add<MeshRenderer>("RaceForeground/Model");
+			track.nameOBJ = scene.Prefab("RaceLaneName");
+			scene.Add<TextMeshProUGUI>("RaceLaneName/Text");
+			RaceFinishObject finish = scene.Add<RaceFinishObject>("RaceFinishLine");
+			scene.Prefab("RaceFinishLine");
+			finish.numLanes = 3;
+			finish.end = scene.Object("RaceFinishLine/End");
+			track.finishLines.Add(finish);
+			RaceFinishObject podium = scene.Add<RaceFinishObject>("RacePodium");
+			scene.Prefab("RacePodium");
+			podium.numLanes = 3;
+			PodiumInteractionHelper places = scene.Add<PodiumInteractionHelper>("RacePodium");
+			places.points = new AIInteractionPoint[3];
+			for (int i = 0; i < places.points.Length; i++)
+			{
+				places.points[i] = scene.Add<AIInteractionPoint>("RacePodium/Place" + i);
+				places.points[i].transform.localPosition = new Vector3(2f, 0f, 1.5f * i);
+			}
+			track.Podiums.Add(podium);
+			// The chickens' movement keeps its targets under this object, as in the AI scene.
+			scene.Object("WanderTargetParent");
+			RaceController controller = scene.Add<RaceController>("RaceController");
+			scene.Prefab("Prefabs");
+			controller.tutChook = MakeChicken<ChickenAI, AIStats>(scene, "RaceCoach");
+			controller.tutChook.transform.position = new Vector3(1f, 0f, -2f);
+			controller.canvas = scene.Hidden("RaceCoach/Canvas");
+			scene.Add<TextMeshProUGUI>("RaceCoach/Canvas/Text");
+			scene.Add<PlayerRaycaster>("PlayerRaycaster").mask = (1 << GroundLayer) | (1 << BuildingsLayer);
+			RaceInfo info = scene.Add<RaceInfo>("RaceInfo");
+			info.raceInfoPanel = scene.Hidden("RaceCanvas/RaceInfoPanel");
+			Toggle dontShow = scene.Toggle("RaceCanvas/RaceInfoPanel/DontShowToggle", delegate { });
+			dontShow.isOn = false;
+			scene.Button("RaceCanvas/RaceInfoPanel/OkButton", () => info.DontShow(dontShow.gameObject));
+			scene.Finish();
+		}
+
+		/// <summary>A race obstacle: its collider on the root (what the chickens' look-ahead and the lane taps hit) and,
+		/// as its first child, the hidden break effect.</summary>
+		static void Obstacle(SceneBuilder scene, string name, Vector3 size)
+		{
+			scene.Prefab(name).layer = BuildingsLayer;
+			scene.Hidden(name + "/Break");
+			BoxCollider box = scene.Add<BoxCollider>(name);
+			box.center = new Vector3(0f, size.y / 2f, 0f);
+			box.size = size;
+			scene.Add<MeshRenderer>(name + "/Model");
 		}
 
 		/// <summary>A main panel, hidden until its building or button opens it, with a button that closes it.</summary>

@@ -767,11 +767,11 @@ public class AlertManager : MonoBehaviour
         // and reports alert ID -1. The regular alert under PopupAlertID is left untouched.
         if (WarningAlert.AlertActive)
         {
+            WarningAlert.DeactivateAlert();
             if(DismissedAlert != null)
             {
                 DismissedAlert(-1, true);
             }
-            WarningAlert.DeactivateAlert();
         }
         else if(!WarningAlert.AlertActive && AllPotentialAlerts[PopupAlertID].AlertActive && AllPotentialAlerts[PopupAlertID].RemoveAfterDismiss)
         {

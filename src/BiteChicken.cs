@@ -48,6 +48,7 @@ public class BiteChicken : IState
             else
             {
                 ai.ChangeState(Wander.instance);
+                return;
             }
         }
 

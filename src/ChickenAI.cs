@@ -157,8 +157,8 @@ public class ChickenAI : MonoBehaviour, IAI {
         }
 
         // Main-menu chickens, and non-legendary chickens with no Chicken data, stop here, so they
-        // never subscribe to construction or hatch events and aiActive stays false.
-        if(isMainMenuChick || (ThisChicken == null && GetType() != typeof(LegendaryChickenAI))) { return; }
+        // never subscribe to construction or hatch events; aiActive stays false but for racers.
+        if(isMainMenuChick || (ThisChicken == null && GetType() != typeof(LegendaryChickenAI))) { aiActive = racingChook; return; }
 
         myBio = ThisChicken?.myBio;
 
@@ -1078,6 +1078,10 @@ public class ChickenAI : MonoBehaviour, IAI {
                 break;
             }
         }
+        // OnDisable dropped these when the coop switched the chicken off, and Start does not run again.
+        constructionHandler.OnConstruct += OnNewBuilding;
+        constructionHandler.BuildingDeleted += BuildingDeleted;
+        ChickenHandler.instance.OnHatch += OnHatch;
         aiActive = true;
         ThisChicken.isInCoop = false;
     }

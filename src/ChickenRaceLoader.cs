@@ -13,10 +13,13 @@ public class ChickenRaceLoader : MonoBehaviour
 
     private void Start()
     {
-        // A second loader destroys its object, but execution goes on and instance is still
-        // reassigned to it.
+        // A second loader (the training centre loaded again) destroys its object and leaves the
+        // first, kept across scenes, as instance.
         if (ChickenRaceLoader.instance != null)
+        {
             Destroy(gameObject);
+            return;
+        }
 
         instance = this;
         DontDestroyOnLoad(this);

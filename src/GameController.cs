@@ -312,6 +312,10 @@ public class GameController : MonoBehaviour
             }
         }
         
+        // The option toggles show the saved options.
+        ShadowToggle.SetIsOnWithoutNotify(PlayerPrefs.GetInt("ShadowsOn") == 1);
+        HatchSkipToggle.SetIsOnWithoutNotify(SkipHatchAnims);
+        DeletionSkipToggle.SetIsOnWithoutNotify(SkipDeleteMessages);
     }
 
     void OnEnable()
@@ -2189,6 +2193,7 @@ public class GameController : MonoBehaviour
 
     public void ExitGame()
     {
+        IsQuitting = true;
         AIManager.instance.OnDisable();
         AudioManager.instance.PlayUISound(0);
         saveLoadHandler.Save();

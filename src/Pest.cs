@@ -118,10 +118,14 @@ public class Pest : MonoBehaviour, IAI
 
     /// <summary>
     /// A hit with damage false only makes the pest flee. A ghost hit costs one health and never
-    /// causes fleeing. The third ghost hit plays the death animation.
+    /// causes fleeing. The third ghost hit plays the death animation, and later hits are ignored.
     /// </summary>
     public void OnHit(bool damage)
     {
+        if (health <= 0)
+        {
+            return;
+        }
         if (damage)
         {
             MyAnim.SetTrigger("OnDamage");

@@ -28,9 +28,8 @@ public class PlayerRaycaster : MonoBehaviour
                 {
                     Vector3 localPoint = track.transform.InverseTransformPoint(hit.point);
                     float segmentWidth = track.laneWidth;
-                    // The lateral part is clamped to -6..0 and the lap part adds the number of
-                    // track lengths along x.
-                    int laneZ = Mathf.Clamp(Mathf.FloorToInt((((segmentWidth / 2f) - localPoint.z) / segmentWidth)), -6, 0) + (Mathf.Abs(Mathf.FloorToInt((track.trackLength / 2f - localPoint.x) / track.trackLength)));
+                    // Lane times relayLaps plus the lap along x, as for the mouse below.
+                    int laneZ = Mathf.Abs(Mathf.FloorToInt((((segmentWidth / 2f) + Mathf.Clamp(localPoint.z, 0, (6 * track.laneWidth))) / segmentWidth)) * track.currentRace.relayLaps) + Mathf.FloorToInt(Mathf.Abs(localPoint.x) / track.trackLength);
                     Debug.Log(laneZ);
                     // Indices above 6 are ignored.
                     if (laneZ > 6)

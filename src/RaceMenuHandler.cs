@@ -380,9 +380,9 @@ public class RaceMenuHandler : MonoBehaviour
 
 			_listCounter = 0;
 
-			// One team is added per lap, and filled slots are split into teams of lapCounter
+			// One team is added per lane, and filled slots are split into teams of lapCounter
 			// racers in slot order.
-			for(int i = 0; i < _lapCounter; i ++)
+			for(int i = 0; i < _wavePresets.waves [CurrentRace].numberOfPlayerLanes; i ++)
 			{
 				_playerTeams.Add (new RaceTeam ());
 			}
@@ -460,9 +460,9 @@ public class RaceMenuHandler : MonoBehaviour
 
 				// Checks if racer slot is filled
 				if (AssignedRacers [i].ID != -1) {
-					_chooksMats.Clear ();
-					_chooksStats.Clear ();
-					_stamina.Clear ();
+					_chooksMats = new List<Material> ();
+					_chooksStats = new List<playerChookStats> ();
+					_stamina = new List<int> ();
 					// Getting the assigned chooks info
 					_tempChook = trainingCenter.Chickens [AssignedRacers [i].ChickenID];
 					switch (_tempChook.Rarity) {
@@ -486,14 +486,14 @@ public class RaceMenuHandler : MonoBehaviour
 					_chooksMats.Add (_tempMat);
 					_chooksStats.Add (_tempStats);
 					_stamina.Add (_tempStam);
-					// The same three lists are cleared and refilled on every pass, so each team
-					// receives the lists as passed in here.
+					// Fresh lists on every pass, so each team keeps its own racer.
 					_playerTeams.Add (new RaceTeam (_chooksMats, _chooksStats, _stamina));
 
 				}
 			}
 
 		}
+		ChickenRaceLoader.instance.LoadRace (CurrentRace, _playerTeams.ToArray (), false);
 	}
 
 	/// <summary>

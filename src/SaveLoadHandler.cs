@@ -161,6 +161,10 @@ public class SaveLoadHandler : MonoBehaviour
 
             weatherHander.FirstPlaySetup();
 
+            // A new farm has nothing to load, so it is ready at once, as at the end of a load.
+            gameController.finishedLoading = true;
+            InteractionPointManager.instance.BeginCheckingPoints();
+
             LoadPanel.SetActive(false);
 
             for (int i = 0; i < 6; i++)

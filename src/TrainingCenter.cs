@@ -194,7 +194,7 @@ public class TrainingCenter : MonoBehaviour
 
         CanvasRaycaster.Raycast(_UIEventData, _UIRaycastResult);
 
-        return _UIRaycastResult[0].gameObject;
+        return _UIRaycastResult.Count > 0 ? _UIRaycastResult[0].gameObject : null;
     }
 
     public void StartSelectingRacer(int _slot)

@@ -330,10 +330,10 @@ public class TutorialHandler : MonoBehaviour {
 
         // If this section has a connected section, loop into it
         if (CurrentSection.HasConnectedSection) {
-            // CurrentSection is swapped before StartSection, and SectionID of the new section is
-            // passed as the starting step index.
+            // CurrentSection is swapped before StartSection, which starts the new section at its
+            // first step.
             CurrentSection = CurrentSection.NextConnectedSection;
-            StartSection( CurrentSection.SectionID);
+            StartSection(0);
 
         // If no sections connected, then end tutorial completely
         } else {

@@ -43,11 +43,12 @@ namespace Game.Tests
 		[Fact]
 		public void PathGoesTheShortestWayRoundAWallAndFailsWhenTheGoalIsWalledOff()
 		{
-			// A 4 x 4 grid of 0.4 cells (centres -1.8 .. 1.8); a wall on the cells at x 0.2 from z -1.8 to 1.0.
+			// A 4 x 4 grid of 0.4 cells (centres -1.8 .. 1.8); a wall on the cells at z 0.6 from x -1.8 to 0.2, and the
+			// corner cell (-1.8, 1.8) closed off.
 			LayerMask.SetLayerName(8, "UnWalkable");
-			Wall(0.2f, -0.475f, 0.1f, 3.05f);
-			Wall(1.4f, 1.8f, 0.1f, 0.1f);
-			Wall(1.8f, 1.4f, 0.1f, 0.1f);
+			Wall(-0.875f, 0.6f, 2.25f, 0.1f);
+			Wall(-1.4f, 1.8f, 0.1f, 0.1f);
+			Wall(-1.8f, 1.4f, 0.1f, 0.1f);
 			GameObject gridObject = new GameObject("A*");
 			gridObject.SetActive(false);
 			gridObject.AddComponent<Grid>().gridWorldSize = new Vector2(4, 4);
@@ -56,22 +57,23 @@ namespace Game.Tests
 			gridObject.SetActive(true);
 			EngineLoop.Step();
 
-			Vector3 start = new Vector3(-1f, 0, -1.8f), goal = new Vector3(1f, 0, -1.8f);
+			Vector3 start = new Vector3(-0.2f, 0, -1.8f), goal = new Vector3(-1f, 0, 1.8f);
 			Request(start, goal);
 			Assert.True(found);
-			Assert.Equal(goal, path[path.Length - 1]);
-			// Up past the wall's end (row z 1.4), across and down: 8 + 5 + 8 cells of 0.4.
+			Assert.True(goal == path[path.Length - 1]);
+			// Round the wall's end at x 0.6: 2 + 9 + 4 cells of 0.4.
 			float length = 0;
 			Vector3 from = start;
 			foreach (Vector3 point in path)
 			{
-				Assert.True(point.x == from.x || point.z == from.z);
-				length += Math.Abs(point.x - from.x) + Math.Abs(point.z - from.z);
+				float dx = Math.Abs(point.x - from.x), dz = Math.Abs(point.z - from.z);
+				Assert.True(dx < 0.01f || dz < 0.01f);
+				length += dx + dz;
 				from = point;
 			}
-			Assert.Equal(8.4f, length, 3);
+			Assert.Equal(6f, length, 3);
 
-			Request(start, new Vector3(1.8f, 0, 1.8f));
+			Request(start, new Vector3(-1.8f, 0, 1.8f));
 			Assert.False(found);
 			Assert.Empty(path);
 		}

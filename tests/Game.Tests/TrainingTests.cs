@@ -1,60 +1,329 @@
 using System;
 using System.IO;
-using System.Xml.Serialization;
+using System.Linq;
+using System.Threading;
 using Host;
+using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Game.Tests
 {
+	/// <summary>The training centre, entered from a new farm, and its races.</summary>
 	public class TrainingTests : IDisposable
 	{
 		readonly Play play = new Play();
 
+		const string Racers = "TCCanvas/RacersPanel/", Training = "TCCanvas/RacerTrainingPanel/", Feeding = "TCCanvas/RacerFeedingPanel/";
+
+		const string Chickens = "TCCanvas/TCChickenPanel/", RaceMenu = "TCCanvas/RacePanel/";
+
 		public void Dispose()
 		{
 			play.Dispose();
+			foreach (string second in new[] { "", "Second" })
+			{
+				File.Delete(play.DataPath + "\\" + second + "SaveData" + Environment.UserName + ".xml");
+			}
 		}
 
-		void WriteFarmSave(long cash, params string[] names)
+		/// <summary>A new farm, its tutorial done, with these chickens (as hatched eggs leave them), that much more
+		/// cash and a rainy night; then, once it may save, its training centre button.</summary>
+		void EnterTrainingCentre(int moreCash, params string[] chickens)
 		{
-			UserData data = new UserData();
-			data.iUser.currentCashData = cash;
-			data.iUser.currentWeather = 1;
-			data.iUser.currentForecast = WeatherProperties.Forecast.Raining;
-			data.iUser.chickenData = new ChickenSave[20];
-			for (int i = 0; i < data.iUser.chickenData.Length; i++)
+			play.Do("click Canvas/NewGameButton");
+			play.Frames(5);
+			while (play.Find("Canvas/TutorialPopup").activeSelf)
 			{
-				data.iUser.chickenData[i] = new ChickenSave { ID = -1 };
-				if (i < names.Length)
-				{
-					data.iUser.chickenData[i].GrabChickenData(new Chicken(names[i], i, 0, Chicken.ChickenRarity.Normal, 1, 1, 0, 1f) { isAssigned = true });
-				}
+				play.Do("click Canvas/TutorialPopup");
 			}
-			using (StreamWriter file = new StreamWriter(play.DataPath + "\\SaveData" + Environment.UserName + ".xml"))
+			for (int i = 0; i < chickens.Length; i++)
 			{
-				new XmlSerializer(typeof(UserData)).Serialize(file, data);
+				Chicken hen = ChickenHandler.instance.Chickens[i] = new Chicken(chickens[i], i, 0, Chicken.ChickenRarity.Normal, 1, 1, 0, 1f);
+				hen.AssignedMaterialID = i;
+				hen.CalculateLayTime(ChickenHandler.instance.CurrentEggLaySpeed);
+				hen.isAssigned = true;
 			}
-			PlayerPrefs.SetInt("LastSave", 1);
-			PlayerPrefs.SetInt("CurrentSave", 2);
+			GameController.instance.AddCash(moreCash);
+			WeatherHandler.instance.LoadWeather(1, WeatherProperties.Forecast.Raining);
+			Seconds(9);
+			play.Do("click Canvas/TrainingCentreButton");
+			play.Frames(50);
+		}
+
+		static void Seconds(int seconds)
+		{
+			for (int i = 0; i < seconds; i++)
+			{
+				EngineLoop.Step(1f);
+			}
+		}
+
+		/// <summary>Unlocks racer slot i, puts the first chicken of the list in it and waits for the centre's autosave
+		/// (none in its first five seconds).</summary>
+		void Recruit(int slot)
+		{
+			play.Do("tap 420 540");
+			play.Do("click " + Racers + "Racer" + slot + "/LockedParent/UnlockButton");
+			play.Do("click " + Racers + "Racer" + slot + "/SelectChookButton");
+			play.Do("click " + Chickens + "ChickenGrid/TCChickenEntry(Clone)");
+			play.Do("click " + Chickens + "ChickenSelectedPanel/SelectRacerButtonText");
+			play.Do("tap 420 540");
+			Seconds(5);
+		}
+
+		/// <summary>Picks a race of the shown tier and fills its slots with racers 0, 1...</summary>
+		void ChooseRace(int race, int racers)
+		{
+			play.Do("click " + RaceMenu + "Races/Race " + race + " Button");
+			for (int i = 0; i < racers; i++)
+			{
+				play.Do("click " + RaceMenu + "InfoPanel/Slot" + i);
+				play.Do("click " + RaceMenu + "SelectRacerPanel/Racer" + i);
+			}
+		}
+
+		string Text(string path)
+		{
+			return play.Find(path).GetComponent<TMP_Text>().text;
+		}
+
+		static ChickenAI Runner(int lane, int leg)
+		{
+			return RacingTrack.instance.teams[lane].insChicken[leg];
+		}
+
+		static void TapAt(Vector3 world)
+		{
+			Vector3 screen = Camera.main.WorldToScreenPoint(world);
+			Commands.Tap(new Vector2(screen.x, screen.y));
 		}
 
 		[Fact]
-		public void Scratch()
+		public void EnteringFromTheFarmLoadsItsCashChickensWeatherRacersAndFeed()
 		{
-			StringWriter err = new StringWriter();
-			Console.SetError(err);
-			WriteFarmSave(20000, "Henny", "Penny", "Clucky");
-			SceneManager.LoadScene(Scenes.TrainingCenterScene);
-			play.Frames(3);
-			string log = play.Do("screen");
-			foreach (string cmd in File.ReadAllLines("/tmp/training-scratch/cmds"))
+			EnterTrainingCentre(0, "Henny", "Penny");
+
+			Assert.Equal(Scenes.TrainingCenterScene, SceneManager.GetSceneAt(0).name);
+			Assert.Equal("$1,000", Text("TCCanvas/CashText"));
+			Assert.Equal(new[] { "Henny", "Penny" }, play.Find("TCCanvas/TCChickenPanel/ChickenGrid").GetComponentsInChildren<ChickenUIInfoHolder>(true).Select(c => c.NameField.text));
+			WeatherHandler weather = play.Find("TCWeather").GetComponent<WeatherHandler>();
+			Assert.Equal(1, weather.CurrentWeather);
+			Assert.Equal(WeatherProperties.Forecast.Raining, weather.CurrentForecast);
+			TrainingCenter center = UnityEngine.Object.FindObjectOfType<TrainingCenter>();
+			Assert.All(center.Racers, racer => Assert.Equal(-1, racer.ChickenID));
+			Assert.Equal(new[] { 1, 0 }, center.Feed.Select(feed => feed.Unlocked));
+			Assert.True(play.Find(Feeding + "Feed1/Locked").activeSelf);
+		}
+
+		[Fact]
+		public void RosterUnlocksForItsPriceTakesAFarmChickenAndShowsTheRacer()
+		{
+			EnterTrainingCentre(0, "Henny", "Penny");
+			TrainingCenter center = UnityEngine.Object.FindObjectOfType<TrainingCenter>();
+			play.Do("tap 420 540");
+			play.Do("click " + Racers + "Racer1/LockedParent/UnlockButton");
+			Assert.True(play.Find(Racers + "Racer1/LockedParent").activeSelf);
+			play.Do("click " + Racers + "Racer0/LockedParent/UnlockButton");
+			Assert.False(play.Find(Racers + "Racer0/LockedParent").activeSelf);
+			Assert.Equal(500, center.CurrentCash);
+
+			play.Do("click " + Racers + "Racer0/SelectChookButton");
+			play.Do("click " + Chickens + "ChickenGrid/TCChickenEntry(Clone)");
+			play.Do("tap 100 1000");
+			Assert.False(play.Find(Chickens + "ChickenSelectedPanel").activeSelf);
+			play.Do("click " + Chickens + "ChickenGrid/TCChickenEntry(Clone)");
+			play.Do("click " + Chickens + "ChickenSelectedPanel/SelectRacerButtonText");
+			play.Frames(2);
+			Assert.Equal("Henny", Text(Racers + "Racer0/NameText"));
+			Assert.Equal("100", Text(Racers + "Racer0/StaminaText"));
+			Assert.Equal(new[] { "Penny" }, play.Find(Chickens + "ChickenGrid").GetComponentsInChildren<ChickenUIInfoHolder>(true).Select(c => c.NameField.text));
+
+			play.Do("click " + Racers + "Racer0/ViewInfoButton");
+			string screen = play.Do("screen");
+			Assert.Contains("RacerInfoPanel/RacerNameText: Henny", screen);
+			Assert.Contains("RacerInfoPanel/RacerRunningLvlText: Running Level 1", screen);
+			Assert.Contains("RacerInfoPanel/RacerJumpingXPText: 0/20", screen);
+		}
+
+		[Fact]
+		public void TrainingPaysForExperienceThatLevelsUpAndFeedingRaisesStaminaForItsPrice()
+		{
+			StringWriter err = new StringWriter(); Console.SetError(err);
+			EnterTrainingCentre(0, "Henny");
+			Recruit(0);
+			play.Do("tap 690 540");
+			play.Do("click " + Training + "Racer0");
+			play.Do("click " + Training + "JumpingButton");
+			Assert.Equal("Train Henny in Jumping", Text(Training + "TrainingPanelDescriptionText"));
+			Assert.Equal("$400", Text(Training + "TrainingPanelCostText"));
+			play.Do("click " + Training + "StartButton");
+			play.Frames(70);
+			string screen = play.Do("screen");
+			Assert.Contains("TCCanvas/CashText: $100", screen);
+			Assert.Contains("ExperiencePanel/Racer0/ExperienceGainedText: +21 Exp", screen);
+			Assert.Contains("ExperiencePanel/Racer0/CurrentStatLevelText: Lvl 2", screen);
+			Assert.Contains("ExperiencePanel/Racer0/ExperiencePercentageText: 1/40", screen);
+
+			play.Do("click TCCanvas/ExperiencePanel/CloseButton");
+			play.Do("tap 960 540");
+			play.Do("click " + Feeding + "Racer0");
+			play.Do("click " + Feeding + "Feed0");
+			Assert.Equal("Give Henny Seed", Text(Feeding + "FeedingPanelDescriptionText"));
+			play.Do("click " + Feeding + "StartButton");
+			play.Do("click " + Feeding + "StartButton");
+			play.Frames(70);
+			ChickenRacer henny = UnityEngine.Object.FindObjectOfType<TrainingCenter>().Racers[0];
+			Assert.Equal(120, henny.Stamina);
+			Assert.Equal(0, UnityEngine.Object.FindObjectOfType<TrainingCenter>().CurrentCash);
+			Assert.Equal("120", Text("TCCanvas/ExperiencePanel/Racer0/CurrentStatLevelText"));
+		}
+
+		[Fact]
+		public void RaceMenuSwitchesTiersShowsARaceAndStartsItOnlyWithEverySlotFilled()
+		{
+			EnterTrainingCentre(3000, "Henny", "Penny");
+			Recruit(0);
+			Recruit(1);
+			play.Do("tap 1230 540");
+			Assert.True(play.Find(RaceMenu + "Races/Race 0 Button").activeInHierarchy);
+			ChooseRace(1, 1);
+			string screen = play.Do("screen");
+			Assert.Contains("InfoPanel/RaceTypeText: 2 Chook Race", screen);
+			Assert.Contains("InfoPanel/RunLvlText: Run Lvl 3", screen);
+			Assert.Contains("InfoPanel/Slot0/RacerNameUI: Henny", screen);
+			play.Do("click " + RaceMenu + "InfoPanel/StartButton");
+			play.Frames(5);
+			Assert.Equal("Please Select 1 More Chook", Text(RaceMenu + "InfoPanel/StartButton/StartButtonText"));
+			Assert.Equal(1, SceneManager.sceneCount);
+
+			ChooseRace(0, 0);
+			Assert.False(play.Find(RaceMenu + "InfoPanel/Slot1").activeSelf);
+			ChooseRace(1, 0);
+			Assert.True(play.Find(RaceMenu + "InfoPanel/Slot1").activeSelf);
+			play.Do("click " + RaceMenu + "Tier2Button");
+			Assert.True(play.Find(RaceMenu + "Races/Race 2 Button").activeInHierarchy);
+			Assert.False(play.Find(RaceMenu + "InfoPanel").activeSelf);
+			play.Do("click " + RaceMenu + "Tier1Button");
+			ChooseRace(1, 2);
+			Assert.Equal("Start Race!", Text(RaceMenu + "InfoPanel/StartButton/StartButtonText"));
+			play.Do("click " + RaceMenu + "InfoPanel/StartButton");
+			play.Frames(10);
+			Assert.Equal(Scenes.RaceScene, SceneManager.GetSceneAt(0).name);
+			Assert.Equal(1, SceneManager.sceneCount);
+			Assert.Equal(new[] { "Henny", "Penny", "Rusty" }, RacingTrack.instance.names.Select(n => n.text));
+		}
+
+		[Fact]
+		public void RaceZeroBuildsTheTrackTakesLaneTapsTeachesAndPaysExperience()
+		{
+			StringWriter err = new StringWriter(); Console.SetError(err);
+			EnterTrainingCentre(0, "Henny");
+			Recruit(0);
+			play.Do("tap 690 540");
+			play.Do("click " + Training + "Racer0");
+			play.Do("click " + Training + "JumpingButton");
+			play.Do("click " + Training + "StartButton");
+			play.Frames(70);
+			play.Do("click TCCanvas/ExperiencePanel/CloseButton");
+			Seconds(2);
+			play.Do("tap 1230 540");
+			ChooseRace(0, 1);
+			// This seed lays a crate, then a hurdle, in Henny's lane.
+			UnityEngine.Random.InitState(1);
+			play.Do("click " + RaceMenu + "InfoPanel/StartButton");
+			play.Frames(30);
+			string screen = play.Do("screen");
+			Assert.Contains("RaceCanvas/RaceInfoPanel/OkButton", screen);
+			Assert.Equal(new[] { "Henny", "Dusty", "Pip" }, RacingTrack.instance.names.Select(n => n.text));
+			Assert.Equal(new[] { 0f, 1.5f, 3f }, RacingTrack.instance.teams.Select(t => t.insChicken[0].transform.position.z));
+			RaceObject crate = RaceController.instance.insObjects.First(o => o.instantiated.transform.position.z == 0f);
+			Assert.True(crate.destructible);
+			play.Do("click RaceCanvas/RaceInfoPanel/OkButton");
+			play.Frames(30);
+
+			for (int i = 0; i < 3; i++)
 			{
-				log += "> " + cmd + "\n" + play.Do(cmd);
+				Thread.Sleep(160);
+				TapAt(crate.instantiated.transform.position);
 			}
-			File.WriteAllText("/tmp/training-scratch/out", log);
-			File.WriteAllText("/tmp/training-scratch/err", err.ToString());
+			Assert.False(crate.instantiated);
+
+			ChickenAI henny = Runner(0, 0);
+			float running = 0f;
+			string prompts = "";
+			for (int i = 0; i < 2000 && henny.currentState != "RaceFinished"; i++)
+			{
+				play.Frames(1);
+				TMP_Text prompt = RaceController.instance.tutChook.GetComponentInChildren<TMP_Text>();
+				prompts += prompt != null && !prompts.Contains(prompt.text) ? prompt.text + "|" : "";
+				if (running == 0f && henny.transform.position.x > 16f)
+				{
+					// A tap late in the lap is still Henny's lane, and in the air her trained jumping counts.
+					running = henny.Movement.Stats.currentSpeed;
+					TapAt(henny.transform.position + Vector3.right);
+					Assert.True(henny.isFlying);
+					Assert.True(henny.Movement.Stats.currentSpeed > running);
+				}
+			}
+			Assert.NotEqual(0f, running);
+			Assert.Contains("Tap the objects to destroy!", prompts);
+			Assert.Contains("Tap the Chook to jump!", prompts);
+			Assert.NotNull(henny.CurrentInteractionPoint);
+			play.Do("wait 6");
+			screen = play.Do("screen");
+			Assert.Contains("scenes: TrainingCenterScene", screen);
+			Assert.Contains("ExperiencePanel/Racer0/NameText: Henny", screen);
+			Assert.Contains("ExperiencePanel/Racer0/ExperienceGainedText: +", screen);
+
+			// Back in a fresh training centre, a second race starts too.
+			play.Do("tap 1230 540");
+			ChooseRace(0, 1);
+			play.Do("click " + RaceMenu + "InfoPanel/StartButton");
+			play.Frames(30);
+			File.WriteAllText("/tmp/training-scratch/dbg", string.Join("\n", err.ToString().Split('\n').Where(l => l.Contains("LOADER") || l.Contains("   at ") && !l.Contains("System.") && !l.Contains("RacingTrack"))));
+			Assert.Equal(Scenes.RaceScene, SceneManager.GetSceneAt(0).name);
+		}
+
+		[Fact]
+		public void RelayLegsWaitInTheirLaneAndHandOver()
+		{
+			EnterTrainingCentre(3000, "Henny", "Penny");
+			Recruit(0);
+			Recruit(1);
+			play.Do("tap 1230 540");
+			play.Do("click " + RaceMenu + "Tier2Button");
+			ChooseRace(2, 2);
+			play.Do("click " + RaceMenu + "InfoPanel/StartButton");
+			play.Frames(30);
+			Assert.Equal(2, RacingTrack.instance.teams.Count);
+			ChickenAI henny = Runner(0, 0), penny = Runner(0, 1);
+			Assert.Equal(new[] { "Henny", "Penny", "Blaze", "Comet" }, RacingTrack.instance.names.Select(n => n.text));
+			for (int i = 0; i < 1000 && henny.currentState != "RaceFinished"; i++)
+			{
+				play.Frames(1);
+			}
+			Assert.Equal(20f, penny.transform.position.x, 1);
+			play.Frames(60);
+			Assert.True(penny.transform.position.x > 21f);
+			Assert.Equal("Race", penny.currentState);
+		}
+
+		[Fact]
+		public void LeavingSavesTheCentreAndTheFarmShowsWhatChanged()
+		{
+			EnterTrainingCentre(0, "Henny");
+			Recruit(0);
+			play.Do("tap 1500 540");
+			play.Frames(150);
+			Assert.Equal(Scenes.Farm, SceneManager.GetSceneAt(0).name);
+			Assert.Contains("Canvas/Counters/Cash: $500", play.Do("screen"));
+
+			Seconds(9);
+			play.Do("click Canvas/TrainingCentreButton");
+			play.Frames(50);
+			Assert.Equal("Henny", Text(Racers + "Racer0/NameText"));
 		}
 	}
 }
