@@ -10,10 +10,6 @@ namespace Host
 	{
 		public const string AIScene = "AIScene";
 
-		// PestEvent keeps the pest list of the first PestController it meets, as prefab assets outlive scenes; so
-		// each load fills that same list with its templates.
-		static readonly List<GameObject> PestTemplates = new List<GameObject>();
-
 		static partial void RegisterAI()
 		{
 			EngineLoop.RegisterScene(AIScene, 20, SetUpAIScene);
@@ -28,10 +24,7 @@ namespace Host
 			scene.Add<AIManager>("AIManager");
 			scene.Add<GroupManagement>("GroupManagement");
 			PestController pests = scene.Add<PestController>("PestController");
-			PestTemplates.Clear();
-			PestTemplates.Add(MakePest(scene, "Bat"));
-			PestTemplates.Add(MakePest(scene, "Ghost"));
-			pests.pests = PestTemplates;
+			pests.pests = new List<GameObject> { MakePest(scene, "Bat"), MakePest(scene, "Ghost") };
 			GlobalEventManager events = scene.Add<GlobalEventManager>("GlobalEventManager");
 			events.pumpkinPrefab = scene.Object("Prefabs/Pumpkin");
 			events.pumpkinPrefab.layer = 14;

@@ -20,9 +20,9 @@ namespace Host
 		public const string BorderScene = "FarmBorder";
 
 		// The project's user layers (the game itself uses 13/19 for group triggers, 14 for pumpkins, 15 for flying).
-		public const int GroundLayer = 8, BuildingsLayer = 9, ChickensLayer = 10, UnWalkableLayer = 11, InteractionLayer = 12, PlacementLayer = 16, WallsLayer = 17;
+		public const int GroundLayer = 8, BuildingsLayer = 9, ChickensLayer = 10, UnWalkableLayer = 11, InteractionLayer = 12, PlacementLayer = 16;
 
-		static readonly string[] LayerNames = { "Ground", "Buildings", "Chickens", "UnWalkable", "Interaction", "ChickenGroup", "Pumpkin", "Flying", "Placement", "Walls", null, "FlyingGroup" };
+		static readonly string[] LayerNames = { "Ground", "Buildings", "Chickens", "UnWalkable", "Interaction", "ChickenGroup", "Pumpkin", "Flying", "Placement", null, null, "FlyingGroup" };
 
 		static partial void RegisterFarm()
 		{
@@ -30,12 +30,12 @@ namespace Host
 			{
 				LayerMask.SetLayerName(GroundLayer + i, LayerNames[i]);
 			}
-			// The placement checkers meet only buildings and walls (the project's layer collision matrix).
+			// The placement checkers meet only buildings and the walls (the project's layer collision matrix).
 			for (int layer = 0; layer < 32; layer++)
 			{
-				if (layer != BuildingsLayer && layer != WallsLayer)
+				if (layer != BuildingsLayer && layer != UnWalkableLayer)
 				{
-					//XX Physics.IgnoreLayerCollision(PlacementLayer, layer);
+					Physics.IgnoreLayerCollision(PlacementLayer, layer);
 				}
 			}
 			EngineLoop.RegisterScene(Farm, 2, SetUpFarm);
@@ -177,38 +177,30 @@ namespace Host
 			InteractionHelperBase gate = scene.Add<InteractionHelperBase>("FarmBounds/Wall0/FarmGate");
 			BoxCollider gateCollider = scene.Add<BoxCollider>("FarmBounds/Wall0/FarmGate");
 			gateCollider.gameObject.tag = "GateCollider";
-			gateCollider.gameObject.layer = WallsLayer;
-			gateCollider.size = new Vector3(0.1f, 1f, 5f);
-			gate.points = new[] { Spot(scene, "FarmBounds/Wall0/FarmGate/Point0", Vector3.zero) };
+			gateCollider.gameObject.layer = UnWalkableLayer;
+			gateCollider.center = new Vector3(0f, 0.6f, 0f);
+			gateCollider.size = new Vector3(2f, 1f, 0.2f);
+			gate.points = new[] { Spot(scene, "FarmBounds/Wall0/FarmGate/Point0", new Vector3(0f, 0f, 0.6f)) };
 		}
 
-		/// <summary>The four walls of a farm level (south, north, west, east) at the bounds' half width, and their
-		/// colliders; the real ones animate towards a level's.</summary>
+		/// <summary>The four walls of a farm level (south, north, west, east) on the bounds' edges, and the colliders
+		/// along them (on the UnWalkable layer, so the grid keeps chickens off the edge); the real ones move to a
+		/// level's.</summary>
 		static FarmBoundsHandler.LevelWalls FarmWalls(SceneBuilder scene, string parent, float half, bool real)
 		{
 			FarmBoundsHandler.LevelWalls walls = new FarmBoundsHandler.LevelWalls { WallTransforms = new Transform[4], ColliderTransforms = new Transform[4] };
 			Vector3[] places = { new Vector3(0f, 0f, -half), new Vector3(0f, 0f, half), new Vector3(-half, 0f, 0f), new Vector3(half, 0f, 0f) };
 			for (int i = 0; i < 4; i++)
 			{
-				Vector3 scale = i < 2 ? new Vector3(2f * half, 1f, 0.2f) : new Vector3(0.2f, 1f, 2f * half);
-				foreach (string kind in new[] { "Wall", "Collider" })
+				walls.WallTransforms[i] = scene.Object(parent + "/Wall" + i).transform;
+				walls.WallTransforms[i].localPosition = places[i];
+				walls.ColliderTransforms[i] = scene.Object(parent + "/Collider" + i).transform;
+				walls.ColliderTransforms[i].localPosition = places[i];
+				walls.ColliderTransforms[i].localScale = i < 2 ? new Vector3(2f * half, 1f, 0.2f) : new Vector3(0.2f, 1f, 2f * half);
+				if (real)
 				{
-					Transform wall = scene.Object(parent + "/" + kind + i).transform;
-					wall.localPosition = places[i];
-					wall.localScale = scale;
-					if (kind == "Wall")
-					{
-						walls.WallTransforms[i] = wall;
-					}
-					else
-					{
-						walls.ColliderTransforms[i] = wall;
-						if (real)
-						{
-							scene.Add<BoxCollider>(parent + "/" + kind + i).center = new Vector3(0f, 0.6f, 0f);
-							wall.gameObject.layer = WallsLayer;
-						}
-					}
+					scene.Add<BoxCollider>(parent + "/Collider" + i).center = new Vector3(0f, 0.6f, 0f);
+					walls.ColliderTransforms[i].gameObject.layer = UnWalkableLayer;
 				}
 			}
 			return walls;

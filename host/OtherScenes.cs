@@ -11,8 +11,19 @@ namespace Host
 
 		public const string IdleClicker = "IdleClicker";
 
+		// The layer of the audio manager's trigger round the view.
+		const int AudioTargetsLayer = 18;
+
 		static partial void RegisterOther()
 		{
+			// The audio trigger meets only the chickens (the project's layer collision matrix).
+			for (int layer = 0; layer < 32; layer++)
+			{
+				if (layer != ChickensLayer)
+				{
+					Physics.IgnoreLayerCollision(AudioTargetsLayer, layer);
+				}
+			}
 			EngineLoop.RegisterScene(EggShowcase, 1, SetUpEggShowcase);
 			EngineLoop.RegisterScene(IdleClicker, 40, SetUpIdleClicker);
 		}
@@ -77,6 +88,7 @@ namespace Host
 		{
 			foreach (BuildingInScene building in scene.Object("Prefabs").GetComponentsInChildren<BuildingInScene>(true))
 			{
+				building.AlertCanvas.AddComponent<Canvas>();
 				building.AlertCanvas.AddComponent<FaceCamera>();
 				building.CoopIncomeText.gameObject.AddComponent<LookAtCameraDirection>();
 				if (building.eggReadyCanvas != null)
@@ -94,6 +106,7 @@ namespace Host
 			dial.mainCamera = scene.Add<Camera>("Main Camera");
 			SphereCollider zone = scene.Add<SphereCollider>("CameraHolder/AudioTargets");
 			zone.isTrigger = true;
+			zone.gameObject.layer = AudioTargetsLayer;
 			zone.radius = 10f;
 			scene.Add<AudioTargetCollector>("CameraHolder/AudioTargets");
 		}

@@ -88,7 +88,8 @@ public class Building
 
         CurrLevel = 1;
         IncEggID = -1;
-        ShouldUpdate = true;
+        // Only draining buildings and egg stores are watched (refill and collect alerts).
+        ShouldUpdate = DoesDrain() || DoesGive(GiveType.EggStorage);
         CalcLevelCost();
     }
 

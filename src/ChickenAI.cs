@@ -377,7 +377,8 @@ public class ChickenAI : MonoBehaviour, IAI {
             return;
         }
 
-        Vector3 helperPos = GameController.instance.Buildings[buildingID].buildingPosition.Value();
+        // buildingID is the base building's; the building just placed is still the handler's current one.
+        Vector3 helperPos = constructionHandler.CurrentBuilding.buildingPosition.Value();
 
         float dstToHelper = Vector3.Distance(helperPos, myTransform.position);
 

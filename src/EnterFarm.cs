@@ -14,7 +14,10 @@ public class EnterFarm : IState
 	{
 		ai.ToggleSteeringBehaviour("Arrive", true);
 		ai.ResumeMovement();
-		ai.Movement.MoveWanderTargetToLocation(FarmBoundsHandler.instance.CurrentFarmBounds.center, true);
+		// The middle node stands for the centre, as a target at the world origin counts as none.
+		Node centre = ai.GetNode(FarmBoundsHandler.instance.CurrentFarmBounds.center);
+		ai.Movement.MoveWanderTargetToLocation(new Vector3(centre.PosX, 0, centre.PosZ), true);
+		ai.RequestPath();
 		// Full pace until close, as ChickenOutOfBounds does.
 		ai.Movement.Stats.slowDownDistance = -1f;
 		ai.changeState = false;

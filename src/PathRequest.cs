@@ -59,7 +59,7 @@ public class PathRequestManager : MonoBehaviour {
 
         // With a single core, no worker is created and requests are handled one per frame in
         // Update.
-        if(Environment.ProcessorCount <= 1) return;
+        if(Environment.ProcessorCount <= 1) { usingThreading = false; return; }
 
         if(usingThreading)
             StartCoroutine(CreateThreads());

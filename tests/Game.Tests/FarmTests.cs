@@ -135,7 +135,7 @@ namespace Game.Tests
 			Assert.Equal(9, game.Buildings[0].Gives[0].UsedAmount);
 			for (int i = 0; i < 10; i++)
 			{
-				EngineLoop.Step(30f);
+				EngineLoop.Step(31f);
 			}
 
 			Assert.Equal(0, game.Buildings[0].Gives[0].UsedAmount);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Host;
 using UnityEngine;
@@ -26,6 +27,74 @@ namespace Game.Tests
 		string Text(string path)
 		{
 			return play.Find(path).GetComponent<TMPro.TMP_Text>().text;
+		}
+
+		T Get<T>(string path) where T : Component
+		{
+			return play.Find(path).GetComponent<T>();
+		}
+
+		/// <summary>A new farm past its tutorial.</summary>
+		void NewFarm()
+		{
+			play.Do("click Canvas/NewGameButton");
+			play.Frames(5);
+			for (int i = 0; i < 3; i++)
+			{
+				play.Do("click Canvas/TutorialPopup");
+			}
+		}
+
+		static readonly int[][] Spots = { new[] { 960, 540 }, new[] { 1300, 540 }, new[] { 620, 540 }, new[] { 960, 800 } };
+
+		/// <summary>Buys the production buildings named from the shop, placed apart.</summary>
+		void Place(params string[] names)
+		{
+			for (int i = 0; i < names.Length; i++)
+			{
+				if (!play.Find("Canvas/ShopPanel").activeSelf)
+				{
+					play.Do("click Canvas/ShopButton");
+				}
+				if (!play.Find("Canvas/ShopPanel/Production").activeSelf)
+				{
+					play.Do("click Canvas/ShopPanel/Main/ProductionButton");
+				}
+				play.Do("click Canvas/ShopPanel/Production/" + names[i]);
+				if (i > 0)
+				{
+					play.Do("drag 960 540 " + Spots[i][0] + " " + Spots[i][1]);
+				}
+				play.Do("wait 0.3");
+				play.Do("click Canvas/ConstructionUI/BuyButton");
+			}
+			if (play.Find("Canvas/ShopPanel").activeSelf)
+			{
+				play.Do("click Canvas/ShopButton");
+			}
+		}
+
+		void TapOn(GameObject target)
+		{
+			Vector3 screen = Camera.main.WorldToScreenPoint(target.transform.position);
+			play.Do("tap " + screen.x + " " + screen.y);
+		}
+
+		/// <summary>What a command writes to the game's log.</summary>
+		string Logged(string command)
+		{
+			TextWriter error = Console.Error;
+			StringWriter log = new StringWriter();
+			Console.SetError(log);
+			try
+			{
+				play.Do(command);
+			}
+			finally
+			{
+				Console.SetError(error);
+			}
+			return log.ToString();
 		}
 
 		[Fact]
@@ -109,6 +178,115 @@ namespace Game.Tests
 			play.Do("call Eggs:RenameChildObjects.RenameChildren");
 			Assert.NotNull(play.Find("ShowcaseEggs/ShowcaseEgg1Parent/ShowcaseEgg1"));
 			Assert.NotNull(play.Find("ShowcaseEggs/ShowcaseEgg1Parent/ShowcaseEgg1/Fracture"));
+		}
+
+		[Fact]
+		public void TheFarmManagersInspectorButtonsDoWhatTheySay()
+		{
+			NewFarm();
+			GameController game = Get<GameController>("GameController");
+			play.Do("call GameController:GameController.SetIDSToNeg1");
+			Assert.All(game.Buildings, b => Assert.Equal(-1, b.ID));
+			game.BaseBuildings[3].PrefabPointID = 0;
+			Assert.Contains("Feeder is being assigned 3", Logged("call GameController:GameController.AssignBuildingValues"));
+			Assert.Equal(3, game.BaseBuildings[3].PrefabPointID);
+			Assert.Contains("Building ID 3, Feeder is using Prefab ID 3, Feeder", Logged("call GameController:GameController.CheckPrefabs"));
+			Assert.Contains("Water Trough does give Water", Logged("call GameController:GameController.CheckWhatGives Water"));
+			play.Do("call GameController:GameController.ResetFirstPlay");
+			Assert.Equal(0, PlayerPrefs.GetInt("FirstPlay"));
+
+			TutorialHandler tutorial = Get<TutorialHandler>("TutorialHandler");
+			PlayerPrefs.SetInt("FirstLoad", 1);
+			play.Do("call TutorialHandler:TutorialHandler.ResetFirstPlayPref");
+			Assert.Equal(0, PlayerPrefs.GetInt("FirstLoad"));
+			Assert.All(tutorial.Sections[0].Steps, step => Assert.False(step.FinishedStep));
+			play.Do("call TutorialHandler:TutorialHandler.AssignAllSections");
+			Assert.Equal(new SectionStorage[tutorial.Sections.Length], tutorial.SectionsStorage);
+			play.Do("call TutorialHandler:TutorialHandler.GetAllButtons");
+			Assert.Contains(play.Find("Canvas/OptionsButton").GetComponent<UnityEngine.UI.Button>(), tutorial.AllButtons);
+			Assert.Empty(tutorial.AllShopButtons);
+			tutorial.Sections[0].Steps[0].WaitFor = TutorialStep.WaitForType.ButtonPress;
+			tutorial.Sections[0].Steps[0].WaitForButton = null;
+			Assert.Contains("Section 0's Step 0", Logged("call TutorialHandler:TutorialHandler.WhoNeedsAssigning"));
+
+			AlertManager alerts = Get<AlertManager>("AlertManager");
+			alerts.AlertSaves = null;
+			play.Do("call AlertManager:AlertManager.SetupAlertSaves");
+			Assert.Equal(alerts.AllPotentialAlerts.Select(a => a.AlertID), alerts.AlertSaves.Select(a => a.AlertID));
+			PlayerPrefs.SetInt("HalloweenAlert", 1);
+			play.Do("call AlertManager:AlertManager.ResetHalloweenAlert");
+			Assert.Equal(0, PlayerPrefs.GetInt("HalloweenAlert"));
+			play.Do("call AlertManager:AlertManager.TEMPStartPumpkin");
+			Assert.Equal("Pumpkin Smash!", Text("Canvas/AlertPopup/Name"));
+
+			ChickenHandler chickens = Get<ChickenHandler>("ChickenHandler");
+			PlayerPrefs.SetInt(chickens.LegendaryChooks[0].UnlockString, 1);
+			play.Do("call ChickenHandler:ChickenHandler.ResetLegendaries");
+			Assert.Equal(0, PlayerPrefs.GetInt(chickens.LegendaryChooks[0].UnlockString));
+			chickens.TextFilePath = Path.Combine(play.DataPath, "names.txt");
+			File.WriteAllText(chickens.TextFilePath, "Clucky;Henrietta Pecky");
+			play.Do("call ChickenHandler:ChickenHandler.EDITORGrabNamesFromFile");
+			Assert.Equal(new[] { "Clucky", "Henrietta", "Pecky" }, chickens.AvaliableNames);
+
+			play.Do("call SaveLoadHandler:SaveLoadHandler.ForceToLoad 2");
+			Assert.Equal(2, PlayerPrefs.GetInt("LastSave"));
+			play.Do("call AudioManager:AudioManager.TestUISounds true 0");
+			Assert.Equal("Submit", Get<AudioSource>("AudioManager/UI").Played.Last());
+			play.Do("call SteamAchievements:SteamAchiSO.GetMissionsToAchievements");
+			Assert.Contains("0: \"ACHIEVEMENT_FIRST_CHOOKS\"", play.Do("show SteamAchievements:SteamAchiSO"));
+		}
+
+		[Fact]
+		public void AudioPlaysMusicClicksVoicesAndAmbientAtTheSlidersVolumes()
+		{
+			NewFarm();
+			AudioSource music = Get<AudioSource>("AudioManager/Music"), ui = Get<AudioSource>("AudioManager/UI"), ambient = Get<AudioSource>("AudioManager/Ambient");
+			Assert.Equal(new[] { "FarmTheme" }, music.Played);
+			Assert.True(music.loop);
+			Assert.Equal(0.5f, music.volume);
+			play.Do("click Canvas/OptionsButton");
+			play.Do("slide Canvas/OptionsPanel/UISlider 0.3");
+			int clicks = ui.Played.Count;
+			play.Do("toggle Canvas/OptionsPanel/ShadowToggle");
+			Assert.Equal(clicks + 1, ui.Played.Count);
+			Assert.Equal(0.3f, ui.volume);
+			play.Do("slide Canvas/OptionsPanel/MusicSlider 0.2");
+			Assert.Equal(0.2f, music.volume);
+			play.Do("slide Canvas/OptionsPanel/SoundEffectSlider 0.4");
+			Assert.Equal(0.4f, PlayerPrefs.GetFloat("SEVol"));
+			play.Do("click Canvas/OptionsPanel/CloseButton");
+
+			WeatherHandler weather = Get<WeatherHandler>("WeatherHandler");
+			weather.CurrentForecast = WeatherProperties.Forecast.Raining;
+			play.Frames(1);
+			Assert.Equal("Rain", ambient.Played.Last());
+			Assert.True(ambient.isPlaying && ambient.loop);
+			Assert.Equal(0.4f, ambient.volume);
+			weather.CurrentForecast = WeatherProperties.Forecast.Sunny;
+			play.Frames(31);
+			Assert.InRange(ambient.volume, 0.15f, 0.25f);
+			play.Frames(30);
+			Assert.False(ambient.isPlaying);
+			Assert.Equal(0.4f, ambient.volume);
+
+			Place("SmallCoop", "Feeder", "WaterTrough", "Incubator");
+			AudioPerformer[] voices = UnityEngine.Object.FindObjectsOfType<AudioPerformer>();
+			Assert.Contains(voices, v => v.name.StartsWith("Building") && v.source.Played.Contains("BuildingPlaced"));
+			Assert.DoesNotContain(voices, v => v.name.StartsWith("Chook") && v.source.Played.Count > 0);
+			TapOn(play.Find("Incubator(Clone)"));
+			play.Do("click Canvas/InfoRing/Ring/Buttons/EggShopButton");
+			play.Do("click Canvas/EggShopPanel/NormalEggButton");
+			for (int i = 0; i < 60; i++)
+			{
+				EngineLoop.Step(1f);
+			}
+			for (int i = 0; i < 3; i++)
+			{
+				play.Do("click Incubator(Clone)/EggReady/TapButton");
+			}
+			play.Frames(20 * 30);
+			Assert.Contains(Get<AudioManager>("AudioManager").ChookTransforms, t => t.GetComponent<ChickenAI>() != null);
+			Assert.Contains(voices, v => v.name.StartsWith("Chook") && v.source.Played.Any(clip => clip.StartsWith("Cluck")));
 		}
 	}
 }

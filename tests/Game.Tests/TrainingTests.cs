@@ -150,8 +150,7 @@ namespace Game.Tests
 		[Fact]
 		public void TrainingPaysForExperienceThatLevelsUpAndFeedingRaisesStaminaForItsPrice()
 		{
-			StringWriter err = new StringWriter(); Console.SetError(err);
-			EnterTrainingCentre(0, "Henny");
+			EnterTrainingCentre(400, "Henny");
 			Recruit(0);
 			play.Do("tap 690 540");
 			play.Do("click " + Training + "Racer0");
@@ -161,10 +160,21 @@ namespace Game.Tests
 			play.Do("click " + Training + "StartButton");
 			play.Frames(70);
 			string screen = play.Do("screen");
-			Assert.Contains("TCCanvas/CashText: $100", screen);
+			Assert.Contains("TCCanvas/CashText: $500", screen);
 			Assert.Contains("ExperiencePanel/Racer0/ExperienceGainedText: +21 Exp", screen);
 			Assert.Contains("ExperiencePanel/Racer0/CurrentStatLevelText: Lvl 2", screen);
 			Assert.Contains("ExperiencePanel/Racer0/ExperiencePercentageText: 1/40", screen);
+
+			// Long trained, a level short of the cap: the next session (Henny is still selected) ends at level 50.
+			ChickenRacer henny = UnityEngine.Object.FindObjectOfType<TrainingCenter>().Racers[0];
+			henny.Jumping.Level = 49;
+			henny.Jumping.NeededXP = henny.HowMuchXPNeededAtLevel(henny.Jumping, 49);
+			henny.Jumping.CurrentXP = henny.Jumping.NeededXP - 10;
+			play.Do("tap 690 540");
+			play.Do("click " + Training + "StartButton");
+			play.Frames(70);
+			Assert.Equal(50, henny.Jumping.Level);
+			Assert.Equal("Lvl 50", Text("TCCanvas/ExperiencePanel/Racer0/CurrentStatLevelText"));
 
 			play.Do("click TCCanvas/ExperiencePanel/CloseButton");
 			play.Do("tap 960 540");
@@ -174,7 +184,6 @@ namespace Game.Tests
 			play.Do("click " + Feeding + "StartButton");
 			play.Do("click " + Feeding + "StartButton");
 			play.Frames(70);
-			ChickenRacer henny = UnityEngine.Object.FindObjectOfType<TrainingCenter>().Racers[0];
 			Assert.Equal(120, henny.Stamina);
 			Assert.Equal(0, UnityEngine.Object.FindObjectOfType<TrainingCenter>().CurrentCash);
 			Assert.Equal("120", Text("TCCanvas/ExperiencePanel/Racer0/CurrentStatLevelText"));
@@ -218,7 +227,6 @@ namespace Game.Tests
 		[Fact]
 		public void RaceZeroBuildsTheTrackTakesLaneTapsTeachesAndPaysExperience()
 		{
-			StringWriter err = new StringWriter(); Console.SetError(err);
 			EnterTrainingCentre(0, "Henny");
 			Recruit(0);
 			play.Do("tap 690 540");
@@ -282,7 +290,6 @@ namespace Game.Tests
 			ChooseRace(0, 1);
 			play.Do("click " + RaceMenu + "InfoPanel/StartButton");
 			play.Frames(30);
-			File.WriteAllText("/tmp/training-scratch/dbg", string.Join("\n", err.ToString().Split('\n').Where(l => l.Contains("LOADER") || l.Contains("   at ") && !l.Contains("System.") && !l.Contains("RacingTrack"))));
 			Assert.Equal(Scenes.RaceScene, SceneManager.GetSceneAt(0).name);
 		}
 

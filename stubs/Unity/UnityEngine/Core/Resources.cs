@@ -17,7 +17,7 @@ namespace UnityEngine
             IncludeFields = true,
             ReadCommentHandling = JsonCommentHandling.Skip,
             AllowTrailingCommas = true,
-            Converters = { new JsonStringEnumConverter() }
+            Converters = { new JsonStringEnumConverter(), new AssetReference() }
         };
 
         // The env var UNITY_ASSETS_PATH, else the first Assets folder met walking up from the current directory.
@@ -87,6 +87,49 @@ namespace UnityEngine
                 }
             }
             return found.ToArray();
+        }
+
+        // A string in an engine-object field of an asset names a prefab (a template the host marked, kept out of the
+        // scenes), or for other assets (materials, sprites...) a blank one of that name, as missing art.
+        sealed class AssetReference : JsonConverterFactory
+        {
+            public override bool CanConvert(Type type)
+            {
+                return typeof(Object).IsAssignableFrom(type) && !typeof(ScriptableObject).IsAssignableFrom(type);
+            }
+
+            public override JsonConverter CreateConverter(Type type, JsonSerializerOptions options)
+            {
+                return (JsonConverter)Activator.CreateInstance(typeof(Reference<>).MakeGenericType(type));
+            }
+        }
+
+        sealed class Reference<T> : JsonConverter<T> where T : Object
+        {
+            public override T Read(ref Utf8JsonReader reader, Type type, JsonSerializerOptions options)
+            {
+                string name = reader.GetString();
+                if (type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type))
+                {
+                    Object blank = (Object)Activator.CreateInstance(type, true);
+                    blank.name = name;
+                    return (T)blank;
+                }
+                foreach (Object o in Object.all)
+                {
+                    GameObject go = o as GameObject;
+                    if ((object)go != null && !go.destroyed && go.sceneData == null && go.name == name)
+                    {
+                        return type == typeof(GameObject) ? (T)(Object)go : (T)(Object)go.GetComponent(type);
+                    }
+                }
+                return null;
+            }
+
+            public override void Write(Utf8JsonWriter writer, T value, JsonSerializerOptions options)
+            {
+                writer.WriteStringValue(value.name);
+            }
         }
     }
 }

@@ -13,6 +13,8 @@ namespace UnityEngine
         public static bool queriesHitTriggers = true;
 
         private static readonly HashSet<Pair> ignored = new HashSet<Pair>();
+        // The project settings' layer collision matrix: bit b of ignoredLayers[a] set means layers a and b never meet.
+        private static readonly int[] ignoredLayers = new int[32];
         private static Dictionary<Pair, Contact> contacts = new Dictionary<Pair, Contact>();
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers,
@@ -64,6 +66,20 @@ namespace UnityEngine
             }
         }
 
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        {
+            if (ignore)
+            {
+                ignoredLayers[layer1] |= 1 << layer2;
+                ignoredLayers[layer2] |= 1 << layer1;
+            }
+            else
+            {
+                ignoredLayers[layer1] &= ~(1 << layer2);
+                ignoredLayers[layer2] &= ~(1 << layer1);
+            }
+        }
+
         // Moves every non-kinematic body by its velocity, then compares the overlapping pairs with the last step's:
         // OnTriggerEnter/Stay/Exit when a trigger and a Rigidbody are involved, OnCollisionEnter/Exit between solid
         // colliders when one side is a non-kinematic body. A collider that is switched off or destroyed leaves
@@ -82,7 +98,8 @@ namespace UnityEngine
                 {
                     Collider.Shape a = shapes[i], b = shapes[j];
                     bool trigger = a.collider.isTrigger || b.collider.isTrigger;
-                    if (ReferenceEquals(a.body, b.body) || !trigger && !Dynamic(a.body) && !Dynamic(b.body))
+                    if (ReferenceEquals(a.body, b.body) || !trigger && !Dynamic(a.body) && !Dynamic(b.body)
+                        || (ignoredLayers[a.collider.gameObject.layer] & (1 << b.collider.gameObject.layer)) != 0)
                     {
                         continue;
                     }

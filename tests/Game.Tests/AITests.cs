@@ -1,0 +1,409 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>The chickens' life and the farm events (the AI scene) on a farm begun from the main menu. The AI clock is
+	/// real time, so the waits here are short real-time runs.</summary>
+	public class AITests : IDisposable
+	{
+		readonly Play play = new Play();
+		GameController game;
+		ChickenHandler chickens;
+		BuildingInScene incubator;
+
+		public void Dispose()
+		{
+			// The events are static: one left running would carry into the next farm.
+			if (GlobalEventManager.instance)
+			{
+				foreach (ChickenEventBase running in GlobalEventManager.instance.randomEvents.Where(e => e.IsActive()))
+				{
+					running.EndEvent();
+				}
+			}
+			play.Dispose();
+		}
+
+		/// <summary>A new farm past the tutorial with a coop, a feeder, a trough, an incubator and a second coop, and
+		/// chickens hatched from the incubator and out of their hatch. The path requests may go to the worker thread.</summary>
+		List<ChickenAI> Farm(int count, bool threading = false)
+		{
+			play.Do("click Canvas/NewGameButton");
+			while (!PathRequestManager.instance)
+			{
+				play.Frames(1);
+			}
+			PathRequestManager.instance.usingThreading = threading;
+			play.Frames(5);
+			for (int i = 0; i < 3; i++)
+			{
+				play.Do("click Canvas/TutorialPopup");
+			}
+			game = GameController.instance;
+			chickens = ChickenHandler.instance;
+			game.AddCash(100000);
+			Place(0, -4f, 0f);
+			Place(3, 5f, 5f);
+			Place(4, 5f, -4f);
+			Place(5, -4f, -4f);
+			Place(1, -5f, 6f);
+			// The farm's periodic check of the interaction points, at once: the new buildings' spots move with them.
+			play.Do("call InteractionPointManager:InteractionPointManager.BeginCheckingPoints");
+			incubator = game.inScene.First(b => b.thisBuilding.Name == "Incubator");
+			// PestEvent keeps the pest list of the first PestController of the test run.
+			typeof(PestEvent).GetField("pestsToIns", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(PestEvent.instance, PestController.instance.pests);
+			List<ChickenAI> hatched = Hatch(count);
+			foreach (ChickenAI ai in hatched)
+			{
+				ai.EndSpawnState();
+			}
+			Until(() => hatched.All(ai => ai.currentState != "Spawn"), 2f);
+			return hatched;
+		}
+
+		/// <summary>Places a building as the construction handler does (base id, at x, z).</summary>
+		void Place(int id, float x, float z)
+		{
+			ConstructionHandler build = UnityEngine.Object.FindObjectOfType<ConstructionHandler>();
+			build.StartBuilding(id, true);
+			play.Frames(1);
+			build.MoveBuilding(new Vector3(x, 0f, z));
+			play.Frames(2);
+			build.StopBuilding(false);
+			play.Frames(1);
+		}
+
+		/// <summary>Eggs bought in the incubator and hatched at once (the inspector's hatch button).</summary>
+		List<ChickenAI> Hatch(int count)
+		{
+			List<ChickenAI> before = AIManager.allAIInScene.ToList();
+			for (int i = 0; i < count; i++)
+			{
+				chickens.InfoRing.AssignBuildingAsSelected(incubator);
+				chickens.BuyNormalEgg();
+				play.Do("call ChickenHandler:ChickenHandler.DebugHatchAllEggs");
+			}
+			return AIManager.allAIInScene.Except(before).ToList();
+		}
+
+		/// <summary>Frames until the condition holds or the seconds run out; the game runs a little ahead of the clock.</summary>
+		static bool Until(Func<bool> condition, float seconds)
+		{
+			Stopwatch clock = Stopwatch.StartNew();
+			while (!condition())
+			{
+				if (clock.Elapsed.TotalSeconds > seconds)
+				{
+					return false;
+				}
+				EngineLoop.Step();
+				Thread.Sleep(5);
+			}
+			return true;
+		}
+
+		/// <summary>Chickens that take no action of their own, so an event always finds them free.</summary>
+		static void OnlyWander(IEnumerable<ChickenAI> hens)
+		{
+			foreach (ChickenAction action in hens.SelectMany(h => h.GetComponent<Actions>().myActions))
+			{
+				action.variables.chanceToHappen = -1;
+			}
+		}
+
+		static ChickenAction Action(ChickenAI ai, string name)
+		{
+			return ai.GetComponent<Actions>().myActions.First(a => a.variables.name == name);
+		}
+
+		/// <summary>The speech bubble a chicken last showed (its emote's material), or null.</summary>
+		static string Bubble(ChickenAI ai)
+		{
+			Transform bubble = ai.transform.Find("EmotePoint/TalkParticle(Clone)");
+			return bubble.gameObject.activeSelf ? bubble.GetComponent<Renderer>().material.name : null;
+		}
+
+		/// <summary>What the chickens are doing, for a failed check's message.</summary>
+		static string Seen(IEnumerable<ChickenAI> hens)
+		{
+			return string.Join("; ", hens.Select(h => h ? h.name + " " + h.currentState + " at " + h.transform.position + " to " + h.Movement.PathTarget().position + (h.isFlying ? " flying" : "") + (h.isStuck ? " stuck" : "") + (h.Movement.myRigidbody.isKinematic ? " held" : "") + " " + h.MyAnim.myAnimator.State + string.Join(",", h.MyAnim.myAnimator.Parameters.Where(p => p.Value != 0).Select(p => p.Key)) : "gone"));
+		}
+
+		string Tap(Vector3 world)
+		{
+			Vector3 screen = Camera.main.WorldToScreenPoint(world);
+			return play.Do("tap " + screen.x.ToString(CultureInfo.InvariantCulture) + " " + screen.y.ToString(CultureInfo.InvariantCulture));
+		}
+
+		[Fact]
+		public void HatchedChickenStandsThenWandersTakesItsActionAndCheersANewBuilding()
+		{
+			Farm(0);
+			ChickenAI chick = Hatch(1).Single();
+			Assert.Equal("Spawn", chick.currentState);
+			Assert.True(chick.MyAnim.myAnimator.GetBool("Spawn"));
+			Assert.Same(AIManager.AIManagerTransform(), chick.transform.parent);
+
+			chick.EndSpawnState();
+			Assert.True(Until(() => chick.currentState == "Wander", 1f));
+			Action(chick, "Eat").forceAction = true;
+			BuildingInScene feeder = game.inScene.First(b => b.thisBuilding.Name == "Feeder");
+			Assert.True(Until(() => chick.currentState == "Eat" && chick.AtWantedLocation(), 30f));
+			Assert.True(Vector3.Distance(chick.transform.position, feeder.transform.position) < 2f, Seen(new[] { chick }));
+			Assert.True(Until(() => chick.MyAnim.myAnimator.GetBool("Peck"), 3f));
+
+			// A fun building placed nearby (ChickenAI.cs:380 took the base id for a slot and threw here).
+			Place(12, chick.transform.position.x - 2.5f, chick.transform.position.z);
+			Assert.Null(UnityEngine.Object.FindObjectOfType<ConstructionHandler>().CurrentBuilding);
+			Assert.True(Until(() => Bubble(chick) != null, 2f));
+			Assert.Contains(Bubble(chick), new[] { "Happy", "Love" });
+		}
+
+		[Fact]
+		public void AtNightChickensSleepInTheirCoopAndComeOutInTheMorningStillHeedingTheFarm()
+		{
+			List<ChickenAI> hens = Farm(2);
+			play.Do("call WeatherHandler:WeatherHandler.LoadWeather 1 Sunny");
+			play.Do("call AIManager:AIManager.EveryoneSleep");
+			Assert.True(Until(() => AIManager.inCoops.Count == 2, 20f));
+			Assert.All(hens, h => Assert.False(h.gameObject.activeSelf));
+			Assert.True(hens[0].ThisChicken.isInCoop);
+			Assert.True(GlobalEventManager.instance.isNight);
+
+			play.Do("call WeatherHandler:WeatherHandler.LoadWeather 0 Sunny");
+			Assert.True(Until(() => hens.All(h => h.gameObject.activeSelf && h.currentState != "ExitCoop" && h.currentState != "Sleep"), 15f));
+			Assert.False(hens[0].ThisChicken.isInCoop);
+			Assert.False(GlobalEventManager.instance.isNight);
+			Assert.All(hens, h => Assert.True(h.Movement.usingAStar));
+
+			// A chick hatched close by still gets a welcome: the hatch news was taken up again on leaving the coop.
+			Hatch(1);
+			Assert.True(Until(() => hens.All(h => Bubble(h) == "Love"), 2f));
+		}
+
+		[Fact]
+		public void LegendaryChickenHoversAndEntersTheFarm()
+		{
+			Farm(0);
+			play.Do("call MissionsHandler:MissionsHandler.UnlockLegendary 0");
+			LegendaryChickenAI legend = UnityEngine.Object.FindObjectOfType<LegendaryChickenAI>();
+			Assert.Equal("Popahkay", legend.name);
+			Assert.Contains(legend, AIManager.activeLegendary);
+			Transform body = legend.GetComponentInChildren<Renderer>().transform;
+			Assert.True(Until(() => body.localPosition.y > 0.3f, 3f));
+			// The arrival camera hands it to Wander when it closes.
+			MissionsHandler missions = UnityEngine.Object.FindObjectOfType<MissionsHandler>();
+			Assert.True(Until(() => !missions.LegendUIObject.activeSelf, 6f));
+
+			legend.transform.position = new Vector3(7f, 0f, 7f);
+			play.Do("call AIManager/Popahkay:LegendaryChickenAI.EnterTheFarm");
+			Assert.Equal("EnterFarm", legend.currentState);
+			Assert.True(Until(() => legend.currentState == "Wander", 20f));
+			Assert.True(new Vector2(legend.transform.position.x, legend.transform.position.z).magnitude < 1f);
+		}
+
+		[Fact]
+		public void ChickenOffTheFarmFliesBackAndAStuckOneTakesOff()
+		{
+			ChickenAI hen = Farm(1).Single();
+			hen.transform.position = new Vector3(14f, 0f, 0f);
+			Assert.True(Until(() => hen.currentState == "OutOfBounds", 1f));
+			Assert.Equal(15, hen.gameObject.layer);
+			Assert.True(hen.MyAnim.myAnimator.GetBool("Fly"));
+			Assert.True(Until(() => hen.currentState != "OutOfBounds", 15f));
+			Assert.True(FarmBoundsHandler.instance.CurrentFarmBounds.Contains(hen.transform.position));
+			Assert.Equal(10, hen.gameObject.layer);
+
+			// Too slow to cover a unit in two seconds towards a far feeder: stuck, so it flies.
+			hen.Movement.Stats.currentSpeed = 0.05f;
+			Action(hen, "Eat").forceAction = true;
+			Assert.True(Until(() => hen.isFlying, 15f), Seen(new[] { hen }));
+			Assert.True(hen.MyAnim.myAnimator.GetBool("Fly"));
+			Assert.Equal(19, hen.groupTriggerCollider.gameObject.layer);
+		}
+
+		[Fact]
+		public void BitingABusyBuddyFallsBackToAPlainWander()
+		{
+			List<ChickenAI> hens = Farm(2);
+			hens[1].ChickieSelectedInMenu();
+			hens[0].ForceState(Wander.instance);
+			hens[0].ChangeState("BiteChicken");
+			Assert.False(hens[0].IsBusy());
+			Assert.False(hens[0].GetComponentInChildren<Cohesion>().isActive);
+			Assert.Equal(10f, hens[0]._timeToWait);
+		}
+
+		[Fact]
+		public void PathsFromTheWorkerThreadLeadAChickenAcrossTheFarm()
+		{
+			ChickenAI hen = Farm(1, true).Single();
+			BuildingInScene coop = game.inScene.First(b => b.thisBuilding.Name == "Small Coop");
+			Assert.False(Grid.instance.NodeFromWorldPoint(coop.transform.position).walkable);
+			Assert.True(Grid.instance.NodeFromWorldPoint(Vector3.zero).walkable);
+
+			Action(hen, "Drink").forceAction = true;
+			Assert.True(Until(() => hen.currentState == "Drink" && hen.Movement.HasPath(), 20f));
+			Assert.True(hen.Movement.aStar.CurrentPath.lookPoints.Length > 1);
+			Assert.True(PathRequestManager.instance.pathsCompleted > 0);
+			Assert.True(Until(() => hen.AtWantedLocation(), 25f));
+		}
+
+		[Fact]
+		public void EveryFifteenSecondsAnEventIsRolledOfferedAndBegunFromThePromptOrTheDirectorsButtons()
+		{
+			List<ChickenAI> hens = Farm(2);
+			OnlyWander(hens);
+			GlobalEventManager events = GlobalEventManager.instance;
+			foreach (IChickenEvent e in events.randomEvents)
+			{
+				e.data = new EventData { name = e.nameID, Chance = e == ChickenFind.instance ? 100 : -1, eventTime = 30f, description = "Find {0}!" };
+			}
+			Assert.True(Until(() => game.eventUIParent.activeSelf && game.eventTitle.text == "ChickenFind", 17f));
+			string screen = play.Do("screen");
+			Assert.Contains(hens.Select(h => "Description: Find " + h.ThisChicken.Name + "!"), line => screen.Contains(line));
+			Assert.Contains("text   Canvas/EventPanel/BeginButton/Text: Begin", screen);
+
+			play.Do("click Canvas/EventPanel/BeginButton");
+			Assert.False(game.eventUIParent.activeSelf);
+			Assert.True(ChickenFind.instance.IsActive());
+			Assert.Contains(ChickenFind.instance, events.currentEvents);
+
+			play.Do("call GlobalEventManager:GlobalEventManager.SpawnPest");
+			Assert.True(PestEvent.instance.IsActive());
+			Assert.Equal(2, events.currentEvents.Count);
+		}
+
+		[Fact]
+		public void FoxComesThroughTheGateHuntsChickensThatFleeAndATapDrivesItOff()
+		{
+			List<ChickenAI> hens = Farm(3);
+			play.Do("call GlobalEventManager:GlobalEventManager.DoFoxattack");
+			FoxScript fox = GlobalEventManager.instance.foxInScene.GetComponent<FoxScript>();
+			Assert.True(fox.gameObject.activeSelf);
+			Assert.True(FoxAttack.instance.IsActive());
+			Assert.True(Until(() => fox.inFarm, 8f));
+			Assert.True(Until(() => hens.Any(h => h && h.Movement.Stats.currentSpeed == 2f), 15f));
+
+			play.Do("click FoxDen/Fox");
+			Assert.True(Until(() => !FoxAttack.instance.IsActive(), 15f));
+			Assert.False(fox.gameObject.activeSelf);
+			int left = hens.Count(h => h);
+			Assert.Equal(left, AIManager.activeOnFarm.Count);
+			Assert.Equal(left, chickens.Chickens.Count(c => c.isAssigned));
+		}
+
+		[Fact]
+		public void PestsSpawnAndWanderABatFleesATapAndAGhostDiesOnItsThirdCountingOnce()
+		{
+			Farm(1);
+			play.Do("call GlobalEventManager:GlobalEventManager.SpawnPest");
+			Pest bat = UnityEngine.Object.FindObjectOfType<Pest>();
+			Assert.StartsWith("Bat", bat.name);
+			Vector3 spawned = bat.transform.position;
+			Assert.True(Until(() => Vector3.Distance(bat.transform.position, spawned) > 1f, 3f));
+			Tap(bat.transform.position);
+			Assert.Equal(1, game.Halloween_GhostsDestroyed);
+			Assert.DoesNotContain(bat.gameObject, PestEvent.instance.pestsInScene);
+			Assert.True(Until(() => !bat, 10f));
+
+			play.Do("call GlobalEventManager:GlobalEventManager.NightTime");
+			play.Do("call GlobalEventManager:GlobalEventManager.SpawnPest");
+			Pest ghost = UnityEngine.Object.FindObjectOfType<Pest>();
+			Assert.StartsWith("Ghost", ghost.name);
+			for (int i = 0; i < 4; i++)
+			{
+				Tap(ghost.transform.position);
+			}
+			Assert.Equal("Death", ghost.MyAnim.myAnimator.State);
+			Assert.Equal(2, game.Halloween_GhostsDestroyed);
+			Assert.True(Until(() => !ghost, 3f));
+		}
+
+		[Fact]
+		public void PumpkinSmashStartsFromItsAlertPumpkinsAreSmashedAndTheScoreIsPaid()
+		{
+			Farm(2);
+			EventData data = PumpkinAttackEvent.instance.data;
+			data.eventTime = 4f;
+			PumpkinAttackEvent.instance.data = data;
+			play.Do("call AlertManager:AlertManager.TEMPStartPumpkin");
+			Assert.Contains("text   Canvas/AlertPopup/Name: Pumpkin Smash!", play.Do("screen"));
+			play.Do("click Canvas/AlertPopup/StartEventButton");
+			Assert.True(PumpkinAttackEvent.instance.IsActive());
+			Assert.True(AIManager.activeOnFarm.All(h => h.currentState == "PumpkinEvent"));
+
+			Assert.True(Until(() => UnityEngine.Object.FindObjectsOfType<PumpkinScript>().Length >= 2, 3f));
+			foreach (PumpkinScript pumpkin in UnityEngine.Object.FindObjectsOfType<PumpkinScript>().Take(2))
+			{
+				Tap(pumpkin.transform.position + Vector3.up * 0.4f);
+			}
+			long cash = game.CurrentCash;
+			Assert.True(Until(() => !PumpkinAttackEvent.instance.IsActive(), 6f));
+			Assert.Equal(2, game.LastPumpkinSmashScore);
+			Assert.Empty(UnityEngine.Object.FindObjectsOfType<PumpkinScript>());
+			Assert.True(AIManager.activeOnFarm.All(h => h.currentState != "PumpkinEvent"));
+			string screen = play.Do("screen");
+			Assert.Contains("You got 2 score! We're rewarding you with $100!", screen);
+			play.Do("click Canvas/AlertPopup/AcceptButton");
+			Assert.Equal(cash + 100, game.CurrentCash);
+		}
+
+		[Fact]
+		public void DanceAndCongaGatherTheirChickensAndLetThemGoAtTheEnd()
+		{
+			List<ChickenAI> hens = Farm(3);
+			OnlyWander(hens);
+			play.Do("call GlobalEventManager:GlobalEventManager.Dance");
+			List<ChickenAI> dancers = hens.Where(h => h.currentState == "DanceState").ToList();
+			Assert.True(dancers.Count >= 2);
+			Assert.True(Until(() => ChickenDance.instance.dancing, 25f));
+			Assert.True(Until(() => dancers.Any(h => h.MyAnim.myAnimator.GetBool("Dance")), 2f));
+			ChickenDance.instance.EndEvent();
+			Assert.True(Until(() => dancers.All(h => h.currentState != "DanceState"), 1f));
+
+			GlobalEventManager.instance.PlayerBegunEvent(CongaEvent.instance);
+			play.Frames(1);
+			Assert.True(CongaEvent.instance.IsActive());
+			List<ChickenAI> line = hens.Where(h => h.currentState == "Conga").ToList();
+			Assert.True(line.Count >= 2);
+			Assert.Same(CongaEvent.instance.leader.MyGroup, CongaEvent.instance.leader.MyGroup.ThisAIsGroup().info.leader);
+			ChickenAI follower = line.First(h => h != CongaEvent.instance.leader);
+			Assert.Same(CongaEvent.instance.GetBuddy(follower), follower.buddyChicken);
+			Assert.True(Until(() => Vector3.Distance(follower.transform.position, follower.buddyChicken.transform.position) < 1.5f, 15f));
+			CongaEvent.instance.EndEvent();
+			Assert.True(Until(() => line.All(h => h.currentState != "Conga"), 1f));
+		}
+
+		[Fact]
+		public void FoundChickenEndsTheFindAndLeaversWalkOutThroughTheGateForGood()
+		{
+			List<ChickenAI> hens = Farm(3);
+			OnlyWander(hens);
+			EventResults? found = null;
+			Action<EventResults> ended = r => found = r;
+			ChickenFind.instance.EventEnded += ended;
+			play.Do("call GlobalEventManager:GlobalEventManager.DoChickenFind");
+			Assert.True(ChickenFind.instance.IsActive());
+			// Chickens may hide one another, so each is tapped again till the right one is hit.
+			Assert.True(Until(() => hens.All(hen => Tap(hen.transform.position + Vector3.up * 0.25f) != null) && !ChickenFind.instance.IsActive(), 5f));
+			ChickenFind.instance.EventEnded -= ended;
+			Assert.Equal(1, found.Value.score);
+
+			play.Do("call GlobalEventManager:GlobalEventManager.ChickenGroupLeave");
+			List<ChickenAI> leavers = hens.Where(h => h.currentState == "GroupLeaveFarm").ToList();
+			Assert.NotEmpty(leavers);
+			Assert.True(Until(() => !ChickensLeaving.instance.IsActive(), 30f), Seen(leavers));
+			Assert.All(leavers, h => Assert.False(h));
+			Assert.Equal(3 - leavers.Count, chickens.Chickens.Count(c => c.isAssigned));
+		}
+	}
+}
