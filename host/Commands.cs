@@ -186,6 +186,7 @@ namespace Host
 			{
 				return go.name + " is not shown";
 			}
+			string result = go.GetComponents<Behaviour>().Any(b => !b.enabled && (b is IPointerDownHandler || b is IPointerClickHandler)) ? go.name + " is not enabled" : "clicked " + go.name;
 			PointerEventData data = new PointerEventData(EventSystem.current);
 			foreach (IPointerDownHandler handler in Handlers<IPointerDownHandler>(go))
 			{
@@ -200,7 +201,6 @@ namespace Host
 				handler.OnPointerClick(data);
 			}
 			Button button = go.GetComponent<Button>();
-			string result = go.GetComponents<Behaviour>().Any(b => !b.enabled && (b is IPointerDownHandler || b is IPointerClickHandler)) ? go.name + " is not enabled" : "clicked " + go.name;
 			if (button != null)
 			{
 				if (!button.interactable || !button.enabled)
@@ -392,7 +392,7 @@ namespace Host
 			string path = colon < 0 ? rest : rest.Substring(0, colon);
 			GameObject go = colon < 0 ? Require(path) : Find(path);
 			StringBuilder text = new StringBuilder();
-			text.AppendLine(go == null ? path + " (asset)" : PathOf(go.transform) + (go.activeInHierarchy ? "" : " (hidden)") + " at " + go.transform.position);
+			text.AppendLine(go == null ? path + " (asset)" : PathOf(go.transform) + (go.activeInHierarchy ? "" : " (hidden)") + " at " + go.transform.position + (go.transform.rotation == Quaternion.identity ? "" : " turned " + go.transform.eulerAngles));
 			IEnumerable<UnityEngine.Object> components = colon < 0 ? go.GetComponents<Component>() : new[] { Target(path, rest.Substring(colon + 1)) };
 			foreach (UnityEngine.Object component in components)
 			{

@@ -99,6 +99,9 @@ namespace Host
 			FarmBuildings(scene);
 			AIPrefabs(scene);
 			chickens.ChickenPrefab = scene.Object("Prefabs/Chicken").GetComponent<ChickenAI>();
+			FarmBuild(scene, game, construction);
+			FarmGuide(scene);
+			FarmOther(scene);
 			scene.Finish();
 		}
 
@@ -724,6 +727,20 @@ namespace Host
 			drone.yLevelToFlyTo = 5f;
 		}
 
+		/// <summary>The camera switches (construction mode goes with the construction camera; the target camera shows
+		/// the farm gate), the ring's refill button and the drone's clips: it waits docked on a looping clip whose
+		/// event starts the flight up (it stays put without a target) and flies while WakeUp is set.</summary>
+		static void FarmBuild(SceneBuilder scene, GameController game, ConstructionHandler construction)
+		{
+			scene.Button("Canvas/ConstructionModeButton", () => game.SwitchConstructionCamera(construction.InConstructionMode));
+			scene.Button("Canvas/TargetCameraButton", () => game.ToggleTargetCamera(scene.Object("FarmBounds/Wall0/FarmGate").transform));
+			scene.Button("Canvas/InfoRing/Ring/Buttons/RefillButton", scene.Object("Canvas/InfoRing").GetComponent<InfoRingHandler>().RefillBuilding);
+			Animator drone = scene.Object("Prefabs/DroneHub/Drone").GetComponent<Animator>();
+			drone.AddState("Docked", "", null, 1f, true);
+			drone.AddState("Flying", "", "WakeUp", 1f);
+			drone.AddAnimationEvent("Docked", "BeginFlyUp", 0.5f);
+		}
+
 		/// <summary>The pool: spots in the water (carried back while the board is in use) and the jump board.</summary>
 		static void Pool(SceneBuilder scene, BuildingInScene pool)
 		{
@@ -741,6 +758,31 @@ namespace Host
 			button.buildingToBuyID = buildingID;
 			button.Locked = false;
 			return button;
+		}
+
+		/// <summary>Guide (alerts, missions, tutorial): the buttons the tutorial's hand-hold mode switches off (what its
+		/// GetAllButtons editor button collects, but the outermost controls: its own popup and the options), the images
+		/// its steps blink, and a turn-in button a mission.</summary>
+		static void FarmGuide(SceneBuilder scene)
+		{
+			MissionsHandler missions = scene.Object("MissionsHandler").GetComponent<MissionsHandler>();
+			foreach (JsonElement mission in FarmData("MissionsHandler").GetProperty("AllMissions").EnumerateArray())
+			{
+				int id = mission.GetProperty("ID").GetInt32();
+				scene.Button("Canvas/MissionsPanel/TurnIn" + id, () => missions.CompleteMission(id));
+			}
+			TutorialHandler tutorial = scene.Object("TutorialHandler").GetComponent<TutorialHandler>();
+			Transform canvas = scene.Object("Canvas").transform;
+			Button[] options = scene.Object("Canvas/OptionsPanel").GetComponentsInChildren<Button>(true);
+			tutorial.AllButtons = canvas.GetComponentsInChildren<Button>(true).Where(b => b.gameObject != tutorial.TutorialPopUpObject && b.name != "OptionsButton" && !options.Contains(b)).ToArray();
+			tutorial.AllShopButtons = canvas.GetComponentsInChildren<ShopPanelButton>(true);
+			tutorial.AllConstructionButton = canvas.GetComponentsInChildren<ConstructionButton>(true);
+			tutorial.AllEggShopButtons = canvas.GetComponentsInChildren<EggShopButton>(true);
+			FarmText(scene, "Canvas/ShopButton/Text").text = "Shop";
+			foreach (string path in new[] { "Canvas/ShopPanel/Main/ProductionButton", "Canvas/ConstructionUI/BuyButton", "Canvas/InfoRing/Ring/Buttons/EggShopButton", "Canvas/EggShopPanel/NormalEggButton" })
+			{
+				scene.Add<Image>(path);
+			}
 		}
 	}
 }

@@ -86,11 +86,12 @@ namespace Host
 		/// view that hands the chickens in it to the audio manager for their clucks.</summary>
 		static void FarmOther(SceneBuilder scene)
 		{
+			Camera camera = scene.Add<Camera>("Main Camera");
 			foreach (BuildingInScene building in scene.Object("Prefabs").GetComponentsInChildren<BuildingInScene>(true))
 			{
 				building.AlertCanvas.AddComponent<Canvas>();
 				building.AlertCanvas.AddComponent<FaceCamera>();
-				building.CoopIncomeText.gameObject.AddComponent<LookAtCameraDirection>();
+				building.CoopIncomeText.gameObject.AddComponent<LookAtCameraDirection>().vCamera = camera.transform;
 				if (building.eggReadyCanvas != null)
 				{
 					building.eggReadyCanvas.AddComponent<FaceCamera>();
@@ -99,11 +100,12 @@ namespace Host
 			scene.Add<Rotate>("Canvas/SavePanel/Spinner");
 			scene.Add<Rotate>("Canvas/LoadPanel/Spinner");
 			RectTransform dialCentre = scene.Add<RectTransform>("Canvas/RotateDial");
+			dialCentre.position = new Vector3(1800f, 150f, 0f);
 			scene.Add<Image>("Canvas/RotateDial");
 			CamRotatePointer dial = scene.Add<CamRotatePointer>("Canvas/RotateDial");
 			dial.pointerParent = dialCentre;
 			dial.toRotate = scene.Add<RectTransform>("Canvas/RotateDial/Pointer");
-			dial.mainCamera = scene.Add<Camera>("Main Camera");
+			dial.mainCamera = camera;
 			SphereCollider zone = scene.Add<SphereCollider>("CameraHolder/AudioTargets");
 			zone.isTrigger = true;
 			zone.gameObject.layer = AudioTargetsLayer;

@@ -90,6 +90,18 @@ public class InfoRingHandler : MonoBehaviour
     }
 
     /// <summary>
+    /// The ring's refill button: pays for the selected building's missing stock.
+    /// </summary>
+    public void RefillBuilding()
+    {
+        AudioManager.instance.PlayUISound(0);
+        if (uIHandler.gameController.RefillBuilding(SelectedBuilding))
+            SelectedBuildingInScene.HideResourceAlert();
+        else
+            AlertManager.instance.ActivateWarningAlert("Not Enough Cash", "You don't have enough Cash to refill this!");
+    }
+
+    /// <summary>
     /// Shows the new chick's name popup, then reports the hatch to its listeners (hatch alerts,
     /// chickens nearby).
     /// </summary>

@@ -128,6 +128,16 @@ namespace Game.Tests
 			play.Do("click Canvas/InfoRing/Ring/Edit/DeleteButton");
 		}
 
+		/// <summary>Plays in real time until the condition holds or the time is up.</summary>
+		bool Until(Func<bool> done, float seconds)
+		{
+			for (float waited = 0f; !done() && waited < seconds; waited += 0.2f)
+			{
+				play.Do("wait 0.2");
+			}
+			return done();
+		}
+
 		/// <summary>The warning shown, if any, then accepted.</summary>
 		string Warning()
 		{
@@ -153,6 +163,20 @@ namespace Game.Tests
 			play.Do("tap 960 540");
 			play.Do("drag 960 540 1060 540");
 			Assert.NotEqual(0f, holder.eulerAngles.y);
+
+			CinemachineVirtualCamera main = Get<CinemachineVirtualCamera>("CameraHolder/MainVirtualCamera");
+			CinemachineVirtualCamera building = Get<CinemachineVirtualCamera>("CameraHolder/ConstructionVirtualCamera");
+			play.Do("click Canvas/ConstructionModeButton");
+			Assert.True(building.m_Priority > main.m_Priority);
+			play.Do("click Canvas/ConstructionModeButton");
+			Assert.True(main.m_Priority > building.m_Priority);
+			play.Do("click Canvas/TargetCameraButton");
+			Assert.Equal(12, Get<CinemachineVirtualCamera>("TargetCamera").m_Priority);
+			Vector3 panned = holder.localPosition;
+			play.Do("drag 960 540 760 540");
+			Assert.Equal(panned, holder.localPosition);
+			play.Do("click Canvas/TargetCameraButton");
+			Assert.Equal(8, Get<CinemachineVirtualCamera>("TargetCamera").m_Priority);
 		}
 
 		[Fact]
@@ -305,10 +329,28 @@ namespace Game.Tests
 			play.Do("call GameController:GameController.AddCash 200");
 			TapOn("Incubator(Clone)");
 			Assert.Equal("LVL.0", Text("Canvas/UpgradePanel/Level"));
+			Assert.Equal("$200", Text("Canvas/UpgradePanel/UpgradeButton/Cost"));
 			play.Do("click Canvas/UpgradePanel/UpgradeButton");
 			Assert.Equal(0, Game.CurrentCash);
 			Assert.Equal(1.5f, Game.Buildings[1].Multiplier.Multi);
 			Assert.Equal("LVL.1", Text("Canvas/UpgradePanel/Level"));
+			Assert.Equal("$400", Text("Canvas/UpgradePanel/UpgradeButton/Cost"));
+
+			// A drained feeder is refilled from the ring for its missing stock.
+			play.Do("call GameController:GameController.AddCash 200");
+			Place("Feeder");
+			play.Do("click Canvas/ShopButton");
+			Seconds(91);
+			Assert.Equal(7, Game.Buildings[2].DrainingClass().UsedAmount);
+			TapOn("Feeder(Clone)");
+			play.Do("click Canvas/InfoRing/Ring/Buttons/RefillButton");
+			Assert.Equal(10, Game.Buildings[2].DrainingClass().UsedAmount);
+			Assert.Equal(50 - 3 * 2, Game.CurrentCash);
+			play.Do("call GameController:GameController.RemoveCash 44");
+			Seconds(30);
+			play.Do("click Canvas/InfoRing/Ring/Buttons/RefillButton");
+			Assert.Equal("Not Enough Cash", Warning());
+			Assert.Equal(9, Game.Buildings[2].DrainingClass().UsedAmount);
 		}
 
 		[Fact]
@@ -439,25 +481,21 @@ namespace Game.Tests
 			Place("DroneHub");
 			Place("Feeder");
 			play.Do("click Canvas/ShopButton");
-			Seconds(181);
+			Seconds(170);
+			play.Frames(400);
 			Building feeder = Game.Buildings[1];
 			Assert.Equal(4, feeder.DrainingClass().UsedAmount);
 			DroneScript drone = Object.FindObjectOfType<DroneScript>();
-			Vector3 home = drone.transform.position;
+			Vector3 home = play.Find("DroneHub(Clone)").transform.position;
 			long cash = Game.CurrentCash;
 
-			play.Do("wait 9");
-			play.Do("call Drone:DroneScript.BeginFlyUp");
-			play.Do("wait 3");
+			// The drone wakes ten seconds into the game's clock, which is real time, and hovers five seconds.
+			Assert.True(Until(() => Vector3.Distance(drone.transform.position, home) > 3f, 15f));
 			Assert.Same(play.Find("Feeder(Clone)").GetComponent<BuildingInScene>(), drone.currentTarget);
-			Assert.True(Vector3.Distance(drone.transform.position, home) > 2f);
-			play.Do("wait 6");
-			Assert.Equal(10, feeder.DrainingClass().UsedAmount);
+			Assert.True(Until(() => feeder.DrainingClass().UsedAmount == 10, 10f));
 			Assert.Equal(cash - 6 * 2, Game.CurrentCash);
-			play.Do("call Drone:DroneScript.BeginFlyUp");
-			play.Do("wait 4");
-			Assert.True(drone.atStation, play.Do("show Drone:DroneScript"));
-			Assert.True(Vector3.Distance(drone.transform.position, home) < 2f, drone.transform.position + " " + home);
+			Assert.True(Until(() => drone.atStation, 5f));
+			Assert.True(Vector3.Distance(drone.transform.position, home) < 2f);
 		}
 	}
 }

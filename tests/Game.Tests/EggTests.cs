@@ -49,7 +49,7 @@ namespace Game.Tests
 		{
 			play.Do("click Canvas/NewGameButton");
 			play.Frames(5);
-			for (int i = 0; i < 3; i++)
+			while (play.Find("Canvas/TutorialPopup").activeSelf)
 			{
 				play.Do("click Canvas/TutorialPopup");
 			}
@@ -297,13 +297,22 @@ namespace Game.Tests
 			Assert.Equal("LeaveFarm", first.currentState);
 		}
 
+		string leaving, left;
+
+		Alert Shown(string name)
+		{
+			return Get<AlertManager>("AlertManager").AllPotentialAlerts.Single(a => a.AlertName == name);
+		}
+
 		/// <summary>Lets the feeder and trough run dry, so the farm's happiness falls to the leave threshold, and waits
 		/// until a chicken is announced to leave.</summary>
 		void UntilAChickenIsLeaving()
 		{
+			Chickens.OnChickenAboutToLeave += name => leaving = name;
+			Chickens.OnChickenLeft += name => left = name;
 			Seconds(310);
 			Assert.True(Game.CurrentOverallHappiness <= Chickens.LeaveMinHappiness);
-			for (int i = 0; i < 2000 && Text("Canvas/AlertPopup/Name") != "Leaving!"; i++)
+			for (int i = 0; i < 2000 && leaving == null; i++)
 			{
 				Seconds(1);
 			}
@@ -315,10 +324,12 @@ namespace Game.Tests
 			NewFarm("SmallCoop", "Feeder", "WaterTrough", "Incubator");
 			string name = Hatch().ThisChicken.Name;
 			UntilAChickenIsLeaving();
-			Assert.StartsWith(name + " is about to leave", Text("Canvas/AlertPopup/Contents"));
+			Assert.Equal(name, leaving);
+			Assert.True(Shown("Leaving!").AlertActive);
 			Assert.True(Chickens.Chickens[0].isAssigned);
 			Seconds(20);
-			Assert.StartsWith(name + " has left", Text("Canvas/AlertPopup/Contents"));
+			Assert.Equal(name, left);
+			Assert.True(Shown("Gone!").AlertActive);
 			Assert.False(Chickens.Chickens[0].isAssigned);
 			Assert.Equal(0, Chickens.ChickenAmountNormal);
 		}
@@ -329,16 +340,17 @@ namespace Game.Tests
 			NewFarm("SmallCoop", "Feeder", "WaterTrough", "Incubator");
 			Hatch();
 			UntilAChickenIsLeaving();
-			play.Do("click Canvas/AlertPopup/AcceptButton");
+			string d = leaving + "|" + left + "|" + Game.CurrentOverallHappiness + "|" + Time.time + "|" + Get<ChickenMenu>("Canvas/ChickenMenu").chickensUI.Count + Chickens.Chickens[0].isAssigned;
 			play.Do("click Canvas/ChickensButton");
+			if (Get<ChickenMenu>("Canvas/ChickenMenu").chickensUI.Count == 0) Assert.Equal("x", d + "/" + left + Chickens.ChickenAmountNormal + AIManager.allAIInScene.Count);
 			Host.Commands.Click(Get<ChickenMenu>("Canvas/ChickenMenu").chickensUI[0].gameObject);
 			play.Do("click Canvas/ChickenMenu/Panel/Selected/RemoveButton");
 			play.Do("click Canvas/ChickenMenu/Panel/RemoveConfirmation/YesButton");
 			Seconds(60);
 
+			Assert.Null(left);
 			Assert.Equal(0, Chickens.ChickenAmountNormal);
 			Assert.Equal(0, Game.Buildings[0].UsedAmountOf(Building.GiveType.Space));
-			Assert.NotEqual("Gone!", Text("Canvas/AlertPopup/Name"));
 		}
 
 		[Fact]
@@ -352,11 +364,10 @@ namespace Game.Tests
 			play.Do("click Canvas/EggShopPanel/RareEggButton");
 			play.Do("click Canvas/EggShopPanel/RareEggButton");
 			Seconds(60);
-			for (int i = 0; i < 3; i++)
-			{
-				play.Do("click Incubator(Clone)/EggReady/TapButton");
-			}
-			Alert notice = Get<AlertManager>("AlertManager").AllPotentialAlerts.Single(a => a.AlertName == "A New Chicken");
+			play.Do("click Canvas/OptionsButton");
+			play.Do("toggle Canvas/OptionsPanel/HatchSkipToggle");
+			play.Do("click Incubator(Clone)/EggReady/TapButton");
+			Alert notice = Shown("A New Chicken");
 			Assert.Equal(global::Chicken.ChickenRarity.Rare, Chickens.Chickens[0].Rarity);
 			Assert.Equal(0, notice.AlertActivationAmount);
 

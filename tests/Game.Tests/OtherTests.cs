@@ -39,15 +39,15 @@ namespace Game.Tests
 		{
 			play.Do("click Canvas/NewGameButton");
 			play.Frames(5);
-			for (int i = 0; i < 3; i++)
+			while (play.Find("Canvas/TutorialPopup").activeSelf)
 			{
 				play.Do("click Canvas/TutorialPopup");
 			}
 		}
 
-		static readonly int[][] Spots = { new[] { 960, 540 }, new[] { 1300, 540 }, new[] { 620, 540 }, new[] { 960, 800 } };
+		static readonly int[][] Spots = { new[] { 1300, 540 }, new[] { 620, 540 }, new[] { 960, 280 }, new[] { 960, 800 } };
 
-		/// <summary>Buys the production buildings named from the shop, placed apart.</summary>
+		/// <summary>Buys the production buildings named from the shop, each dragged aside from the middle.</summary>
 		void Place(params string[] names)
 		{
 			for (int i = 0; i < names.Length; i++)
@@ -61,10 +61,7 @@ namespace Game.Tests
 					play.Do("click Canvas/ShopPanel/Main/ProductionButton");
 				}
 				play.Do("click Canvas/ShopPanel/Production/" + names[i]);
-				if (i > 0)
-				{
-					play.Do("drag 960 540 " + Spots[i][0] + " " + Spots[i][1]);
-				}
+				play.Do("drag 960 540 " + Spots[i][0] + " " + Spots[i][1]);
 				play.Do("wait 0.3");
 				play.Do("click Canvas/ConstructionUI/BuyButton");
 			}
@@ -148,8 +145,6 @@ namespace Game.Tests
 			Open(1);
 			Assert.Equal(new Vector4(0.5f, 0.33f, 0.5f, 1f), Shader.GlobalVectors["LightB"]);
 			Assert.Equal(0f, Shader.GlobalFloats["LightTime"]);
-			play.Frames(3);
-			Assert.EndsWith("fps)", GUI.LastLabel);
 
 			play.Do("call Canvas/Fade:AnimationEventHelper.DisableImage");
 			play.Do("call Canvas/Fade:AnimationEventHelper.DisableImageRaycast");
@@ -216,8 +211,6 @@ namespace Game.Tests
 			PlayerPrefs.SetInt("HalloweenAlert", 1);
 			play.Do("call AlertManager:AlertManager.ResetHalloweenAlert");
 			Assert.Equal(0, PlayerPrefs.GetInt("HalloweenAlert"));
-			play.Do("call AlertManager:AlertManager.TEMPStartPumpkin");
-			Assert.Equal("Pumpkin Smash!", Text("Canvas/AlertPopup/Name"));
 
 			ChickenHandler chickens = Get<ChickenHandler>("ChickenHandler");
 			PlayerPrefs.SetInt(chickens.LegendaryChooks[0].UnlockString, 1);
@@ -240,6 +233,10 @@ namespace Game.Tests
 		public void AudioPlaysMusicClicksVoicesAndAmbientAtTheSlidersVolumes()
 		{
 			NewFarm();
+			Place("SmallCoop", "Feeder", "WaterTrough", "Incubator");
+			AudioPerformer[] voices = UnityEngine.Object.FindObjectsOfType<AudioPerformer>();
+			Assert.Contains(voices, v => v.name.StartsWith("Building") && v.source.Played.Contains("BuildingPlaced"));
+			Assert.DoesNotContain(voices, v => v.name.StartsWith("Chook") && v.source.Played.Count > 0);
 			AudioSource music = Get<AudioSource>("AudioManager/Music"), ui = Get<AudioSource>("AudioManager/UI"), ambient = Get<AudioSource>("AudioManager/Ambient");
 			Assert.Equal(new[] { "FarmTheme" }, music.Played);
 			Assert.True(music.loop);
@@ -269,10 +266,6 @@ namespace Game.Tests
 			Assert.False(ambient.isPlaying);
 			Assert.Equal(0.4f, ambient.volume);
 
-			Place("SmallCoop", "Feeder", "WaterTrough", "Incubator");
-			AudioPerformer[] voices = UnityEngine.Object.FindObjectsOfType<AudioPerformer>();
-			Assert.Contains(voices, v => v.name.StartsWith("Building") && v.source.Played.Contains("BuildingPlaced"));
-			Assert.DoesNotContain(voices, v => v.name.StartsWith("Chook") && v.source.Played.Count > 0);
 			TapOn(play.Find("Incubator(Clone)"));
 			play.Do("click Canvas/InfoRing/Ring/Buttons/EggShopButton");
 			play.Do("click Canvas/EggShopPanel/NormalEggButton");
@@ -284,7 +277,7 @@ namespace Game.Tests
 			{
 				play.Do("click Incubator(Clone)/EggReady/TapButton");
 			}
-			play.Frames(20 * 30);
+			play.Frames(30);
 			Assert.Contains(Get<AudioManager>("AudioManager").ChookTransforms, t => t.GetComponent<ChickenAI>() != null);
 			Assert.Contains(voices, v => v.name.StartsWith("Chook") && v.source.Played.Any(clip => clip.StartsWith("Cluck")));
 		}

@@ -1,5 +1,5 @@
 // The stand-in's own entry point (not Unity API): loads scenes through the set-ups the host registers and runs frames
-// in Unity's order: Start, FixedUpdate (+ physics), Update, coroutines, Invoke, LateUpdate, end of frame, destroys,
+// in Unity's order: Start, FixedUpdate (+ physics), Update, coroutines, Invoke, LateUpdate, OnGUI, end of frame, destroys,
 // scene loads. Messages are found by name on the script's class and its base classes, whatever their access.
 using System;
 using System.Collections;
@@ -110,6 +110,7 @@ namespace UnityEngine
                 }
             }
             Broadcast("LateUpdate");
+            Broadcast("OnGUI");
             RunCoroutines(true);
             RunDestroys();
             RunSceneRequests();
@@ -180,7 +181,6 @@ namespace UnityEngine
             fixedBudget = 0f;
             FrameCount = 0;
             QuitRequested = quitting = false;
-            BeforeFrame = null;
         }
 
         internal static GameObject[] Roots(SceneData scene)

@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Animator (Unity engine): keeps its parameters and current state. Having no controller
 // asset, it is told by the host which states a parameter leads to (AddState) and which animation events a clip
-// holds (AddAnimationEvent); it sends those to its GameObject after their delay, as the clip would.
+// holds (AddAnimationEvent); it sends those to its GameObject after their delay, as the clip would, each round of a
+// looping clip.
 using System;
 using System.Collections.Generic;
 
@@ -9,7 +10,7 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         static readonly Dictionary<int, string> hashNames = new Dictionary<int, string>();
-        static readonly List<Animator> waiting = new List<Animator>();
+        static readonly List<Animator> waiting = new List<Animator>(), all = new List<Animator>();
 
         [NonSerialized] public Dictionary<string, float> Parameters = new Dictionary<string, float>();
         [NonSerialized] public string State = "";
@@ -20,9 +21,12 @@ namespace UnityEngine
         ClipState current;
         float speedValue = 1f, clockBase, clockSince, stateStart;
 
-        // The animator has no frame of its own among the scripts: its events are sent as a frame begins.
-        static Animator()
+        // The animator has no frame of its own among the scripts: its events are sent as a frame begins (hooked again
+        // by each new Animator, as EngineLoop.Reset drops the hooks).
+        public Animator()
         {
+            all.Add(this);
+            EngineLoop.BeforeFrame -= SendDueEvents;
             EngineLoop.BeforeFrame += SendDueEvents;
         }
 
@@ -48,6 +52,7 @@ namespace UnityEngine
         {
             public string name, tag, parameter;
             public float length;
+            public bool loop;
         }
 
         [Serializable]
@@ -73,10 +78,17 @@ namespace UnityEngine
         }
 
         // Stand-in addition: setting trigger `parameter`, or bool `parameter` to true, plays state `state` (tagged
-        // `tag`, its clip `length` seconds long); a bool's state ends when the bool turns false.
-        public void AddState(string state, string tag, string parameter, float length)
+        // `tag`, its clip `length` seconds long); a bool's state ends when the bool turns false. A null `parameter`
+        // makes it the entry state, played from the Animator's first frame and when a bool's state ends; a `loop` clip
+        // sends its events again every `length` seconds while it plays.
+        public void AddState(string state, string tag, string parameter, float length, bool loop = false)
         {
-            states.Add(new ClipState { name = state, tag = tag, parameter = parameter, length = length });
+            states.Add(new ClipState { name = state, tag = tag, parameter = parameter, length = length, loop = loop });
+        }
+
+        ClipState Entry
+        {
+            get { return states.Find(s => s.parameter == null); }
         }
 
         // Stand-in addition: `delay` seconds of clip time after trigger or state `triggerOrState`, the Animator calls
@@ -111,7 +123,7 @@ namespace UnityEngine
                     Enter(state, true);
             }
             else if (current != null && current.parameter == name)
-                Enter(null, false);
+                Enter(Entry, Entry != null);
         }
 
         public void SetBool(int id, bool value) { SetBool(NameOf(id), value); }
@@ -155,6 +167,13 @@ namespace UnityEngine
 
         static void SendDueEvents()
         {
+            foreach (Animator animator in all.ToArray())
+            {
+                if (animator == null)
+                    all.Remove(animator);
+                else if (animator.current == null && animator.enabled && animator.gameObject.alive && animator.Entry != null)
+                    animator.Enter(animator.Entry, true);
+            }
             foreach (Animator animator in waiting.ToArray())
             {
                 if (animator == null)
@@ -167,7 +186,13 @@ namespace UnityEngine
                             animator.pending.Remove(e);
                             animator.gameObject.SendMessage(e.Value);
                         }
-                    if (animator.pending.Count == 0)
+                    ClipState state = animator.current;
+                    if (state != null && state.loop && animator.Clock >= animator.stateStart + state.length)
+                    {
+                        animator.stateStart += state.length;
+                        animator.Schedule(state.name);
+                    }
+                    if (animator.pending.Count == 0 && (state == null || !state.loop))
                         waiting.Remove(animator);
                 }
             }
