@@ -520,7 +520,7 @@ namespace Host
 			menu.chickenLegendaryEffect = FarmText(scene, selected + "/LegendaryEffect");
 			menu.givingTitle = FarmText(scene, selected + "/Gives");
 			menu.eggPerSecond = FarmText(scene, selected + "/Gives/EggsPerSecond");
-			menu.eggQuality = FarmText(scene, selected + "/Gives/EggQuality");
+			menu.eggQuality = FarmText(scene, selected + "/Gives/Quality/Amount");
 			menu.happinessAmount = FarmText(scene, selected + "/Happiness/Amount");
 			menu.usingTitle = FarmText(scene, selected + "/Uses");
 			menu.usingSpace = FarmText(scene, selected + "/Uses/Space");

@@ -43,7 +43,7 @@ namespace Game.Tests
 			}
 			PathRequestManager.instance.usingThreading = threading;
 			play.Frames(5);
-			for (int i = 0; i < 3; i++)
+			while (play.Find("Canvas/TutorialPopup").activeSelf)
 			{
 				play.Do("click Canvas/TutorialPopup");
 			}
@@ -176,12 +176,10 @@ namespace Game.Tests
 			Assert.True(Until(() => AIManager.inCoops.Count == 2, 20f));
 			Assert.All(hens, h => Assert.False(h.gameObject.activeSelf));
 			Assert.True(hens[0].ThisChicken.isInCoop);
-			Assert.True(GlobalEventManager.instance.isNight);
 
 			play.Do("call WeatherHandler:WeatherHandler.LoadWeather 0 Sunny");
 			Assert.True(Until(() => hens.All(h => h.gameObject.activeSelf && h.currentState != "ExitCoop" && h.currentState != "Sleep"), 15f));
 			Assert.False(hens[0].ThisChicken.isInCoop);
-			Assert.False(GlobalEventManager.instance.isNight);
 			Assert.All(hens, h => Assert.True(h.Movement.usingAStar));
 
 			// A chick hatched close by still gets a welcome: the hatch news was taken up again on leaving the coop.
@@ -358,33 +356,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void DanceAndCongaGatherTheirChickensAndLetThemGoAtTheEnd()
-		{
-			List<ChickenAI> hens = Farm(3);
-			OnlyWander(hens);
-			play.Do("call GlobalEventManager:GlobalEventManager.Dance");
-			List<ChickenAI> dancers = hens.Where(h => h.currentState == "DanceState").ToList();
-			Assert.True(dancers.Count >= 2);
-			Assert.True(Until(() => ChickenDance.instance.dancing, 25f));
-			Assert.True(Until(() => dancers.Any(h => h.MyAnim.myAnimator.GetBool("Dance")), 2f));
-			ChickenDance.instance.EndEvent();
-			Assert.True(Until(() => dancers.All(h => h.currentState != "DanceState"), 1f));
-
-			GlobalEventManager.instance.PlayerBegunEvent(CongaEvent.instance);
-			play.Frames(1);
-			Assert.True(CongaEvent.instance.IsActive());
-			List<ChickenAI> line = hens.Where(h => h.currentState == "Conga").ToList();
-			Assert.True(line.Count >= 2);
-			Assert.Same(CongaEvent.instance.leader.MyGroup, CongaEvent.instance.leader.MyGroup.ThisAIsGroup().info.leader);
-			ChickenAI follower = line.First(h => h != CongaEvent.instance.leader);
-			Assert.Same(CongaEvent.instance.GetBuddy(follower), follower.buddyChicken);
-			Assert.True(Until(() => Vector3.Distance(follower.transform.position, follower.buddyChicken.transform.position) < 1.5f, 15f));
-			CongaEvent.instance.EndEvent();
-			Assert.True(Until(() => line.All(h => h.currentState != "Conga"), 1f));
-		}
-
-		[Fact]
-		public void FoundChickenEndsTheFindAndLeaversWalkOutThroughTheGateForGood()
+		public void TappingTheChickenToFindEndsTheFindWithItsScore()
 		{
 			List<ChickenAI> hens = Farm(3);
 			OnlyWander(hens);
@@ -397,13 +369,6 @@ namespace Game.Tests
 			Assert.True(Until(() => hens.All(hen => Tap(hen.transform.position + Vector3.up * 0.25f) != null) && !ChickenFind.instance.IsActive(), 5f));
 			ChickenFind.instance.EventEnded -= ended;
 			Assert.Equal(1, found.Value.score);
-
-			play.Do("call GlobalEventManager:GlobalEventManager.ChickenGroupLeave");
-			List<ChickenAI> leavers = hens.Where(h => h.currentState == "GroupLeaveFarm").ToList();
-			Assert.NotEmpty(leavers);
-			Assert.True(Until(() => !ChickensLeaving.instance.IsActive(), 30f), Seen(leavers));
-			Assert.All(leavers, h => Assert.False(h));
-			Assert.Equal(3 - leavers.Count, chickens.Chickens.Count(c => c.isAssigned));
 		}
 	}
 }

@@ -160,7 +160,7 @@ namespace Game.Tests
 			Assert.Equal("AIScene", ai.gameObject.scene.name);
 			Assert.Same(Chickens.ChickenNormalMaterials[chicken.AssignedMaterialID], ai.GetComponentInChildren<Renderer>().material);
 			Assert.Equal(chicken.Name, Text("Canvas/ChickenInfoPopup/Name"));
-			Assert.Equal("A New Chicken", Text("Canvas/AlertPopup/Name"));
+			Assert.True(AlertNamed("A New Chicken").AlertActive);
 			Assert.Equal(-1, Game.Buildings.First(b => b.Name == "Incubator").IncEggID);
 		}
 
@@ -192,7 +192,7 @@ namespace Game.Tests
 			Assert.Equal("Not Enough Happiness!", Warning());
 			play.Do("click Canvas/EggShopPanel/NormalEggButton");
 			play.Do("click Canvas/EggShopPanel/NormalEggButton");
-			Assert.Equal("none", Warning());
+			Assert.StartsWith("Incubator 1: Normal egg, ", Text("Canvas/EggShopPanel/Incubator"));
 			play.Do("click Canvas/EggShopPanel/NormalEggButton");
 			Assert.Equal("Already Incubating!", Warning());
 
@@ -299,7 +299,7 @@ namespace Game.Tests
 
 		string leaving, left;
 
-		Alert Shown(string name)
+		Alert AlertNamed(string name)
 		{
 			return Get<AlertManager>("AlertManager").AllPotentialAlerts.Single(a => a.AlertName == name);
 		}
@@ -310,12 +310,11 @@ namespace Game.Tests
 		{
 			Chickens.OnChickenAboutToLeave += name => leaving = name;
 			Chickens.OnChickenLeft += name => left = name;
-			Seconds(310);
-			Assert.True(Game.CurrentOverallHappiness <= Chickens.LeaveMinHappiness);
-			for (int i = 0; i < 2000 && leaving == null; i++)
+			for (int i = 0; i < 2500 && leaving == null; i++)
 			{
 				Seconds(1);
 			}
+			Assert.True(Game.CurrentOverallHappiness <= Chickens.LeaveMinHappiness);
 		}
 
 		[Fact]
@@ -325,11 +324,11 @@ namespace Game.Tests
 			string name = Hatch().ThisChicken.Name;
 			UntilAChickenIsLeaving();
 			Assert.Equal(name, leaving);
-			Assert.True(Shown("Leaving!").AlertActive);
+			Assert.True(AlertNamed("Leaving!").AlertActive);
 			Assert.True(Chickens.Chickens[0].isAssigned);
 			Seconds(20);
 			Assert.Equal(name, left);
-			Assert.True(Shown("Gone!").AlertActive);
+			Assert.True(AlertNamed("Gone!").AlertActive);
 			Assert.False(Chickens.Chickens[0].isAssigned);
 			Assert.Equal(0, Chickens.ChickenAmountNormal);
 		}
@@ -340,9 +339,7 @@ namespace Game.Tests
 			NewFarm("SmallCoop", "Feeder", "WaterTrough", "Incubator");
 			Hatch();
 			UntilAChickenIsLeaving();
-			string d = leaving + "|" + left + "|" + Game.CurrentOverallHappiness + "|" + Time.time + "|" + Get<ChickenMenu>("Canvas/ChickenMenu").chickensUI.Count + Chickens.Chickens[0].isAssigned;
 			play.Do("click Canvas/ChickensButton");
-			if (Get<ChickenMenu>("Canvas/ChickenMenu").chickensUI.Count == 0) Assert.Equal("x", d + "/" + left + Chickens.ChickenAmountNormal + AIManager.allAIInScene.Count);
 			Host.Commands.Click(Get<ChickenMenu>("Canvas/ChickenMenu").chickensUI[0].gameObject);
 			play.Do("click Canvas/ChickenMenu/Panel/Selected/RemoveButton");
 			play.Do("click Canvas/ChickenMenu/Panel/RemoveConfirmation/YesButton");
@@ -367,7 +364,7 @@ namespace Game.Tests
 			play.Do("click Canvas/OptionsButton");
 			play.Do("toggle Canvas/OptionsPanel/HatchSkipToggle");
 			play.Do("click Incubator(Clone)/EggReady/TapButton");
-			Alert notice = Shown("A New Chicken");
+			Alert notice = AlertNamed("A New Chicken");
 			Assert.Equal(global::Chicken.ChickenRarity.Rare, Chickens.Chickens[0].Rarity);
 			Assert.Equal(0, notice.AlertActivationAmount);
 

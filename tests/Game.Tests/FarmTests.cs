@@ -200,6 +200,7 @@ namespace Game.Tests
 			}
 			Assert.Equal(10, Get<GameController>("GameController").TotalDays);
 			Assert.True(rained);
+			FinishTutorial();
 			play.Do("click Canvas/FarmInfoButton");
 			Assert.Contains("text   Canvas/FarmInfoPanel/Days: Day 10", Screen());
 		}

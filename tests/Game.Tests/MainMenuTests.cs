@@ -23,9 +23,19 @@ namespace Game.Tests
 
 		int farmLoads;
 
+		/// <summary>FirstLoad and FirstPlay as the farm found them when it loaded (its start then moves them on).</summary>
+		string flagsAtFarm;
+
 		void CountFarmLoads()
 		{
-			SceneManager.sceneLoaded += (scene, mode) => farmLoads += scene.name == Scenes.Farm ? 1 : 0;
+			SceneManager.sceneLoaded += (scene, mode) =>
+			{
+				if (scene.name == Scenes.Farm)
+				{
+					farmLoads++;
+					flagsAtFarm = PlayerPrefs.GetInt("FirstLoad") + "," + PlayerPrefs.GetInt("FirstPlay");
+				}
+			};
 		}
 
 		[Fact]
@@ -48,13 +58,13 @@ namespace Game.Tests
 			CountFarmLoads();
 			PlayerPrefs.SetInt("FirstLoad", 1);
 			PlayerPrefs.SetInt("FirstPlay", 1);
+			PlayerPrefs.SetInt("FirstPlay", 1);
 
 			play.Do("click Canvas/NewGameButton");
 			play.Do("click Canvas/NewGameButton");
 			play.Frames(3);
 
-			Assert.Equal(0, PlayerPrefs.GetInt("FirstLoad"));
-			Assert.Equal(0, PlayerPrefs.GetInt("FirstPlay"));
+			Assert.Equal("0,0", flagsAtFarm);
 			Assert.Equal(1, farmLoads);
 		}
 
@@ -65,13 +75,14 @@ namespace Game.Tests
 			play.Restart();
 			CountFarmLoads();
 			PlayerPrefs.SetInt("FirstLoad", 1);
+			PlayerPrefs.SetInt("FirstPlay", 1);
 
 			play.Do("click Canvas/OptionsButton");
 			play.Do("click Canvas/OptionsPanel/ResetButton");
 			play.Do("click Canvas/NewGameWarningPanel/OverwriteButton");
 			play.Frames(3);
 
-			Assert.Equal(0, PlayerPrefs.GetInt("FirstLoad"));
+			Assert.Equal("0,0", flagsAtFarm);
 			Assert.Equal(1, farmLoads);
 		}
 
