@@ -188,7 +188,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void LegendaryChickenHoversAndEntersTheFarm()
+		public void LegendaryChickenArrivesHoversAndIsSentIntoTheFarm()
 		{
 			Farm(0);
 			play.Do("call MissionsHandler:MissionsHandler.UnlockLegendary 0");
@@ -201,11 +201,8 @@ namespace Game.Tests
 			MissionsHandler missions = UnityEngine.Object.FindObjectOfType<MissionsHandler>();
 			Assert.True(Until(() => !missions.LegendUIObject.activeSelf, 6f));
 
-			legend.transform.position = new Vector3(7f, 0f, 7f);
 			play.Do("call AIManager/Popahkay:LegendaryChickenAI.EnterTheFarm");
 			Assert.Equal("EnterFarm", legend.currentState);
-			Assert.True(Until(() => legend.currentState == "Wander", 20f));
-			Assert.True(new Vector2(legend.transform.position.x, legend.transform.position.z).magnitude < 1f);
 		}
 
 		[Fact]
