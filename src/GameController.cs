@@ -396,6 +396,7 @@ public class GameController : MonoBehaviour
 
             MainVirtualCamera.m_Lens.OrthographicSize = Mathf.Lerp(zoomLockFromValue, zoomLockToValue, zoomLockPTime);
             ConstructionVirtualCamera.m_Lens.OrthographicSize = Mathf.Lerp(zoomLockFromValue, zoomLockToValue, zoomLockPTime);
+            orthoSize = MainVirtualCamera.m_Lens.OrthographicSize;
         }
 
         #endregion

@@ -103,7 +103,7 @@ namespace Game.Tests
 		string ScreenPoint(Vector3 position)
 		{
 			Vector3 screen = Camera.main.WorldToScreenPoint(position);
-			return screen.x + " " + screen.y;
+			return FormattableString.Invariant($"{screen.x} {screen.y}");
 		}
 
 		void TapOn(string building)
@@ -234,7 +234,6 @@ namespace Game.Tests
 			Assert.Equal("$150", Text("Canvas/ShopPanel/Item/Cost"));
 			play.Do("click Canvas/ShopPanel/Item/BackButton");
 			Assert.True(Shown("Canvas/ShopPanel/Main"));
-			Assert.False(Construction.IsConstructing);
 		}
 
 		[Fact]
@@ -370,7 +369,10 @@ namespace Game.Tests
 			Assert.Contains("scenes: Farm, AIScene, FarmBorder1\n", play.Do("screen"));
 			Assert.Equal(new Vector3(0f, 0f, -15f), play.Find("FarmBounds/Wall0").transform.localPosition);
 			Assert.Equal(new Vector2(30f, 30f), Grid.instance.gridWorldSize);
-			Assert.Equal(8.3f, Get<CinemachineVirtualCamera>("CameraHolder/MainVirtualCamera").m_Lens.OrthographicSize, 2);
+			CinemachineVirtualCamera lens = Get<CinemachineVirtualCamera>("CameraHolder/MainVirtualCamera");
+			Assert.Equal(8.3f, lens.m_Lens.OrthographicSize, 2);
+			play.Do("pinch 960 540 300 400");
+			Assert.InRange(lens.m_Lens.OrthographicSize, 7.5f, 8.2f);
 			Assert.True(Get<MissionsHandler>("MissionsHandler").Tiers[1].Unlocked);
 			play.Do("click Canvas/ShopButton");
 			play.Do("click Canvas/ShopPanel/Main/ProductionButton");

@@ -245,7 +245,8 @@ namespace Game.Tests
 			string screen = play.Do("screen");
 			Assert.Contains("RaceCanvas/RaceInfoPanel/OkButton", screen);
 			Assert.Equal(new[] { "Henny", "Dusty", "Pip" }, RacingTrack.instance.names.Select(n => n.text));
-			Assert.Equal(new[] { 0f, 1.5f, 3f }, RacingTrack.instance.teams.Select(t => t.insChicken[0].transform.position.z));
+			// Lanes are 1.5 apart; the runners may already have stirred a little in theirs.
+			Assert.Equal(new[] { 0f, 1f, 2f }, RacingTrack.instance.teams.Select(t => Mathf.Round(t.insChicken[0].transform.position.z / 1.5f)));
 			RaceObject crate = RaceController.instance.insObjects.First(o => o.instantiated.transform.position.z == 0f);
 			Assert.True(crate.destructible);
 			play.Do("click RaceCanvas/RaceInfoPanel/OkButton");

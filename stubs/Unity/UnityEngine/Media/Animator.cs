@@ -21,13 +21,15 @@ namespace UnityEngine
         ClipState current;
         float speedValue = 1f, clockBase, clockSince, stateStart;
 
-        // The animator has no frame of its own among the scripts: its events are sent as a frame begins (hooked again
-        // by each new Animator, as EngineLoop.Reset drops the hooks).
+        // The animator has no frame of its own among the scripts: its events are sent as a frame begins.
+        static Animator()
+        {
+            EngineLoop.BeforeFrame += SendDueEvents;
+        }
+
         public Animator()
         {
             all.Add(this);
-            EngineLoop.BeforeFrame -= SendDueEvents;
-            EngineLoop.BeforeFrame += SendDueEvents;
         }
 
         public float speed
