@@ -246,7 +246,7 @@ namespace Game.Tests
 			Assert.Contains("RaceCanvas/RaceInfoPanel/OkButton", screen);
 			Assert.Equal(new[] { "Henny", "Dusty", "Pip" }, RacingTrack.instance.names.Select(n => n.text));
 			// Lanes are 1.5 apart; the runners may already have stirred a little in theirs.
-			Assert.Equal(new[] { 0f, 1f, 2f }, RacingTrack.instance.teams.Select(t => Mathf.Round(t.insChicken[0].transform.position.z / 1.5f)));
+			Assert.Equal(new[] { 0f, 1f, 2f }, RacingTrack.instance.teams.Select(t => (float)Math.Round(t.insChicken[0].transform.position.z / 1.5f)));
 			RaceObject crate = RaceController.instance.insObjects.First(o => o.instantiated.transform.position.z == 0f);
 			Assert.True(crate.destructible);
 			play.Do("click RaceCanvas/RaceInfoPanel/OkButton");
