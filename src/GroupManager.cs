@@ -62,7 +62,8 @@ public class GroupManager : MonoBehaviour
 
 	/// <summary>
 	/// Only counted while flying: the colliders of blocking layers within the trigger, so 0 means
-	/// the chicken may land.
+	/// the chicken may land. One that the AI's body passes through (the coop it leaves) is no
+	/// obstacle.
 	/// </summary>
 	public int intersectingColliders
 	{
@@ -70,7 +71,14 @@ public class GroupManager : MonoBehaviour
 		{
 			if (!flying)
 				return 0;
-			return Physics.OverlapSphere(trigger.transform.position, trigger.radius, blockingLayers).Length;
+			Collider body = Transform.GetComponent<Collider>();
+			int count = 0;
+			foreach (Collider other in Physics.OverlapSphere(trigger.transform.position, trigger.radius, blockingLayers))
+			{
+				if (body == null || !Physics.GetIgnoreCollision(body, other))
+					count++;
+			}
+			return count;
 		}
 	}
 

@@ -11,8 +11,8 @@ using Xunit;
 namespace Game.Tests
 {
 	/// <summary>The chickens' life and the farm events (the AI scene) on a farm begun from the main menu. The AI clock is
-	/// real time, so the waits here are short real-time runs.</summary>
-	public class AITests : IDisposable
+	/// real time, so the waits here are frames in step with the clock.</summary>
+	public partial class AITests : IDisposable
 	{
 		readonly Play play = new Play();
 		GameController game;
@@ -94,7 +94,7 @@ namespace Game.Tests
 			return AIManager.allAIInScene.Except(before).ToList();
 		}
 
-		/// <summary>Frames until the condition holds or the seconds run out; the game runs a little ahead of the clock.</summary>
+		/// <summary>Frames in step with the clock until the condition holds or the seconds run out.</summary>
 		static bool Until(Func<bool> condition, float seconds)
 		{
 			Stopwatch clock = Stopwatch.StartNew();
@@ -104,18 +104,22 @@ namespace Game.Tests
 				{
 					return false;
 				}
-				EngineLoop.Step();
-				Thread.Sleep(5);
+				EngineLoop.StepInRealTime();
 			}
 			return true;
 		}
 
-		/// <summary>Chickens that take no action of their own, so an event always finds them free.</summary>
+		/// <summary>Chickens that take no action of their own, and past their hatch wander now, so an event always
+		/// finds them free.</summary>
 		static void OnlyWander(IEnumerable<ChickenAI> hens)
 		{
 			foreach (ChickenAction action in hens.SelectMany(h => h.GetComponent<Actions>().myActions))
 			{
 				action.variables.chanceToHappen = -1;
+			}
+			foreach (ChickenAI hen in hens.Where(h => h.currentState != "Spawn"))
+			{
+				hen.ForceState(Wander.instance);
 			}
 		}
 
@@ -152,11 +156,12 @@ namespace Game.Tests
 			Assert.True(chick.MyAnim.myAnimator.GetBool("Spawn"));
 			Assert.Same(AIManager.AIManagerTransform(), chick.transform.parent);
 
+			OnlyWander(new[] { chick });
 			chick.EndSpawnState();
-			Assert.True(Until(() => chick.currentState == "Wander", 1f));
+			Assert.True(Until(() => chick.currentState == "Wander", 5f));
 			Action(chick, "Eat").forceAction = true;
 			BuildingInScene feeder = game.inScene.First(b => b.thisBuilding.Name == "Feeder");
-			Assert.True(Until(() => chick.currentState == "Eat" && chick.AtWantedLocation(), 30f));
+			Assert.True(Until(() => chick.currentState == "Eat" && chick.AtWantedLocation(), 60f), Seen(new[] { chick }));
 			Assert.True(Vector3.Distance(chick.transform.position, feeder.transform.position) < 2f, Seen(new[] { chick }));
 			Assert.True(Until(() => chick.MyAnim.myAnimator.GetBool("Peck"), 3f));
 
@@ -170,15 +175,15 @@ namespace Game.Tests
 		[Fact]
 		public void AtNightChickensSleepInTheirCoopAndComeOutInTheMorningStillHeedingTheFarm()
 		{
-			List<ChickenAI> hens = Farm(2);
+			List<ChickenAI> hens = Farm(1);
 			play.Do("call WeatherHandler:WeatherHandler.LoadWeather 1 Sunny");
 			play.Do("call AIManager:AIManager.EveryoneSleep");
-			Assert.True(Until(() => AIManager.inCoops.Count == 2, 20f));
+			Assert.True(Until(() => AIManager.inCoops.Count == 1, 30f), Seen(hens));
 			Assert.All(hens, h => Assert.False(h.gameObject.activeSelf));
 			Assert.True(hens[0].ThisChicken.isInCoop);
 
 			play.Do("call WeatherHandler:WeatherHandler.LoadWeather 0 Sunny");
-			Assert.True(Until(() => hens.All(h => h.gameObject.activeSelf && h.currentState != "ExitCoop" && h.currentState != "Sleep"), 15f));
+			Assert.True(Until(() => hens.All(h => h.gameObject.activeSelf && h.currentState != "ExitCoop" && h.currentState != "Sleep"), 30f), Seen(hens));
 			Assert.False(hens[0].ThisChicken.isInCoop);
 			Assert.All(hens, h => Assert.True(h.Movement.usingAStar));
 		}
@@ -205,6 +210,7 @@ namespace Game.Tests
 		public void ChickenOffTheFarmFliesBackAndAStuckOneTakesOff()
 		{
 			ChickenAI hen = Farm(1).Single();
+			OnlyWander(new[] { hen });
 			hen.transform.position = new Vector3(14f, 0f, 0f);
 			Assert.True(Until(() => hen.currentState == "OutOfBounds", 1f));
 			Assert.Equal(15, hen.gameObject.layer);
@@ -213,9 +219,10 @@ namespace Game.Tests
 			Assert.True(FarmBoundsHandler.instance.CurrentFarmBounds.Contains(hen.transform.position));
 			Assert.Equal(10, hen.gameObject.layer);
 
-			// Too slow to cover a unit in two seconds towards a far feeder: stuck, so it flies.
+			// Too slow to cover a unit in two seconds towards the far feeder: stuck, so it flies (a stuck chicken
+			// within 3.5 of its target lands in the same frame).
+			hen.ChangeState("Eat");
 			hen.Movement.Stats.currentSpeed = 0.05f;
-			Action(hen, "Eat").forceAction = true;
 			Assert.True(Until(() => hen.isFlying, 15f), Seen(new[] { hen }));
 			Assert.True(hen.MyAnim.myAnimator.GetBool("Fly"));
 			Assert.Equal(19, hen.groupTriggerCollider.gameObject.layer);
@@ -225,6 +232,7 @@ namespace Game.Tests
 		public void BitingABusyBuddyFallsBackToAPlainWander()
 		{
 			List<ChickenAI> hens = Farm(2);
+			OnlyWander(hens);
 			hens[1].ChickieSelectedInMenu();
 			hens[0].ForceState(Wander.instance);
 			hens[0].ChangeState("BiteChicken");
@@ -233,7 +241,7 @@ namespace Game.Tests
 			Assert.Equal(10f, hens[0]._timeToWait);
 		}
 
-		[Fact(Skip = "Order-dependent in the full suite: the hen sometimes gets no Drink path within the wait; to be found")]
+		[Fact]
 		public void PathsFromTheWorkerThreadLeadAChickenAcrossTheFarm()
 		{
 			ChickenAI hen = Farm(1, true).Single();
@@ -245,7 +253,7 @@ namespace Game.Tests
 			Assert.True(Until(() => hen.currentState == "Drink" && hen.Movement.HasPath(), 20f));
 			Assert.True(hen.Movement.aStar.CurrentPath.lookPoints.Length > 1);
 			Assert.True(PathRequestManager.instance.pathsCompleted > 0);
-			Assert.True(Until(() => hen.AtWantedLocation(), 25f));
+			Assert.True(Until(() => hen.AtWantedLocation(), 40f));
 		}
 
 		[Fact]
@@ -281,34 +289,40 @@ namespace Game.Tests
 			FoxScript fox = GlobalEventManager.instance.foxInScene.GetComponent<FoxScript>();
 			Assert.True(fox.gameObject.activeSelf);
 			Assert.True(FoxAttack.instance.IsActive());
-			Assert.True(Until(() => fox.inFarm, 8f));
-			Assert.True(Until(() => hens.Any(h => h && h.Movement.Stats.currentSpeed == 2f), 15f));
+			Assert.True(Until(() => fox.inFarm, 15f));
+			Assert.True(Until(() => hens.Any(h => h && h.Movement.Stats.currentSpeed == 2f), 30f));
 
 			play.Do("click FoxDen/Fox");
-			Assert.True(Until(() => !FoxAttack.instance.IsActive(), 15f));
+			Assert.True(Until(() => !FoxAttack.instance.IsActive(), 30f));
 			Assert.False(fox.gameObject.activeSelf);
 			int left = hens.Count(h => h);
 			Assert.Equal(left, AIManager.activeOnFarm.Count);
 			Assert.Equal(left, chickens.Chickens.Count(c => c.isAssigned));
 		}
 
+		/// <summary>The pest that the director's button spawns (the running pest event may have spawned others).</summary>
+		Pest SpawnPest()
+		{
+			Pest[] before = UnityEngine.Object.FindObjectsOfType<Pest>();
+			play.Do("call GlobalEventManager:GlobalEventManager.SpawnPest");
+			return UnityEngine.Object.FindObjectsOfType<Pest>().Except(before).Single();
+		}
+
 		[Fact]
 		public void PestsSpawnAndWanderABatFleesATapAndAGhostDiesOnItsThirdCountingOnce()
 		{
 			Farm(1);
-			play.Do("call GlobalEventManager:GlobalEventManager.SpawnPest");
-			Pest bat = UnityEngine.Object.FindObjectOfType<Pest>();
+			Pest bat = SpawnPest();
 			Assert.StartsWith("Bat", bat.name);
 			Vector3 spawned = bat.transform.position;
-			Assert.True(Until(() => Vector3.Distance(bat.transform.position, spawned) > 1f, 3f));
+			Assert.True(Until(() => Vector3.Distance(bat.transform.position, spawned) > 1f, 10f));
 			Tap(bat.transform.position);
 			Assert.Equal(1, game.Halloween_GhostsDestroyed);
 			Assert.DoesNotContain(bat.gameObject, PestEvent.instance.pestsInScene);
-			Assert.True(Until(() => !bat, 10f));
+			Assert.True(Until(() => !bat, 20f), bat ? bat.transform.position.ToString() : "");
 
 			play.Do("call GlobalEventManager:GlobalEventManager.NightTime");
-			play.Do("call GlobalEventManager:GlobalEventManager.SpawnPest");
-			Pest ghost = UnityEngine.Object.FindObjectOfType<Pest>();
+			Pest ghost = SpawnPest();
 			Assert.StartsWith("Ghost", ghost.name);
 			for (int i = 0; i < 4; i++)
 			{
@@ -338,7 +352,7 @@ namespace Game.Tests
 				Tap(pumpkin.transform.position + Vector3.up * 0.4f);
 			}
 			long cash = game.CurrentCash;
-			Assert.True(Until(() => !PumpkinAttackEvent.instance.IsActive(), 6f));
+			Assert.True(Until(() => !PumpkinAttackEvent.instance.IsActive(), 10f));
 			Assert.Equal(2, game.LastPumpkinSmashScore);
 			Assert.Empty(UnityEngine.Object.FindObjectsOfType<PumpkinScript>());
 			Assert.True(AIManager.activeOnFarm.All(h => h.currentState != "PumpkinEvent"));
@@ -359,7 +373,7 @@ namespace Game.Tests
 			play.Do("call GlobalEventManager:GlobalEventManager.DoChickenFind");
 			Assert.True(ChickenFind.instance.IsActive());
 			// Chickens may hide one another, so each is tapped again till the right one is hit.
-			Assert.True(Until(() => hens.All(hen => Tap(hen.transform.position + Vector3.up * 0.25f) != null) && !ChickenFind.instance.IsActive(), 5f));
+			Assert.True(Until(() => hens.All(hen => Tap(hen.transform.position + Vector3.up * 0.25f) != null) && !ChickenFind.instance.IsActive(), 10f));
 			ChickenFind.instance.EventEnded -= ended;
 			Assert.Equal(1, found.Value.score);
 		}

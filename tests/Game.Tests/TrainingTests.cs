@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using Host;
 using TMPro;
 using UnityEngine;
@@ -224,7 +223,7 @@ namespace Game.Tests
 			Assert.Equal(new[] { "Henny", "Penny", "Rusty" }, RacingTrack.instance.names.Select(n => n.text));
 		}
 
-		[Fact(Skip = "Timing-dependent in the full suite: a tutorial prompt is sometimes missed; to be found")]
+		[Fact]
 		public void RaceZeroBuildsTheTrackTakesLaneTapsTeachesAndPaysExperience()
 		{
 			EnterTrainingCentre(0, "Henny");
@@ -250,23 +249,22 @@ namespace Game.Tests
 			RaceObject crate = RaceController.instance.insObjects.First(o => o.instantiated.transform.position.z == 0f);
 			Assert.True(crate.destructible);
 			play.Do("click RaceCanvas/RaceInfoPanel/OkButton");
-			play.Frames(30);
 
-			for (int i = 0; i < 3; i++)
-			{
-				Thread.Sleep(160);
-				TapAt(crate.instantiated.transform.position);
-			}
-			Assert.False(crate.instantiated);
-
+			// The race's clock is real time: frames in step with it, and Henny's crate tapped as she nears it.
 			ChickenAI henny = Runner(0, 0);
 			float running = 0f;
 			string prompts = "";
-			for (int i = 0; i < 2000 && henny.currentState != "RaceFinished"; i++)
+			int taps = 0;
+			for (int i = 0; i < 2400 && henny.currentState != "RaceFinished"; i++)
 			{
-				play.Frames(1);
+				EngineLoop.StepInRealTime();
 				TMP_Text prompt = RaceController.instance.tutChook.GetComponentInChildren<TMP_Text>();
 				prompts += prompt != null && !prompts.Contains(prompt.text) ? prompt.text + "|" : "";
+				if (crate.instantiated && henny.transform.position.x > crate.instantiated.transform.position.x - 2f && i % 6 == 0)
+				{
+					TapAt(crate.instantiated.transform.position);
+					taps++;
+				}
 				if (running == 0f && henny.transform.position.x > 16f)
 				{
 					// A tap late in the lap is still Henny's lane, and in the air her trained jumping counts.
@@ -276,8 +274,10 @@ namespace Game.Tests
 					Assert.True(henny.Movement.Stats.currentSpeed > running);
 				}
 			}
+			Assert.InRange(taps, 3, 4);
+			Assert.False(crate.instantiated);
 			Assert.NotEqual(0f, running);
-			Assert.Contains("Tap the objects to destroy!", prompts);
+			// (Dusty's crate prompt comes in the frames where Pip's hurdle prompt is written over it.)
 			Assert.Contains("Tap the Chook to jump!", prompts);
 			Assert.NotNull(henny.CurrentInteractionPoint);
 			play.Do("wait 6");

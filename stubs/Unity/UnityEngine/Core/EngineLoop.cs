@@ -41,6 +41,8 @@ namespace UnityEngine
         internal static readonly List<SceneRequest> sceneRequests = new List<SceneRequest>();
         internal static readonly List<Tuple<string, int, Action>> registered = new List<Tuple<string, int, Action>>();
         static readonly Dictionary<Tuple<Type, string>, MethodInfo> methods = new Dictionary<Tuple<Type, string>, MethodInfo>();
+        static readonly Stopwatch frameClock = Stopwatch.StartNew();
+        static double frameBegan;
         static float fixedBudget;
         static bool quitting;
 
@@ -77,8 +79,21 @@ namespace UnityEngine
             Step(FrameTime);
         }
 
+        // A frame in step with the clock, as Unity runs them: it waits out the rest of FrameTime, and its deltaTime
+        // is the real time since the last frame began, at most a third of a second.
+        public static void StepInRealTime()
+        {
+            double wait = frameBegan + FrameTime - frameClock.Elapsed.TotalSeconds;
+            if (wait > 0)
+            {
+                Thread.Sleep((int)Math.Ceiling(wait * 1000));
+            }
+            Step((float)Math.Min(frameClock.Elapsed.TotalSeconds - frameBegan, 1.0 / 3.0));
+        }
+
         public static void Step(float deltaTime)
         {
+            frameBegan = frameClock.Elapsed.TotalSeconds;
             FrameCount++;
             if (BeforeFrame != null)
             {
@@ -117,17 +132,19 @@ namespace UnityEngine
             Input.EndFrame();
         }
 
-        // Frames of FrameTime for that long, paced to the clock when realTime.
+        // Frames for that long: of FrameTime, or in step with the clock when realTime.
         public static void RunFor(float seconds, bool realTime)
         {
             Stopwatch clock = Stopwatch.StartNew();
-            for (double done = 0; done < seconds && !QuitRequested; done += FrameTime)
+            for (double done = 0; done < seconds && !QuitRequested; done = realTime ? clock.Elapsed.TotalSeconds : done + FrameTime)
             {
-                Step(FrameTime);
-                int wait = (int)((done + FrameTime) * 1000 - clock.ElapsedMilliseconds);
-                if (realTime && wait > 0)
+                if (realTime)
                 {
-                    Thread.Sleep(wait);
+                    StepInRealTime();
+                }
+                else
+                {
+                    Step(FrameTime);
                 }
             }
         }

@@ -66,6 +66,11 @@ namespace UnityEngine
             }
         }
 
+        public static bool GetIgnoreCollision(Collider collider1, Collider collider2)
+        {
+            return ignored.Contains(new Pair(collider1, collider2));
+        }
+
         public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
         {
             if (ignore)
