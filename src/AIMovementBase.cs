@@ -92,9 +92,9 @@ public class AIMovementBase : IMovementManager {
         //Make sure that velocity is within the max speed
         Vector2 flatVelocity = new Vector2(velocity.x, velocity.z);
         // Only horizontal speed is capped, so vertical velocity is left as it is.
-        if(flatVelocity.magnitude > Stats.currentSpeed) {
+        if(flatVelocity.magnitude > MaxSpeed()) {
             flatVelocity = flatVelocity.normalized;
-            flatVelocity *= Stats.currentSpeed;
+            flatVelocity *= MaxSpeed();
             velocity = new Vector3(flatVelocity.x, velocity.y, flatVelocity.y);
         }
     }
@@ -221,6 +221,11 @@ public class AIMovementBase : IMovementManager {
     public void StopTargeting() {
         targetPoint = Vector3.zero;
         targetingObject = false;
+    }
+
+    // The cap on the horizontal speed.
+    protected virtual float MaxSpeed() {
+        return Stats.currentSpeed;
     }
 
     public virtual bool AtWantedLocation() {

@@ -34,6 +34,13 @@ public class ChickenMovement : AIMovementBase {
             myAnim.SetAnimatorFloat("MoveSpeed", num);
         }
     }
+    // The legendaries' ChookSpeed effect adds its percentage to the farm chickens' speed.
+    protected override float MaxSpeed() {
+        if (myAI.racingChook || GameController.instance == null)
+            return base.MaxSpeed();
+        return base.MaxSpeed() * (1 + GameController.instance.LegendaryChookSpeedEffect / 100f);
+    }
+
     public void MoveWanderTargetToRandomLocation() {
 		if (myTransform == null)
 			return;

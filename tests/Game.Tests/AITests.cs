@@ -207,6 +207,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ASpeedLegendaryLetsTheFarmChickensRunFaster()
+		{
+			ChickenAI hen = Farm(1).Single();
+			OnlyWander(new[] { hen });
+			play.Do("call MissionsHandler:MissionsHandler.UnlockLegendary 1");
+			Assert.Equal(25f, game.LegendaryChookSpeedEffect);
+			// Off to the far feeder, her speed tops out a quarter above her stats' speed.
+			hen.ChangeState("Eat");
+			Assert.True(Until(() => hen.Movement.myRigidbody.velocity.magnitude > hen.Movement.Stats.currentSpeed * 1.2f, 20f), Seen(new[] { hen }));
+		}
+
+		[Fact]
 		public void ChickenOffTheFarmFliesBackAndAStuckOneTakesOff()
 		{
 			ChickenAI hen = Farm(1).Single();
