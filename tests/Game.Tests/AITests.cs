@@ -186,6 +186,10 @@ namespace Game.Tests
 			Assert.True(Until(() => hens.All(h => h.gameObject.activeSelf && h.currentState != "ExitCoop" && h.currentState != "Sleep"), 30f), Seen(hens));
 			Assert.False(hens[0].ThisChicken.isInCoop);
 			Assert.All(hens, h => Assert.True(h.Movement.usingAStar));
+
+			// A chick hatched close by still gets a welcome: the hatch news was taken up again on leaving the coop.
+			Hatch(1);
+			Assert.True(Until(() => hens.All(h => Bubble(h) == "Love"), 3f), Seen(hens));
 		}
 
 		[Fact]
@@ -291,6 +295,73 @@ namespace Game.Tests
 			play.Do("call GlobalEventManager:GlobalEventManager.SpawnPest");
 			Assert.True(PestEvent.instance.IsActive());
 			Assert.Equal(2, events.currentEvents.Count);
+		}
+
+		/// <summary>Ends the event by its clock at the next tick.</summary>
+		static void TimeUp(ChickenEventBase running)
+		{
+			EventData data = running.data;
+			data.eventTime = 0f;
+			running.data = data;
+		}
+
+		[Fact]
+		public void DancersGatherAtAFreeSpotDanceAroundTheirLeaderAndWanderAgainAtTheEnd()
+		{
+			List<ChickenAI> hens = Farm(3);
+			OnlyWander(hens);
+			EventData data = ChickenDance.instance.data;
+			data.eventTime = 120f;
+			ChickenDance.instance.data = data;
+			// This seed draws the ring, the leader in its middle.
+			UnityEngine.Random.InitState(1);
+			play.Do("call GlobalEventManager:GlobalEventManager.Dance");
+			Assert.False(ChickenDance.instance.useBox);
+			Assert.True(ChickenDance.instance.IsActive());
+			Assert.True(Until(() => hens.All(h => h.MyAnim.myAnimator.GetBool("Dance")), 60f), Seen(hens));
+			Assert.True(ChickenDance.instance.hasLocation && ChickenDance.instance.dancing);
+			ChickenAI leader = hens.Single(h => h.MyGroup.isLeader);
+			Assert.All(hens, h => Assert.True(h.AtWantedLocation()));
+			Assert.All(hens.Where(h => h != leader), h => Assert.Equal(1.5f, Vector3.Distance(h.transform.position, leader.transform.position), 0.5f));
+
+			TimeUp(ChickenDance.instance);
+			Assert.True(Until(() => !ChickenDance.instance.IsActive() && hens.All(h => h.currentState == "Wander" && !h.MyAnim.myAnimator.GetBool("Dance")), 5f), Seen(hens));
+		}
+
+		[Fact]
+		public void ACongaLineFollowsItsLeaderEachHenBehindTheOneAheadUntilItsTimeIsUp()
+		{
+			List<ChickenAI> hens = Farm(3);
+			OnlyWander(hens);
+			GlobalEventManager.instance.PlayerBegunEvent(CongaEvent.instance);
+			Assert.True(CongaEvent.instance.IsActive());
+			List<ChickenAI> line = new List<ChickenAI> { CongaEvent.instance.leader };
+			while (line.Count < hens.Count)
+			{
+				line.Add(hens.Single(h => h.buddyChicken == line.Last()));
+			}
+			Assert.True(line[0].MyGroup.isLeader);
+			Vector3 start = line[0].transform.position;
+			Assert.True(Until(() => Vector3.Distance(line[0].transform.position, start) > 3f, 15f), Seen(line));
+			Assert.All(line, h => Assert.Equal("Conga", h.currentState));
+			Assert.All(line.Skip(1), h => Assert.True(Vector3.Distance(h.transform.position, h.buddyChicken.transform.position) < 3f, Seen(line)));
+
+			TimeUp(CongaEvent.instance);
+			Assert.True(Until(() => !CongaEvent.instance.IsActive() && hens.All(h => h.currentState == "Wander"), 5f), Seen(hens));
+		}
+
+		[Fact]
+		public void LeavingChickensWalkOutThroughTheGateAndAreLostToTheFarm()
+		{
+			List<ChickenAI> hens = Farm(3);
+			OnlyWander(hens);
+			play.Do("call GlobalEventManager:GlobalEventManager.ChickenGroupLeave");
+			Assert.True(ChickensLeaving.instance.IsActive());
+			List<ChickenAI> leaving = hens.Where(h => !AIManager.activeOnFarm.Contains(h)).ToList();
+			Assert.InRange(leaving.Count, 2, 3);
+			Assert.True(Until(() => !ChickensLeaving.instance.IsActive(), 30f), Seen(hens));
+			Assert.All(leaving, h => Assert.False(h));
+			Assert.Equal(3 - leaving.Count, chickens.Chickens.Count(c => c.isAssigned));
 		}
 
 		[Fact]

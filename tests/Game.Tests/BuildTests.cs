@@ -19,11 +19,6 @@ namespace Game.Tests
 			play.Dispose();
 		}
 
-		T Get<T>(string path) where T : Component
-		{
-			return play.Find(path).GetComponent<T>();
-		}
-
 		GameController Game
 		{
 			get { return GameController.instance; }
@@ -36,7 +31,7 @@ namespace Game.Tests
 
 		string Text(string path)
 		{
-			return Get<TMP_Text>(path).text;
+			return play.Get<TMP_Text>(path).text;
 		}
 
 		bool Shown(string path)
@@ -44,23 +39,11 @@ namespace Game.Tests
 			return play.Find(path).activeInHierarchy;
 		}
 
-		static void Seconds(int seconds)
-		{
-			for (int i = 0; i < seconds; i++)
-			{
-				EngineLoop.Step(1f);
-			}
-		}
-
 		/// <summary>A new farm past the tutorial, with the buildings named placed apart.</summary>
 		void NewFarm(params string[] buildings)
 		{
-			play.Do("click Canvas/NewGameButton");
-			play.Frames(5);
-			while (play.Find("Canvas/TutorialPopup").activeSelf)
-			{
-				play.Do("click Canvas/TutorialPopup");
-			}
+			play.NewFarm();
+			play.FinishTutorial();
 			foreach (string name in buildings)
 			{
 				Place(name);
@@ -84,7 +67,7 @@ namespace Game.Tests
 			{
 				if (!Shown("Canvas/ShopPanel/Main"))
 				{
-					play.Do("click Canvas/ShopPanel/" + Get<UIHandler>("UIHandler").ShopPanelVariables.CurrentShopPanel.panelType + "/BackButton");
+					play.Do("click Canvas/ShopPanel/" + play.Get<UIHandler>("UIHandler").ShopPanelVariables.CurrentShopPanel.panelType + "/BackButton");
 				}
 				play.Do("click Canvas/ShopPanel/Main/" + building.Category + "Button");
 			}
@@ -159,24 +142,24 @@ namespace Game.Tests
 			play.Do("drag 960 540 760 540");
 			Assert.True(holder.localPosition.x > 0.5f && holder.localPosition.z < -0.5f, holder.localPosition.ToString());
 			play.Do("pinch 960 540 100 500");
-			Assert.True(Get<Camera>("Main Camera").orthographicSize < 6f);
+			Assert.True(play.Get<Camera>("Main Camera").orthographicSize < 6f);
 			play.Do("tap 960 540");
 			play.Do("drag 960 540 1060 540");
 			Assert.NotEqual(0f, holder.eulerAngles.y);
 
-			CinemachineVirtualCamera main = Get<CinemachineVirtualCamera>("CameraHolder/MainVirtualCamera");
-			CinemachineVirtualCamera building = Get<CinemachineVirtualCamera>("CameraHolder/ConstructionVirtualCamera");
+			CinemachineVirtualCamera main = play.Get<CinemachineVirtualCamera>("CameraHolder/MainVirtualCamera");
+			CinemachineVirtualCamera building = play.Get<CinemachineVirtualCamera>("CameraHolder/ConstructionVirtualCamera");
 			play.Do("click Canvas/ConstructionModeButton");
 			Assert.True(building.m_Priority > main.m_Priority);
 			play.Do("click Canvas/ConstructionModeButton");
 			Assert.True(main.m_Priority > building.m_Priority);
 			play.Do("click Canvas/TargetCameraButton");
-			Assert.Equal(12, Get<CinemachineVirtualCamera>("TargetCamera").m_Priority);
+			Assert.Equal(12, play.Get<CinemachineVirtualCamera>("TargetCamera").m_Priority);
 			Vector3 panned = holder.localPosition;
 			play.Do("drag 960 540 760 540");
 			Assert.Equal(panned, holder.localPosition);
 			play.Do("click Canvas/TargetCameraButton");
-			Assert.Equal(8, Get<CinemachineVirtualCamera>("TargetCamera").m_Priority);
+			Assert.Equal(8, play.Get<CinemachineVirtualCamera>("TargetCamera").m_Priority);
 		}
 
 		[Fact]
@@ -192,17 +175,17 @@ namespace Game.Tests
 			Assert.Equal("LVL.1", Text("Canvas/UpgradePanel/Level"));
 			play.Do("tap 200 900");
 			Assert.False(Shown("Canvas/InfoRing/Ring"));
-			Assert.False(Get<InfoPanelObject>("Canvas/UpgradePanel").isOpen);
+			Assert.False(play.Get<InfoPanelObject>("Canvas/UpgradePanel").isOpen);
 
 			TapOn("Incubator(Clone)");
 			play.Do("click Canvas/InfoRing/Ring/Buttons/EggShopButton");
 			play.Do("click Canvas/EggShopPanel/NormalEggButton");
-			Seconds(60);
+			Play.Seconds(60);
 			for (int i = 0; i < 3; i++)
 			{
 				play.Do("click Incubator(Clone)/EggReady/TapButton");
 			}
-			ChickenInfoPopup popup = Get<ChickenInfoPopup>("Canvas/ChickenInfoPopup");
+			ChickenInfoPopup popup = play.Get<ChickenInfoPopup>("Canvas/ChickenInfoPopup");
 			popup.HidePopup();
 			ChickenAI chicken = AIManager.allAIInScene.Last();
 			play.Do("tap " + ScreenPoint(chicken.transform.position + Vector3.up * 0.3f));
@@ -339,14 +322,14 @@ namespace Game.Tests
 			play.Do("call GameController:GameController.AddCash 200");
 			Place("Feeder");
 			play.Do("click Canvas/ShopButton");
-			Seconds(91);
+			Play.Seconds(91);
 			Assert.Equal(7, Game.Buildings[2].DrainingClass().UsedAmount);
 			TapOn("Feeder(Clone)");
 			play.Do("click Canvas/InfoRing/Ring/Buttons/RefillButton");
 			Assert.Equal(10, Game.Buildings[2].DrainingClass().UsedAmount);
 			Assert.Equal(50 - 3 * 2, Game.CurrentCash);
 			play.Do("call GameController:GameController.RemoveCash 44");
-			Seconds(30);
+			Play.Seconds(30);
 			play.Do("click Canvas/InfoRing/Ring/Buttons/RefillButton");
 			Assert.Equal("Not Enough Cash", Warning());
 			Assert.Equal(9, Game.Buildings[2].DrainingClass().UsedAmount);
@@ -362,18 +345,18 @@ namespace Game.Tests
 			play.Do("click Canvas/FarmInfoPanel/ExpandButton");
 			play.Frames(40);
 
-			FarmBoundsHandler bounds = Get<FarmBoundsHandler>("FarmBounds");
+			FarmBoundsHandler bounds = play.Get<FarmBoundsHandler>("FarmBounds");
 			Assert.Equal(1, bounds.CurrentFarmLevel);
 			Assert.Equal(500, Game.CurrentCash);
 			Assert.Equal("$25,000", Text("Canvas/FarmInfoPanel/ExpandButton/Cost"));
 			Assert.Contains("scenes: Farm, AIScene, FarmBorder1\n", play.Do("screen"));
 			Assert.Equal(new Vector3(0f, 0f, -15f), play.Find("FarmBounds/Wall0").transform.localPosition);
 			Assert.Equal(new Vector2(30f, 30f), Grid.instance.gridWorldSize);
-			CinemachineVirtualCamera lens = Get<CinemachineVirtualCamera>("CameraHolder/MainVirtualCamera");
+			CinemachineVirtualCamera lens = play.Get<CinemachineVirtualCamera>("CameraHolder/MainVirtualCamera");
 			Assert.Equal(8.3f, lens.m_Lens.OrthographicSize, 2);
 			play.Do("pinch 960 540 300 400");
 			Assert.InRange(lens.m_Lens.OrthographicSize, 7.5f, 8.2f);
-			Assert.True(Get<MissionsHandler>("MissionsHandler").Tiers[1].Unlocked);
+			Assert.True(play.Get<MissionsHandler>("MissionsHandler").Tiers[1].Unlocked);
 			play.Do("click Canvas/ShopButton");
 			play.Do("click Canvas/ShopPanel/Main/ProductionButton");
 			Assert.False(Shown("Canvas/ShopPanel/Production/MediumCoop/Locked"));
@@ -426,7 +409,7 @@ namespace Game.Tests
 			Assert.Equal(1, Game.Buildings[0].CurrLevel);
 			play.Do("click Canvas/FarmInfoButton");
 			play.Do("click Canvas/FarmInfoPanel/ExpandButton");
-			Assert.Equal(0, Get<FarmBoundsHandler>("FarmBounds").CurrentFarmLevel);
+			Assert.Equal(0, play.Get<FarmBoundsHandler>("FarmBounds").CurrentFarmLevel);
 			Assert.Equal(50, Game.CurrentCash);
 		}
 
@@ -447,7 +430,7 @@ namespace Game.Tests
 			Assert.Equal("Incubating Egg!", Warning());
 
 			play.Do("click Canvas/ConstructionModeButton");
-			Seconds(60);
+			Play.Seconds(60);
 			for (int i = 0; i < 3; i++)
 			{
 				play.Do("click Incubator(Clone)/EggReady/TapButton");
@@ -483,7 +466,7 @@ namespace Game.Tests
 			Place("DroneHub");
 			Place("Feeder");
 			play.Do("click Canvas/ShopButton");
-			Seconds(170);
+			Play.Seconds(170);
 			play.Frames(400);
 			Building feeder = Game.Buildings[1];
 			Assert.Equal(4, feeder.DrainingClass().UsedAmount);

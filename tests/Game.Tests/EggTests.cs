@@ -16,43 +16,26 @@ namespace Game.Tests
 			play.Dispose();
 		}
 
-		T Get<T>(string path) where T : Component
-		{
-			return play.Find(path).GetComponent<T>();
-		}
-
 		ChickenHandler Chickens
 		{
-			get { return Get<ChickenHandler>("ChickenHandler"); }
+			get { return play.Get<ChickenHandler>("ChickenHandler"); }
 		}
 
 		GameController Game
 		{
-			get { return Get<GameController>("GameController"); }
+			get { return play.Get<GameController>("GameController"); }
 		}
 
 		string Text(string path)
 		{
-			return Get<TMPro.TMP_Text>(path).text;
-		}
-
-		static void Seconds(int seconds)
-		{
-			for (int i = 0; i < seconds; i++)
-			{
-				EngineLoop.Step(1f);
-			}
+			return play.Get<TMPro.TMP_Text>(path).text;
 		}
 
 		/// <summary>A new farm past the tutorial, with the production buildings named (placed apart).</summary>
 		void NewFarm(params string[] buildings)
 		{
-			play.Do("click Canvas/NewGameButton");
-			play.Frames(5);
-			while (play.Find("Canvas/TutorialPopup").activeSelf)
-			{
-				play.Do("click Canvas/TutorialPopup");
-			}
+			play.NewFarm();
+			play.FinishTutorial();
 			foreach (string name in buildings)
 			{
 				Place(name);
@@ -117,7 +100,7 @@ namespace Game.Tests
 		{
 			OpenEggShop();
 			play.Do("click Canvas/EggShopPanel/NormalEggButton");
-			Seconds(60);
+			Play.Seconds(60);
 			for (int i = 0; i < 3; i++)
 			{
 				play.Do("click Incubator(Clone)/EggReady/TapButton");
@@ -136,7 +119,7 @@ namespace Game.Tests
 			Assert.Equal(50, Game.CurrentCash);
 			Assert.Equal("$115", Text("Canvas/EggShopPanel/NormalEggButton/Cost"));
 			Assert.StartsWith("Incubator 1: Normal egg, ", Text("Canvas/EggShopPanel/Incubator"));
-			Seconds(10);
+			Play.Seconds(10);
 			play.Do("call SaveLoadHandler:SaveLoadHandler.Save");
 			play.Restart();
 			play.Do("click Canvas/ContinueButton");
@@ -145,7 +128,7 @@ namespace Game.Tests
 			Assert.InRange(egg.RemainingHatchTime(), 15f, 21f);
 			Assert.False(play.Find("Incubator(Clone)/EggReady").activeSelf);
 
-			Seconds(21);
+			Play.Seconds(21);
 			Assert.True(play.Find("Incubator(Clone)/EggReady").activeSelf);
 			for (int i = 0; i < 3; i++)
 			{
@@ -218,23 +201,23 @@ namespace Game.Tests
 			Place("Decoration/FlowerBed");
 			Building coop = Game.Buildings.First(b => b.Name == "Small Coop");
 			Assert.Equal(Chickens.BaseEggLaySpeed - Game.CurrentOverallHappiness / 25f, Chickens.CurrentEggLaySpeed);
-			Seconds(31);
+			Play.Seconds(31);
 			Assert.Equal(1, coop.UsedAmountOf(Building.GiveType.EggStorage));
-			Assert.False(Get<CoopEggsButton>("Canvas/EggButtons/EggButton0").Enabled);
+			Assert.False(play.Get<CoopEggsButton>("Canvas/EggButtons/EggButton0").Enabled);
 
 			for (int i = 0; i < 2000 && !coop.CompletelyFilled(Building.GiveType.EggStorage); i++)
 			{
-				Seconds(1);
+				Play.Seconds(1);
 			}
 			Assert.True(coop.CompletelyFilled(Building.GiveType.EggStorage));
-			Assert.True(Get<CoopEggsButton>("Canvas/EggButtons/EggButton0").Enabled);
+			Assert.True(play.Get<CoopEggsButton>("Canvas/EggButtons/EggButton0").Enabled);
 			long cash = Game.CurrentCash;
 			play.Do("click Canvas/EggButtons/EggButton0/Button");
 
 			Assert.Equal(cash + Mathf.RoundToInt(50 * Game.EggWorth), Game.CurrentCash);
 			Assert.Equal(0, coop.UsedAmountOf(Building.GiveType.EggStorage));
-			Assert.Equal("$" + Mathf.RoundToInt(50 * Game.EggWorth), Get<TMPro.TMP_Text>("SmallCoop(Clone)/Income").text);
-			Assert.False(Get<CoopEggsButton>("Canvas/EggButtons/EggButton0").Enabled);
+			Assert.Equal("$" + Mathf.RoundToInt(50 * Game.EggWorth), play.Get<TMPro.TMP_Text>("SmallCoop(Clone)/Income").text);
+			Assert.False(play.Get<CoopEggsButton>("Canvas/EggButtons/EggButton0").Enabled);
 		}
 
 		GameObject Built(string name, int which = 0)
@@ -251,7 +234,7 @@ namespace Game.Tests
 			ChickenAI first = Hatch();
 			Hatch();
 			play.Do("click Canvas/ChickensButton");
-			ChickenMenu menu = Get<ChickenMenu>("Canvas/ChickenMenu");
+			ChickenMenu menu = play.Get<ChickenMenu>("Canvas/ChickenMenu");
 			ChickenUIInfoHolder entry = menu.chickensUI[0];
 			Assert.Equal(new[] { "Normal", "Normal" }, menu.chickensUI.Select(e => e.RarityField.text));
 			Assert.Equal("1", entry.CoopIDField.text);
@@ -301,7 +284,7 @@ namespace Game.Tests
 
 		Alert AlertNamed(string name)
 		{
-			return Get<AlertManager>("AlertManager").AllPotentialAlerts.Single(a => a.AlertName == name);
+			return play.Get<AlertManager>("AlertManager").AllPotentialAlerts.Single(a => a.AlertName == name);
 		}
 
 		/// <summary>Lets the feeder and trough run dry, so the farm's happiness falls to the leave threshold, and waits
@@ -312,7 +295,7 @@ namespace Game.Tests
 			Chickens.OnChickenLeft += name => left = name;
 			for (int i = 0; i < 2500 && leaving == null; i++)
 			{
-				Seconds(1);
+				Play.Seconds(1);
 			}
 			Assert.True(Game.CurrentOverallHappiness <= Chickens.LeaveMinHappiness);
 		}
@@ -326,7 +309,7 @@ namespace Game.Tests
 			Assert.Equal(name, leaving);
 			Assert.True(AlertNamed("Leaving!").AlertActive);
 			Assert.True(Chickens.Chickens[0].isAssigned);
-			Seconds(20);
+			Play.Seconds(20);
 			Assert.Equal(name, left);
 			Assert.True(AlertNamed("Gone!").AlertActive);
 			Assert.False(Chickens.Chickens[0].isAssigned);
@@ -340,10 +323,10 @@ namespace Game.Tests
 			Hatch();
 			UntilAChickenIsLeaving();
 			play.Do("click Canvas/ChickensButton");
-			Host.Commands.Click(Get<ChickenMenu>("Canvas/ChickenMenu").chickensUI[0].gameObject);
+			Host.Commands.Click(play.Get<ChickenMenu>("Canvas/ChickenMenu").chickensUI[0].gameObject);
 			play.Do("click Canvas/ChickenMenu/Panel/Selected/RemoveButton");
 			play.Do("click Canvas/ChickenMenu/Panel/RemoveConfirmation/YesButton");
-			Seconds(60);
+			Play.Seconds(60);
 
 			Assert.Null(left);
 			Assert.Equal(0, Chickens.ChickenAmountNormal);
@@ -356,11 +339,11 @@ namespace Game.Tests
 			NewFarm("SmallCoop", "Feeder", "WaterTrough", "Incubator");
 			play.Do("call GameController:GameController.DebugAddCash");
 			Game.BaseHappiness = 20;
-			Seconds(1);
+			Play.Seconds(1);
 			OpenEggShop();
 			play.Do("click Canvas/EggShopPanel/RareEggButton");
 			play.Do("click Canvas/EggShopPanel/RareEggButton");
-			Seconds(60);
+			Play.Seconds(60);
 			play.Do("click Canvas/OptionsButton");
 			play.Do("toggle Canvas/OptionsPanel/HatchSkipToggle");
 			play.Do("click Incubator(Clone)/EggReady/TapButton");

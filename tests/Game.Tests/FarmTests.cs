@@ -15,19 +15,8 @@ namespace Game.Tests
 		public void Dispose()
 		{
 			play.Dispose();
-			File.Delete(SaveFile(1));
-			File.Delete(SaveFile(2));
-		}
-
-		// The game joins the folder and the file name with a backslash.
-		string SaveFile(int number)
-		{
-			return play.DataPath + "\\" + (number == 1 ? "" : "Second") + "SaveData" + Environment.UserName + ".xml";
-		}
-
-		T Get<T>(string path) where T : Component
-		{
-			return play.Find(path).GetComponent<T>();
+			File.Delete(play.SaveFile(1));
+			File.Delete(play.SaveFile(2));
 		}
 
 		string Screen()
@@ -35,25 +24,11 @@ namespace Game.Tests
 			return play.Do("screen");
 		}
 
-		void NewFarm()
-		{
-			play.Do("click Canvas/NewGameButton");
-			play.Frames(5);
-		}
-
 		void Continue()
 		{
 			play.Restart();
 			play.Do("click Canvas/ContinueButton");
 			play.Frames(90);
-		}
-
-		void FinishTutorial()
-		{
-			while (play.Find("Canvas/TutorialPopup").activeSelf)
-			{
-				play.Do("click Canvas/TutorialPopup");
-			}
 		}
 
 		/// <summary>Buys a production building from the shop: its ghost appears mid-screen (after a pan of the
@@ -81,34 +56,26 @@ namespace Game.Tests
 
 		/// <summary>Frames of game time a second long (the fixed steps still run every 0.02 s, a third of a second
 		/// a frame at most).</summary>
-		static void Seconds(int seconds)
-		{
-			for (int i = 0; i < seconds; i++)
-			{
-				EngineLoop.Step(1f);
-			}
-		}
-
 		[Fact]
 		public void FirstPlayStartsTheDefaultFarmWithTheTutorialAndContinueLoadsIt()
 		{
-			NewFarm();
+			play.NewFarm();
 
 			Assert.Equal(new[] { "Farm", "FarmBorder0", "AIScene" }, Enumerable.Range(0, SceneManager.sceneCount).Select(i => SceneManager.GetSceneAt(i).name));
 			string screen = Screen();
 			Assert.Contains("text   Canvas/Counters/Cash: $1,000", screen);
 			Assert.Contains("text   Canvas/TutorialPopup/Title: Welcome to the farm!", screen);
 			Assert.Contains("Description: Welcome to your very own chicken farm!", screen);
-			Assert.Equal(0, Get<FarmBoundsHandler>("FarmBounds").CurrentFarmLevel);
-			Assert.True(Get<MissionsHandler>("MissionsHandler").Tiers[0].Unlocked);
-			Assert.False(Get<MissionsHandler>("MissionsHandler").Tiers[1].Unlocked);
-			Assert.True(Get<GameController>("GameController").finishedLoading);
+			Assert.Equal(0, play.Get<FarmBoundsHandler>("FarmBounds").CurrentFarmLevel);
+			Assert.True(play.Get<MissionsHandler>("MissionsHandler").Tiers[0].Unlocked);
+			Assert.False(play.Get<MissionsHandler>("MissionsHandler").Tiers[1].Unlocked);
+			Assert.True(play.Get<GameController>("GameController").finishedLoading);
 			Assert.Equal(1, PlayerPrefs.GetInt("FirstPlay"));
 
-			FinishTutorial();
+			play.FinishTutorial();
 			Assert.False(play.Find("Canvas/TutorialPopup").activeSelf);
 			Place("Feeder");
-			Seconds(9);
+			Play.Seconds(9);
 			play.Do("call SaveLoadHandler:SaveLoadHandler.Save");
 
 			Continue();
@@ -122,11 +89,11 @@ namespace Game.Tests
 		[Fact]
 		public void TheTickDrainsBuildingsAndTheTotalsCountersAndBarsFollow()
 		{
-			NewFarm();
-			FinishTutorial();
+			play.NewFarm();
+			play.FinishTutorial();
 			Place("Feeder");
 			Place("WaterTrough", true);
-			GameController game = Get<GameController>("GameController");
+			GameController game = play.Get<GameController>("GameController");
 			Assert.Contains("text   Canvas/Counters/Food: 10", Screen());
 			Assert.Contains("text   Canvas/Counters/Water: 10", Screen());
 			Assert.Equal(0, game.CurrentUnhappiness);
@@ -149,26 +116,26 @@ namespace Game.Tests
 		[Fact]
 		public void SavesTakeTurnsAndContinueLoadsTheNewestOrFallsBackWithOfflineEarnings()
 		{
-			NewFarm();
-			FinishTutorial();
+			play.NewFarm();
+			play.FinishTutorial();
 			Place("Feeder");
-			Seconds(61);
-			Assert.True(File.Exists(SaveFile(1)));
-			Assert.False(File.Exists(SaveFile(2)));
+			Play.Seconds(61);
+			Assert.True(File.Exists(play.SaveFile(1)));
+			Assert.False(File.Exists(play.SaveFile(2)));
 			Assert.Equal(1, PlayerPrefs.GetInt("LastSave"));
 			Place("WaterTrough", true);
-			Seconds(61);
-			Assert.True(File.Exists(SaveFile(2)));
+			Play.Seconds(61);
+			Assert.True(File.Exists(play.SaveFile(2)));
 			Assert.Equal(2, PlayerPrefs.GetInt("LastSave"));
 
 			Continue();
 			Assert.Contains("text   Canvas/Counters/Cash: $700", Screen());
 
 			// The newest file breaks; the other one is two hours old.
-			File.WriteAllText(SaveFile(2), "<UserData />");
-			string first = File.ReadAllText(SaveFile(1));
+			File.WriteAllText(play.SaveFile(2), "<UserData />");
+			string first = File.ReadAllText(play.SaveFile(1));
 			long saved = long.Parse(first.Split("<timeOfSave>")[1].Split("<")[0]);
-			File.WriteAllText(SaveFile(1), first.Replace("<timeOfSave>" + saved + "<", "<timeOfSave>" + DateTime.Now.AddHours(-2).ToBinary() + "<"));
+			File.WriteAllText(play.SaveFile(1), first.Replace("<timeOfSave>" + saved + "<", "<timeOfSave>" + DateTime.Now.AddHours(-2).ToBinary() + "<"));
 			Continue();
 
 			string screen = Screen();
@@ -176,15 +143,15 @@ namespace Game.Tests
 			Assert.Contains("text   Canvas/AlertPopup/Name: Offline Earnings!", screen);
 			Assert.Contains("You were offline for 2 hours, offline generation is capped at 3 hours.", screen);
 			// Offline draining stops at 1 without a drone (and the tick may have taken that one since).
-			Assert.InRange(Get<GameController>("GameController").Buildings[0].Gives[0].UsedAmount, 0, 1);
+			Assert.InRange(play.Get<GameController>("GameController").Buildings[0].Gives[0].UsedAmount, 0, 1);
 		}
 
 		[Fact]
 		public void DayTurnsToNightAndBackCountingDaysWithNewForecasts()
 		{
 			UnityEngine.Random.InitState(3);
-			NewFarm();
-			WeatherHandler weather = Get<WeatherHandler>("WeatherHandler");
+			play.NewFarm();
+			WeatherHandler weather = play.Get<WeatherHandler>("WeatherHandler");
 			EngineLoop.Step(239f);
 			Assert.Equal(WeatherTimeOfDayProperties.Time.Day, weather.AllWeather[weather.CurrentWeather].TimeOfDay);
 			EngineLoop.Step(2f);
@@ -198,9 +165,9 @@ namespace Game.Tests
 				EngineLoop.Step(240f);
 				rained |= weather.CurrentForecast == WeatherProperties.Forecast.Raining;
 			}
-			Assert.Equal(10, Get<GameController>("GameController").TotalDays);
+			Assert.Equal(10, play.Get<GameController>("GameController").TotalDays);
 			Assert.True(rained);
-			FinishTutorial();
+			play.FinishTutorial();
 			play.Do("click Canvas/FarmInfoButton");
 			Assert.Contains("text   Canvas/FarmInfoPanel/Days: Day 10", Screen());
 		}
@@ -208,13 +175,13 @@ namespace Game.Tests
 		[Fact]
 		public void OptionsTogglesWriteTheirPrefsAndFlagsAndShowThemNextTime()
 		{
-			NewFarm();
+			play.NewFarm();
 			play.Do("click Canvas/OptionsButton");
 			play.Do("toggle Canvas/OptionsPanel/ShadowToggle");
 			play.Do("toggle Canvas/OptionsPanel/HatchSkipToggle");
 			play.Do("toggle Canvas/OptionsPanel/DeletionSkipToggle");
 
-			GameController game = Get<GameController>("GameController");
+			GameController game = play.Get<GameController>("GameController");
 			Assert.Equal(1, PlayerPrefs.GetInt("ShadowsOn"));
 			Assert.Equal(200f, QualitySettings.shadowDistance);
 			Assert.Equal(1, PlayerPrefs.GetInt("HatchSkip"));
@@ -223,8 +190,8 @@ namespace Game.Tests
 			Assert.True(game.SkipDeleteMessages);
 
 			play.Restart();
-			NewFarm();
-			game = Get<GameController>("GameController");
+			play.NewFarm();
+			game = play.Get<GameController>("GameController");
 			Assert.True(game.SkipHatchAnims && game.SkipDeleteMessages);
 			play.Do("click Canvas/OptionsButton");
 			string screen = Screen();
@@ -240,13 +207,13 @@ namespace Game.Tests
 		[Fact]
 		public void TheSteamStandInReceivesTheFarmsStats()
 		{
-			NewFarm();
-			FinishTutorial();
+			play.NewFarm();
+			play.FinishTutorial();
 			Place("Feeder");
 			SteamAchievementHelper steam = SteamAchievementHelper.Instance;
 			Assert.Equal(0, steam.Stats["HAPPINESS"]);
 			Assert.Equal(10, steam.Stats["SPARE_RESOURCES"]);
-			Seconds(9);
+			Play.Seconds(9);
 			play.Do("call SaveLoadHandler:SaveLoadHandler.Save");
 
 			Continue();
@@ -257,17 +224,17 @@ namespace Game.Tests
 		[Fact]
 		public void LeavingSavesFirstThenOpensTheTrainingCentreAndExitSavesAndQuitsStoringTheStatsOnce()
 		{
-			NewFarm();
-			FinishTutorial();
+			play.NewFarm();
+			play.FinishTutorial();
 			Place("Feeder");
-			Seconds(9);
+			Play.Seconds(9);
 			play.Do("click Canvas/TrainingCentreButton");
-			Assert.True(File.Exists(SaveFile(1)));
+			Assert.True(File.Exists(play.SaveFile(1)));
 			play.Frames(50);
 			Assert.Equal("TrainingCenterScene", SceneManager.GetSceneAt(0).name);
 
 			Continue();
-			Seconds(9);
+			Play.Seconds(9);
 			StringWriter log = new StringWriter();
 			TextWriter error = Console.Error;
 			Console.SetError(log);
@@ -281,7 +248,7 @@ namespace Game.Tests
 			{
 				Console.SetError(error);
 			}
-			Assert.True(File.Exists(SaveFile(2)));
+			Assert.True(File.Exists(play.SaveFile(2)));
 			Assert.Equal(2, PlayerPrefs.GetInt("LastSave"));
 			Assert.True(EngineLoop.QuitRequested);
 			Assert.Single(log.ToString().Split('\n'), line => line.Contains("Steam stats stored"));

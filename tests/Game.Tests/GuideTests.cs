@@ -15,30 +15,13 @@ namespace Game.Tests
 		public void Dispose()
 		{
 			play.Dispose();
-			File.Delete(SaveFile(1));
-			File.Delete(SaveFile(2));
-		}
-
-		// The game joins the folder and the file name with a backslash.
-		string SaveFile(int number)
-		{
-			return play.DataPath + "\\" + (number == 1 ? "" : "Second") + "SaveData" + Environment.UserName + ".xml";
-		}
-
-		T Get<T>(string path) where T : Component
-		{
-			return play.Find(path).GetComponent<T>();
+			File.Delete(play.SaveFile(1));
+			File.Delete(play.SaveFile(2));
 		}
 
 		string Screen()
 		{
 			return play.Do("screen");
-		}
-
-		void NewFarm()
-		{
-			play.Do("click Canvas/NewGameButton");
-			play.Frames(5);
 		}
 
 		/// <summary>Every step but the panel's own may also be passed by a press on the panel.</summary>
@@ -47,14 +30,6 @@ namespace Game.Tests
 			for (int i = 0; i < 40 && play.Find("Canvas/TutorialPopup").activeSelf; i++)
 			{
 				play.Do("click Canvas/TutorialPopup");
-			}
-		}
-
-		static void Seconds(int seconds)
-		{
-			for (int i = 0; i < seconds; i++)
-			{
-				EngineLoop.Step(1f);
 			}
 		}
 
@@ -85,7 +60,7 @@ namespace Game.Tests
 		[Fact]
 		public void AlertsShowByKindBrowseAndDismissClearWhenMendedAndOutlastASave()
 		{
-			NewFarm();
+			play.NewFarm();
 			SkipTutorial();
 			play.Do("click Canvas/Alerts/Important");
 			Assert.Contains("text   Canvas/AlertPopup/Name: No Food!", Screen());
@@ -102,7 +77,7 @@ namespace Game.Tests
 			Assert.Contains("text   Canvas/Alerts/Important/Amount: 2", Screen());
 
 			// Nightfall brings its one-time tip, shown on its own kind of popup.
-			Seconds(241);
+			Play.Seconds(241);
 			play.Do("click Canvas/Alerts/Tips");
 			Assert.Contains("text   Canvas/AlertPopup/Name: Night Time", Screen());
 			Assert.True(play.Find("Canvas/AlertPopup/Tip").activeSelf);
@@ -128,7 +103,7 @@ namespace Game.Tests
 		[Fact]
 		public void AMetMissionIsReadyPaysOnceWhenTurnedInAndOpensTheNext()
 		{
-			NewFarm();
+			play.NewFarm();
 			SkipTutorial();
 			play.Do("click Canvas/MissionsButton");
 			Assert.Contains("1. Build 2 feeders - 0/2 - $300", Screen());
@@ -152,7 +127,7 @@ namespace Game.Tests
 		[Fact]
 		public void TheTutorialWalksANewFarmFromBuildingToItsFirstChickenAndTheCameraThenFreesTheButtonsAndSaves()
 		{
-			NewFarm();
+			play.NewFarm();
 			play.Do("click Canvas/TutorialPopup");
 			Place("SmallCoop");
 			Place("Feeder");
@@ -165,7 +140,7 @@ namespace Game.Tests
 			play.Do("click Canvas/InfoRing/Ring/Buttons/EggShopButton");
 			play.Do("click Canvas/EggShopPanel/NormalEggButton");
 			Assert.Contains("Description: When the egg is ready, tap it to hatch it.", Screen());
-			Seconds(60);
+			Play.Seconds(60);
 			for (int i = 0; i < 3; i++)
 			{
 				play.Do("click Incubator(Clone)/EggReady/TapButton");
@@ -184,16 +159,16 @@ namespace Game.Tests
 			string screen = Screen();
 			Assert.DoesNotContain("Canvas/TutorialPopup", screen);
 			Assert.Contains("button Canvas/MissionsButton\n", screen.Replace("\r", ""));
-			Assert.True(Get<TutorialHandler>("TutorialHandler").SectionsStorage.All(s => s.completedSection));
-			string saved = File.ReadAllText(SaveFile(PlayerPrefs.GetInt("LastSave")));
+			Assert.True(play.Get<TutorialHandler>("TutorialHandler").SectionsStorage.All(s => s.completedSection));
+			string saved = File.ReadAllText(play.SaveFile(PlayerPrefs.GetInt("LastSave")));
 			Assert.Equal(3, saved.Split("<completedSection>true").Length - 1);
 		}
 
 		[Fact]
 		public void PolledAlertsWaitForTheTutorialThenRiseAndClearWithTheirConditions()
 		{
-			NewFarm();
-			AlertManager alerts = Get<AlertManager>("AlertManager");
+			play.NewFarm();
+			AlertManager alerts = play.Get<AlertManager>("AlertManager");
 			GameController game = GameController.instance;
 			Assert.Empty(alerts.CurrentAlerts);
 
@@ -224,9 +199,9 @@ namespace Game.Tests
 		[Fact]
 		public void DismissingAWarningShowsTheHalloweenNoticeOnceAndItsAcceptClosesIt()
 		{
-			NewFarm();
+			play.NewFarm();
 			SkipTutorial();
-			AlertManager alerts = Get<AlertManager>("AlertManager");
+			AlertManager alerts = play.Get<AlertManager>("AlertManager");
 			GameController.instance.currentEvent = ChickenLegendary.eventType.Halloween;
 
 			alerts.ActivateWarningAlert("Not Enough Cash", "You don't have enough Cash to buy this!");
@@ -248,10 +223,10 @@ namespace Game.Tests
 		[Fact]
 		public void ExpansionOpensTheNextTierAndATurnedInLegendaryArrivesAndLiftsTheHappinessCap()
 		{
-			NewFarm();
+			play.NewFarm();
 			SkipTutorial();
 			GameController game = GameController.instance;
-			MissionsHandler missions = Get<MissionsHandler>("MissionsHandler");
+			MissionsHandler missions = play.Get<MissionsHandler>("MissionsHandler");
 			game.AddCash(4000);
 			play.Do("click Canvas/FarmInfoButton");
 			play.Do("click Canvas/FarmInfoPanel/ExpandButton");
@@ -286,8 +261,8 @@ namespace Game.Tests
 		[Fact]
 		public void ConnectedSectionsStartAtTheirFirstStepAndAQuitTutorialIsNotReplayed()
 		{
-			NewFarm();
-			TutorialHandler tutorial = Get<TutorialHandler>("TutorialHandler");
+			play.NewFarm();
+			TutorialHandler tutorial = play.Get<TutorialHandler>("TutorialHandler");
 			GameController game = GameController.instance;
 			Assert.Contains("button Canvas/MissionsButton (not interactable)", Screen());
 			Assert.Equal("ShopButton is not enabled", play.Do("click Canvas/ShopButton").Trim());
@@ -326,7 +301,7 @@ namespace Game.Tests
 			play.Restart();
 			play.Do("click Canvas/ContinueButton");
 			play.Frames(60);
-			Assert.False(Get<TutorialHandler>("TutorialHandler").InTutorial);
+			Assert.False(play.Get<TutorialHandler>("TutorialHandler").InTutorial);
 			Assert.True(GameController.instance.rotatingUnlocked);
 			Assert.Contains("button Canvas/MissionsButton\n", Screen().Replace("\r", ""));
 			Assert.NotNull(play.Find("SmallCoop(Clone)"));

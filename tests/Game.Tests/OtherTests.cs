@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Host;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -29,20 +30,11 @@ namespace Game.Tests
 			return play.Find(path).GetComponent<TMPro.TMP_Text>().text;
 		}
 
-		T Get<T>(string path) where T : Component
-		{
-			return play.Find(path).GetComponent<T>();
-		}
-
 		/// <summary>A new farm past its tutorial.</summary>
 		void NewFarm()
 		{
-			play.Do("click Canvas/NewGameButton");
-			play.Frames(5);
-			while (play.Find("Canvas/TutorialPopup").activeSelf)
-			{
-				play.Do("click Canvas/TutorialPopup");
-			}
+			play.NewFarm();
+			play.FinishTutorial();
 		}
 
 		static readonly int[][] Spots = { new[] { 1300, 540 }, new[] { 620, 540 }, new[] { 960, 280 }, new[] { 960, 800 } };
@@ -179,7 +171,7 @@ namespace Game.Tests
 		public void TheFarmManagersInspectorButtonsDoWhatTheySay()
 		{
 			NewFarm();
-			GameController game = Get<GameController>("GameController");
+			GameController game = play.Get<GameController>("GameController");
 			play.Do("call GameController:GameController.SetIDSToNeg1");
 			Assert.All(game.Buildings, b => Assert.Equal(-1, b.ID));
 			game.BaseBuildings[3].PrefabPointID = 0;
@@ -190,7 +182,7 @@ namespace Game.Tests
 			play.Do("call GameController:GameController.ResetFirstPlay");
 			Assert.Equal(0, PlayerPrefs.GetInt("FirstPlay"));
 
-			TutorialHandler tutorial = Get<TutorialHandler>("TutorialHandler");
+			TutorialHandler tutorial = play.Get<TutorialHandler>("TutorialHandler");
 			PlayerPrefs.SetInt("FirstLoad", 1);
 			play.Do("call TutorialHandler:TutorialHandler.ResetFirstPlayPref");
 			Assert.Equal(0, PlayerPrefs.GetInt("FirstLoad"));
@@ -204,7 +196,7 @@ namespace Game.Tests
 			tutorial.Sections[0].Steps[0].WaitForButton = null;
 			Assert.Contains("Section 0's Step 0", Logged("call TutorialHandler:TutorialHandler.WhoNeedsAssigning"));
 
-			AlertManager alerts = Get<AlertManager>("AlertManager");
+			AlertManager alerts = play.Get<AlertManager>("AlertManager");
 			alerts.AlertSaves = null;
 			play.Do("call AlertManager:AlertManager.SetupAlertSaves");
 			Assert.Equal(alerts.AllPotentialAlerts.Select(a => a.AlertID), alerts.AlertSaves.Select(a => a.AlertID));
@@ -212,7 +204,7 @@ namespace Game.Tests
 			play.Do("call AlertManager:AlertManager.ResetHalloweenAlert");
 			Assert.Equal(0, PlayerPrefs.GetInt("HalloweenAlert"));
 
-			ChickenHandler chickens = Get<ChickenHandler>("ChickenHandler");
+			ChickenHandler chickens = play.Get<ChickenHandler>("ChickenHandler");
 			PlayerPrefs.SetInt(chickens.LegendaryChooks[0].UnlockString, 1);
 			play.Do("call ChickenHandler:ChickenHandler.ResetLegendaries");
 			Assert.Equal(0, PlayerPrefs.GetInt(chickens.LegendaryChooks[0].UnlockString));
@@ -224,9 +216,96 @@ namespace Game.Tests
 			play.Do("call SaveLoadHandler:SaveLoadHandler.ForceToLoad 2");
 			Assert.Equal(2, PlayerPrefs.GetInt("LastSave"));
 			play.Do("call AudioManager:AudioManager.TestUISounds true 0");
-			Assert.Equal("Submit", Get<AudioSource>("AudioManager/UI").Played.Last());
+			Assert.Equal("Submit", play.Get<AudioSource>("AudioManager/UI").Played.Last());
 			play.Do("call SteamAchievements:SteamAchiSO.GetMissionsToAchievements");
 			Assert.Contains("0: \"ACHIEVEMENT_FIRST_CHOOKS\"", play.Do("show SteamAchievements:SteamAchiSO"));
+
+			Place("Feeder");
+			BuildingInScene feeder = play.Get<BuildingInScene>("Feeder(Clone)");
+			feeder.thisCollider = null;
+			feeder.AlertCanvas = null;
+			feeder.LevelModels = new GameObject[3];
+			feeder.thisBuilding.Name = "";
+			play.Do("call Feeder(Clone):BuildingInScene.SetVariables");
+			Assert.Same(feeder.GetComponent<BoxCollider>(), feeder.thisCollider);
+			Assert.Same(play.Find("Feeder(Clone)/AlertCanvas"), feeder.AlertCanvas);
+			// Any child with the level's digit in its name matches, the last one kept: the feeder's spots Point1-3.
+			Assert.Equal(new[] { "Point1", "Point2", "Point3" }, feeder.LevelModels.Select(m => m.name));
+			Assert.Equal("Feeder(Clone)", feeder.thisBuilding.Name);
+		}
+
+		[Fact]
+		public void TheRaceInspectorButtonsRebuildTheTierButtonsAndSizeTheTeams()
+		{
+			Open(30);
+			RaceMenuHandler races = play.Get<RaceMenuHandler>("TCCanvas/RacePanel");
+			RaceMenuButton old = races.TierRaceButtons[1].RaceMenuButtons[0];
+			play.Do("call TCCanvas/RacePanel:RaceMenuHandler.CreateTierButtons");
+			Assert.Equal(new[] { "Race 0 Button,Race 1 Button", "Race 2 Button", "", "" }, races.TierRaceButtons.Select(t => string.Join(",", t.RaceMenuButtons.Select(b => b.name))));
+			RaceMenuButton made = races.TierRaceButtons[1].RaceMenuButtons[0];
+			Assert.NotSame(old, made);
+			Assert.Same(races, made.raceMenuHandler);
+			Assert.Same(races.OffScreenUIHolder, made.transform.parent);
+			Assert.Equal("Race 2", made.buttonText.text);
+
+			RaceSO race = Resources.LoadAll<RaceSO>("Races")[1];
+			race.isRelay = true;
+			race.minimumRelayLengths = 2;
+			race.numberOfOpponents = 2;
+			play.Do("call Races/Race1:RaceSO.UpdateList");
+			Assert.Equal(new[] { 2, 0 }, race.opponentTeams.Select(t => t.levels.Count));
+			Assert.Equal(new[] { 150, 0 }, race.opponentTeams[0].stamina);
+			play.Do("call Races/Race1:RaceSO.UpdateList");
+			Assert.All(race.opponentTeams, t => Assert.Equal(2, t.chooksMats.Count));
+			race.isRelay = false;
+			race.numberOfOpponents = 1;
+			play.Do("call Races/Race1:RaceSO.ChangeRelay");
+			Assert.Equal(1, race.minimumRelayLengths);
+			Assert.Equal(new[] { 150 }, race.opponentTeams.Single().stamina);
+			Assert.Equal("ChickenBlue", race.opponentTeams[0].chooksMats.Single().name);
+		}
+
+		[Fact]
+		public void TheFarmsBillboardsDialSpinnersAndLoadPanelDoTheirJobs()
+		{
+			NewFarm();
+			Place("Feeder");
+			play.Get<BuildingInScene>("Feeder(Clone)").thisBuilding.Gives[0].UsedAmount = 0;
+			play.Frames(2);
+			Transform camera = Camera.main.transform, alert = play.Find("Feeder(Clone)/AlertCanvas").transform;
+			Assert.True(alert.gameObject.activeSelf);
+			Assert.True(alert.forward == (alert.position - camera.position).normalized);
+			Assert.True(play.Find("Feeder(Clone)/Income").transform.forward == -camera.forward);
+
+			// The game starts on touch controls, where the dial only takes the press; with the mouse it turns.
+			play.Get<GameController>("GameController").useTouchControls = false;
+			Transform pointer = play.Find("Canvas/RotateDial/Pointer").transform;
+			play.Do("press Canvas/RotateDial");
+			play.Do("mouse 1900 150");
+			Assert.Equal(270f, pointer.localRotation.eulerAngles.z, 1);
+			Input.SetMouseButtonForFrame(0, false, false, true);
+			play.Frames(1);
+			play.Do("mouse 1700 150");
+			Assert.Equal(0f, pointer.localRotation.eulerAngles.z, 1);
+
+			for (int i = 0; i < 9; i++)
+			{
+				EngineLoop.Step(1f);
+			}
+			play.Do("call SaveLoadHandler:SaveLoadHandler.Save");
+			Transform spinner = play.Find("Canvas/SavePanel/Spinner").transform;
+			float turned = spinner.localRotation.eulerAngles.z;
+			play.Frames(15);
+			Assert.Equal(1.5f, spinner.localRotation.eulerAngles.z - turned, 2);
+			play.Frames(20);
+			Assert.False(spinner.gameObject.activeInHierarchy);
+
+			play.Restart();
+			play.Do("click Canvas/ContinueButton");
+			play.Frames(45);
+			Assert.True(play.Find("Canvas/LoadPanel/Spinner").activeInHierarchy);
+			play.Frames(60);
+			Assert.False(play.Find("Canvas/LoadPanel").activeSelf);
 		}
 
 		[Fact]
@@ -237,7 +316,7 @@ namespace Game.Tests
 			AudioPerformer[] voices = UnityEngine.Object.FindObjectsOfType<AudioPerformer>();
 			Assert.Contains(voices, v => v.name.StartsWith("Building") && v.source.Played.Contains("BuildingPlaced"));
 			Assert.DoesNotContain(voices, v => v.name.StartsWith("Chook") && v.source.Played.Count > 0);
-			AudioSource music = Get<AudioSource>("AudioManager/Music"), ui = Get<AudioSource>("AudioManager/UI"), ambient = Get<AudioSource>("AudioManager/Ambient");
+			AudioSource music = play.Get<AudioSource>("AudioManager/Music"), ui = play.Get<AudioSource>("AudioManager/UI"), ambient = play.Get<AudioSource>("AudioManager/Ambient");
 			Assert.Equal(new[] { "FarmTheme" }, music.Played);
 			Assert.True(music.loop);
 			Assert.Equal(0.5f, music.volume);
@@ -253,7 +332,7 @@ namespace Game.Tests
 			Assert.Equal(0.4f, PlayerPrefs.GetFloat("SEVol"));
 			play.Do("click Canvas/OptionsPanel/CloseButton");
 
-			WeatherHandler weather = Get<WeatherHandler>("WeatherHandler");
+			WeatherHandler weather = play.Get<WeatherHandler>("WeatherHandler");
 			weather.CurrentForecast = WeatherProperties.Forecast.Raining;
 			play.Frames(1);
 			Assert.Equal("Rain", ambient.Played.Last());
@@ -278,8 +357,10 @@ namespace Game.Tests
 				play.Do("click Incubator(Clone)/EggReady/TapButton");
 			}
 			play.Frames(30);
-			Assert.Contains(Get<AudioManager>("AudioManager").ChookTransforms, t => t.GetComponent<ChickenAI>() != null);
+			Assert.Contains(play.Get<AudioManager>("AudioManager").ChookTransforms, t => t.GetComponent<ChickenAI>() != null);
 			Assert.Contains(voices, v => v.name.StartsWith("Chook") && v.source.Played.Any(clip => clip.StartsWith("Cluck")));
+			AnimationTriggers triggers = UnityEngine.Object.FindObjectsOfType<AnimationTriggers>().First();
+			Assert.Same(triggers.GetComponent<ChickenAI>(), typeof(AnimationTriggers).GetField("myAI", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(triggers));
 		}
 	}
 }

@@ -49,10 +49,48 @@ namespace Game.Tests
 			}
 		}
 
+		public T Get<T>(string path) where T : Component
+		{
+			return Find(path).GetComponent<T>();
+		}
+
+		/// <summary>New Game from the menu.</summary>
+		public void NewFarm()
+		{
+			Do("click Canvas/NewGameButton");
+			Frames(5);
+		}
+
+		/// <summary>Presses each tutorial popup till none is left.</summary>
+		public void FinishTutorial()
+		{
+			while (Find("Canvas/TutorialPopup").activeSelf)
+			{
+				Do("click Canvas/TutorialPopup");
+			}
+		}
+
+		/// <summary>Frames of a second each.</summary>
+		public static void Seconds(int seconds)
+		{
+			for (int i = 0; i < seconds; i++)
+			{
+				EngineLoop.Step(1f);
+			}
+		}
+
+		// The game joins the folder and the file name with a backslash.
+		public string SaveFile(int number)
+		{
+			return DataPath + "\\" + (number == 1 ? "" : "Second") + "SaveData" + Environment.UserName + ".xml";
+		}
+
 		public void Dispose()
 		{
 			EngineLoop.Reset();
 			Directory.Delete(DataPath, true);
+			File.Delete(SaveFile(1));
+			File.Delete(SaveFile(2));
 		}
 	}
 }

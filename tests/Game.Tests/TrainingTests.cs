@@ -31,12 +31,8 @@ namespace Game.Tests
 		/// cash and a rainy night; then, once it may save, its training centre button.</summary>
 		void EnterTrainingCentre(int moreCash, params string[] chickens)
 		{
-			play.Do("click Canvas/NewGameButton");
-			play.Frames(5);
-			while (play.Find("Canvas/TutorialPopup").activeSelf)
-			{
-				play.Do("click Canvas/TutorialPopup");
-			}
+			play.NewFarm();
+			play.FinishTutorial();
 			for (int i = 0; i < chickens.Length; i++)
 			{
 				Chicken hen = ChickenHandler.instance.Chickens[i] = new Chicken(chickens[i], i, 0, Chicken.ChickenRarity.Normal, 1, 1, 0, 1f);
@@ -46,17 +42,9 @@ namespace Game.Tests
 			}
 			GameController.instance.AddCash(moreCash);
 			WeatherHandler.instance.LoadWeather(1, WeatherProperties.Forecast.Raining);
-			Seconds(9);
+			Play.Seconds(9);
 			play.Do("click Canvas/TrainingCentreButton");
 			play.Frames(50);
-		}
-
-		static void Seconds(int seconds)
-		{
-			for (int i = 0; i < seconds; i++)
-			{
-				EngineLoop.Step(1f);
-			}
 		}
 
 		/// <summary>Unlocks racer slot i, puts the first chicken of the list in it and waits for the centre's autosave
@@ -69,7 +57,7 @@ namespace Game.Tests
 			play.Do("click " + Chickens + "ChickenGrid/TCChickenEntry(Clone)");
 			play.Do("click " + Chickens + "ChickenSelectedPanel/SelectRacerButtonText");
 			play.Do("tap 420 540");
-			Seconds(5);
+			Play.Seconds(5);
 		}
 
 		/// <summary>Picks a race of the shown tier and fills its slots with racers 0, 1...</summary>
@@ -234,7 +222,7 @@ namespace Game.Tests
 			play.Do("click " + Training + "StartButton");
 			play.Frames(70);
 			play.Do("click TCCanvas/ExperiencePanel/CloseButton");
-			Seconds(2);
+			Play.Seconds(2);
 			play.Do("tap 1230 540");
 			ChooseRace(0, 1);
 			// This seed lays a crate, then a hurdle, in Henny's lane.
@@ -328,7 +316,7 @@ namespace Game.Tests
 			Assert.Equal(Scenes.Farm, SceneManager.GetSceneAt(0).name);
 			Assert.Contains("Canvas/Counters/Cash: $500", play.Do("screen"));
 
-			Seconds(9);
+			Play.Seconds(9);
 			play.Do("click Canvas/TrainingCentreButton");
 			play.Frames(50);
 			Assert.Equal("Henny", Text(Racers + "Racer0/NameText"));
