@@ -22,7 +22,13 @@ public class GroupLeaveFarm : LeaveFarm
 	public override void TickState(ChickenAI ai)
 	{
 		base.TickState(ai);
-		if (ai.CurrentInteractionPoint == null && !ai.MyGroup.isLeader)
+		// A member holding its gate point walks straight out, no longer held back by the group.
+		if (ai.CurrentInteractionPoint != null)
+		{
+			ai.ToggleSteeringBehaviour("Cohesion", false);
+			ai.ToggleSteeringBehaviour("Allignment", false);
+		}
+		else if (!ai.MyGroup.isLeader)
 		{
 			ai.UpdateFollowPosition();
 		}
