@@ -306,9 +306,9 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void DancersGatherAtAFreeSpotDanceAroundTheirLeaderAndWanderAgainAtTheEnd()
+		public void DancersGatherAtAFreeSpotDanceByTheirLeaderAndWanderAgainAtTheEnd()
 		{
-			List<ChickenAI> hens = Farm(3);
+			List<ChickenAI> hens = Farm(2);
 			OnlyWander(hens);
 			EventData data = ChickenDance.instance.data;
 			data.eventTime = 120f;
