@@ -265,11 +265,12 @@ namespace Game.Tests
 			Assert.False(Grid.instance.NodeFromWorldPoint(coop.transform.position).walkable);
 			Assert.True(Grid.instance.NodeFromWorldPoint(Vector3.zero).walkable);
 
-			Action(hen, "Drink").forceAction = true;
-			Assert.True(Until(() => hen.currentState == "Drink" && hen.Movement.HasPath(), 20f));
+			OnlyWander(new[] { hen });
+			hen.ChangeState("Drink");
+			Assert.True(Until(() => hen.currentState == "Drink" && hen.Movement.HasPath(), 20f), Seen(new[] { hen }));
 			Assert.True(hen.Movement.aStar.CurrentPath.lookPoints.Length > 1);
 			Assert.True(PathRequestManager.instance.pathsCompleted > 0);
-			Assert.True(Until(() => hen.AtWantedLocation(), 40f));
+			Assert.True(Until(() => hen.AtWantedLocation(), 40f), Seen(new[] { hen }));
 		}
 
 		[Fact]
