@@ -86,7 +86,7 @@ namespace Host
 					case "quit":
 						return false;
 					case "wait":
-						EngineLoop.RunFor(Number(rest), true);
+						EngineLoop.RunFor(Number(rest));
 						break;
 					case "click":
 						output.WriteLine(Click(Require(rest)));

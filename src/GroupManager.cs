@@ -75,7 +75,7 @@ public class GroupManager : MonoBehaviour
 			int count = 0;
 			foreach (Collider other in Physics.OverlapSphere(trigger.transform.position, trigger.radius, blockingLayers))
 			{
-				if (body == null || !Physics.GetIgnoreCollision(body, other))
+				if (!Physics.GetIgnoreCollision(body, other))
 					count++;
 			}
 			return count;

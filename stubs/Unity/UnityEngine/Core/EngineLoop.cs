@@ -132,20 +132,13 @@ namespace UnityEngine
             Input.EndFrame();
         }
 
-        // Frames for that long: of FrameTime, or in step with the clock when realTime.
-        public static void RunFor(float seconds, bool realTime)
+        // Frames in step with the clock for that long.
+        public static void RunFor(float seconds)
         {
             Stopwatch clock = Stopwatch.StartNew();
-            for (double done = 0; done < seconds && !QuitRequested; done = realTime ? clock.Elapsed.TotalSeconds : done + FrameTime)
+            while (clock.Elapsed.TotalSeconds < seconds && !QuitRequested)
             {
-                if (realTime)
-                {
-                    StepInRealTime();
-                }
-                else
-                {
-                    Step(FrameTime);
-                }
+                StepInRealTime();
             }
         }
 
