@@ -117,7 +117,8 @@ namespace Host
 			pest.layer = 10;
 			pest.tag = "Pest";
 			scene.Add<Rigidbody>(path);
-			scene.Add<SphereCollider>(path).radius = 0.4f;
+			// Small enough to fly clear over the farm's walls (1.1 high) at its height of 1.5.
+			scene.Add<SphereCollider>(path).radius = 0.3f;
 			scene.Add<AIStats>(path);
 			Animator animator = scene.Add<Animator>(path);
 			animator.AddState("Death", "Death", "OnDeath", 1f);

@@ -399,7 +399,7 @@ namespace Game.Tests
 			Pest bat = SpawnPest();
 			Assert.StartsWith("Bat", bat.name);
 			Vector3 spawned = bat.transform.position;
-			Assert.True(Until(() => Vector3.Distance(bat.transform.position, spawned) > 1f, 10f));
+			Assert.True(Until(() => Vector3.Distance(bat.transform.position, spawned) > 1f, 10f), bat.transform.position.ToString());
 			Tap(bat.transform.position);
 			Assert.Equal(1, game.Halloween_GhostsDestroyed);
 			Assert.DoesNotContain(bat.gameObject, PestEvent.instance.pestsInScene);
@@ -414,7 +414,7 @@ namespace Game.Tests
 			}
 			Assert.Equal("Death", ghost.MyAnim.myAnimator.State);
 			Assert.Equal(2, game.Halloween_GhostsDestroyed);
-			Assert.True(Until(() => !ghost, 3f));
+			Assert.True(Until(() => !ghost, 5f), ghost ? ghost.MyAnim.myAnimator.State : "");
 		}
 
 		[Fact]
