@@ -124,7 +124,7 @@ namespace Host
 					case "press":
 						foreach (IPointerDownHandler handler in Handlers<IPointerDownHandler>(Require(rest)))
 						{
-							handler.OnPointerDown(new PointerEventData(EventSystem.current));
+							handler.OnPointerDown(PointerOn(Require(rest)));
 						}
 						output.WriteLine("pressed " + rest);
 						EngineLoop.Step();
@@ -132,7 +132,7 @@ namespace Host
 					case "release":
 						foreach (IPointerUpHandler handler in Handlers<IPointerUpHandler>(Require(rest)))
 						{
-							handler.OnPointerUp(new PointerEventData(EventSystem.current));
+							handler.OnPointerUp(PointerOn(Require(rest)));
 						}
 						output.WriteLine("released " + rest);
 						EngineLoop.Step();
@@ -161,7 +161,12 @@ namespace Host
 						break;
 				}
 			}
-			catch (Exception e) when (e is ArgumentException || e is FormatException || e is IndexOutOfRangeException || e is NullReferenceException || e is InvalidOperationException)
+			catch (TargetInvocationException e)
+			{
+				// A called method that throws is logged, as the editor logs it, and play goes on.
+				output.WriteLine("error: " + e.InnerException);
+			}
+			catch (Exception e) when (e is InvalidCastException || e is ArgumentException || e is FormatException || e is IndexOutOfRangeException || e is NullReferenceException || e is InvalidOperationException)
 			{
 				output.WriteLine("error: " + e.Message);
 			}
@@ -179,6 +184,17 @@ namespace Host
 			return go.GetComponents<T>().Where(h => !(h is Behaviour b) || b.isActiveAndEnabled);
 		}
 
+		/// <summary>A pointer on the object's screen point: a UI object's place on its screen-sized canvas, another
+		/// object's through the main camera.</summary>
+		static PointerEventData PointerOn(GameObject go)
+		{
+			Transform root = go.transform.root;
+			Vector2 point = root is RectTransform || root.GetComponent<Canvas>() != null || Camera.main == null
+				? new Vector2(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f) + (Vector2)(go.transform.position - root.position)
+				: (Vector2)Camera.main.WorldToScreenPoint(go.transform.position);
+			return new PointerEventData(EventSystem.current) { position = point, pressPosition = point };
+		}
+
 		/// <summary>Presses an object as a pointer would: its pointer handlers, then a Button's onClick.</summary>
 		public static string Click(GameObject go)
 		{
@@ -187,7 +203,7 @@ namespace Host
 				return go.name + " is not shown";
 			}
 			string result = go.GetComponents<Behaviour>().Any(b => !b.enabled && (b is IPointerDownHandler || b is IPointerClickHandler)) ? go.name + " is not enabled" : "clicked " + go.name;
-			PointerEventData data = new PointerEventData(EventSystem.current);
+			PointerEventData data = PointerOn(go);
 			foreach (IPointerDownHandler handler in Handlers<IPointerDownHandler>(go))
 			{
 				handler.OnPointerDown(data);
@@ -292,6 +308,18 @@ namespace Host
 			{
 				return text;
 			}
+			if (typeof(UnityEngine.Object).IsAssignableFrom(type))
+			{
+				// The loaded object of that name or path (its component of that type), or else the asset of that name.
+				GameObject go = Find(text);
+				UnityEngine.Object found = type == typeof(GameObject) ? go : (go != null && typeof(Component).IsAssignableFrom(type) ? go.GetComponent(type)
+					: Resources.FindObjectsOfTypeAll<UnityEngine.Object>().FirstOrDefault(o => type.IsInstanceOfType(o) && o.name == text));
+				if (found == null)
+				{
+					throw new ArgumentException("no " + type.Name + " " + text);
+				}
+				return found;
+			}
 			return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
 		}
 
@@ -331,7 +359,7 @@ namespace Host
 			return Roots().Where(r => r.activeInHierarchy).SelectMany(r => r.GetComponentsInChildren<Transform>(false)).Select(t => t.gameObject);
 		}
 
-		/// <summary>What a player sees: loaded scenes, texts, open panels, buttons, toggles and sliders.</summary>
+		/// <summary>What a player sees: loaded scenes, texts (those OnGUI draws too), open panels, buttons, toggles and sliders.</summary>
 		public static string Screen()
 		{
 			StringBuilder text = new StringBuilder();
@@ -341,6 +369,10 @@ namespace Host
 				scenes.Add(SceneManager.GetSceneAt(i).name);
 			}
 			text.AppendLine("scenes: " + string.Join(", ", scenes));
+			foreach (string label in GUI.Labels)
+			{
+				text.AppendLine("gui    " + label.Replace("\n", " | "));
+			}
 			List<GameObject> shown = Shown().ToList();
 			foreach (GameObject go in shown)
 			{

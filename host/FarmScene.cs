@@ -427,7 +427,15 @@ namespace Host
 			panel.costText = FarmText(scene, "Canvas/UpgradePanel/UpgradeButton/Cost");
 			panel.panelButton = scene.Add<InfoPanelButton>("Canvas/UpgradePanel/UpgradeButton");
 			scene.Button("Canvas/UpgradePanel/CloseButton", panel.HidePanel);
-			// The stat holders and texts are the panel's own placeholders (Canvas/UpgradePanel/foodHolder...).
+			// Each stat text sits inside its holder, so that hiding a holder hides its text.
+			string[] holders = { "currChickenHolder", "maxChickenHolder", "foodHolder", "waterHolder", "happinessHolder", "incubatorSpeedHolder", "eggStorageHolder", "eggQualityHolder", "levelMaxChickenHolder", "levelFoodHolder", "levelWaterHolder", "levelHappinessHolder", "levelIncubatorSpeedHolder", "levelEggStorageHolder", "levelEggQualityHolder" };
+			string[] texts = { "currChickensText", "maxChickensCurrText", "foodCurrText", "waterCurrText", "happinessCurrText", "incubatorSpeedCurText", "eggStorageCurrText", "eggQualityCurrText", "maxChickensToText", "foodToText", "waterToText", "happinessToText", "incubatorSpeedToText", "eggStorageToText", "eggQualityToText" };
+			for (int i = 0; i < holders.Length; i++)
+			{
+				string holder = "Canvas/UpgradePanel/" + holders[i];
+				typeof(InfoPanelInterface).GetField(holders[i]).SetValue(panel, scene.Object(holder));
+				typeof(InfoPanelInterface).GetField(texts[i]).SetValue(panel, FarmText(scene, holder + "/" + texts[i]));
+			}
 			ChickenInfoPopup popup = scene.Add<ChickenInfoPopup>("Canvas/ChickenInfoPopup");
 			popup.MainCamera = camera;
 			popup.CanvasRect = canvas;

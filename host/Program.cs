@@ -13,6 +13,8 @@ namespace Host
 		{
 			Scenes.Register();
 			EngineLoop.LoadFirstScene(args.Length > 0 ? int.Parse(args[0]) : 0);
+			// The first command is taken once a frame has run (Start done).
+			EngineLoop.Step();
 			BlockingCollection<string> lines = new BlockingCollection<string>();
 			Thread reader = new Thread(() =>
 			{

@@ -29,6 +29,9 @@ namespace Host
 		/// <summary>Templates that the game instantiates: kept inactive, never activated.</summary>
 		readonly List<GameObject> prefabs = new List<GameObject>();
 
+		/// <summary>Fields given null in the data: left empty, as an unassigned slot in a scene is.</summary>
+		readonly HashSet<(object, FieldInfo)> unassigned = new HashSet<(object, FieldInfo)>();
+
 		public static string AssetsPath
 		{
 			get
@@ -181,6 +184,10 @@ namespace Host
 				{
 					throw new InvalidDataException(target.GetType().Name + " has no field " + property.Name);
 				}
+				if (property.Value.ValueKind == JsonValueKind.Null)
+				{
+					unassigned.Add((target, field));
+				}
 				field.SetValue(target, Convert(property.Value, field.FieldType, field.GetValue(target)));
 			}
 		}
@@ -309,7 +316,7 @@ namespace Host
 					{
 						continue;
 					}
-					if (field.GetValue(component) as UnityEngine.Object != null)
+					if (field.GetValue(component) as UnityEngine.Object != null || unassigned.Contains((component, field)))
 					{
 						continue;
 					}

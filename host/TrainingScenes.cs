@@ -57,6 +57,9 @@ namespace Host
 				building.gameObject.layer = BuildingsLayer;
 				building.transform.position = new Vector3(5f * i - 10f, 0f, 0f);
 				scene.Add<BoxCollider>("TCBuildings/" + buildings[i]).size = new Vector3(2f, 2f, 2f);
+				// Its label: a display canvas with a text, as GrabVars finds them.
+				building.DisplayCanvasTransform = scene.Add<Canvas>("TCBuildings/" + buildings[i] + "/DisplayCanvas").transform;
+				building.DisplayText = scene.Add<TextMeshProUGUI>("TCBuildings/" + buildings[i] + "/DisplayCanvas/Text");
 			}
 			scene.Add<SaveLoadHandlerTrainingCenter>("TCSaveLoadHandler");
 			scene.Add<WeatherHandler>("TCWeather");

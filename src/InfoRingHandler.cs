@@ -48,6 +48,21 @@ public class InfoRingHandler : MonoBehaviour
         CurrentTarget = building.transform;
         QuickInfoText.text = SelectedBuilding.PublicFacingName;
 
+        // In construction mode the building tapped becomes the one being edited; another one still
+        // being edited is placed first, as leaving the mode places it.
+        ConstructionHandler construction = ConstructionHandler.instance;
+        if (construction.InConstructionMode && !(construction.IsConstructing && construction.CurrentBuildingObj == building.gameObject))
+        {
+            if (construction.IsConstructing)
+            {
+                if (construction.FromShop)
+                    construction.StopBuilding(true);
+                else
+                    construction.StopBuildingEdit();
+            }
+            construction.StartBuildingEdit(building, SelectedBuilding, EditHolder);
+        }
+
         // An open egg shop stays with the selection only while it is an incubator.
         if (uIHandler.EggShopOpen)
         {

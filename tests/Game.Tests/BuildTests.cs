@@ -260,32 +260,54 @@ namespace Game.Tests
 		[Fact]
 		public void ConstructionModeMovesAPlacedBuildingAndDeletesOneForHalfItsPrice()
 		{
-			NewFarm("SmallCoop", "Feeder");
+			NewFarm("SmallCoop", "Feeder", "Feeder");
 			play.Do("click Canvas/ShopButton");
-			TapOn("SmallCoop(Clone)");
+			// With nothing selected the mode opens on its camera; the building tapped then is the one edited.
 			play.Do("click Canvas/ConstructionModeButton");
 			Assert.True(Shown("Canvas/ConstructionModeTitle"));
+			Assert.True(Game.usingConstructionCam);
+			GameObject coop = play.Find("SmallCoop(Clone)");
+			TapOn(coop);
+			Assert.Same(coop, Construction.CurrentBuildingObj);
 			Assert.True(Shown("Canvas/InfoRing/Ring/Edit"));
 			Assert.False(Shown("Canvas/InfoRing/Ring/Buttons"));
-			GameObject coop = play.Find("SmallCoop(Clone)");
 			Vector3 before = coop.transform.position;
 			play.Do("drag " + ScreenPoint(before) + " 960 300");
 			play.Do("wait 0.3");
-			play.Do("click Canvas/ConstructionModeButton");
-			Assert.False(Shown("Canvas/ConstructionModeTitle"));
+
+			// Tapping another building places the coop and edits that one; its Move button drags it with the finger.
+			GameObject feeder = play.Find("Feeder(Clone)");
+			TapOn(feeder);
 			Assert.True(Vector3.Distance(before, coop.transform.position) > 2f);
 			Assert.Equal(coop.transform.position, Game.Buildings[0].buildingPosition.Value());
+			Assert.Same(feeder, Construction.CurrentBuildingObj);
+			Vector3 from = feeder.transform.position;
+			Vector3 finger = Camera.main.WorldToScreenPoint(from);
+			play.Do("press Canvas/InfoRing/Ring/Edit/MoveButton");
+			play.Do(FormattableString.Invariant($"drag {finger.x} {finger.y} {finger.x + 40} {finger.y}"));
+			play.Do("release Canvas/InfoRing/Ring/Edit/MoveButton");
+			Assert.InRange(Vector3.Distance(from, feeder.transform.position), 0.1f, 1.5f);
+			play.Do("click Canvas/ConstructionModeButton");
+			Assert.False(Shown("Canvas/ConstructionModeTitle"));
 
-			TapOn("Feeder(Clone)");
+			TapOn(feeder);
 			play.Do("click Canvas/ConstructionModeButton");
 			play.Do("click Canvas/InfoRing/Ring/Edit/DeleteButton");
 			Assert.Equal("Delete Building", Warning());
-			Assert.NotNull(play.Find("Feeder(Clone)"));
+			Assert.True(feeder != null);
 			play.Do("click Canvas/InfoRing/Ring/Edit/DeleteButton");
-			Assert.Null(play.Find("Feeder(Clone)"));
-			Assert.Equal(1000 - 250 - 150 + 75, Game.CurrentCash);
+			Assert.True(feeder == null);
+			Assert.Equal(1000 - 250 - 150 - 188 + 94, Game.CurrentCash);
 			Assert.Equal(-1, Game.Buildings[1].ID);
-			Assert.Equal("$150", Text("Canvas/ShopPanel/Production/Feeder/Cost"));
+			Assert.Equal("$188", Text("Canvas/ShopPanel/Production/Feeder/Cost"));
+
+			// Still in the mode, the other feeder tapped is the one deleted (the first tap after a delete is let go).
+			TapOn("Feeder(Clone)");
+			TapOn("Feeder(Clone)");
+			play.Do("click Canvas/InfoRing/Ring/Edit/DeleteButton");
+			Assert.Equal("Delete Building", Warning());
+			play.Do("click Canvas/InfoRing/Ring/Edit/DeleteButton");
+			Assert.Equal(1000 - 250 - 150 - 188 + 94 + 75, Game.CurrentCash);
 		}
 
 		[Fact]
@@ -296,6 +318,7 @@ namespace Game.Tests
 			TapOn("SmallCoop(Clone)");
 			play.Do("click Canvas/InfoRing/Ring/Buttons/UpgradeButton");
 			Assert.Equal("$225", Text("Canvas/UpgradePanel/UpgradeButton/Cost"));
+			Assert.Contains("text   Canvas/UpgradePanel/maxChickenHolder/maxChickensCurrText: 4", play.Do("screen"));
 			play.Do("click Canvas/UpgradePanel/UpgradeButton");
 			Assert.Equal(225, Game.CurrentCash);
 			Assert.Equal("LVL.2", Text("Canvas/UpgradePanel/Level"));
@@ -311,6 +334,7 @@ namespace Game.Tests
 			play.Do("call GameController:GameController.AddCash 200");
 			TapOn("Incubator(Clone)");
 			Assert.Equal("LVL.0", Text("Canvas/UpgradePanel/Level"));
+			Assert.DoesNotContain("maxChickensCurrText", play.Do("screen"));
 			Assert.Equal("$200", Text("Canvas/UpgradePanel/UpgradeButton/Cost"));
 			play.Do("click Canvas/UpgradePanel/UpgradeButton");
 			Assert.Equal(0, Game.CurrentCash);

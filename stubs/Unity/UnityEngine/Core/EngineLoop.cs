@@ -125,6 +125,7 @@ namespace UnityEngine
                 }
             }
             Broadcast("LateUpdate");
+            GUI.Labels.Clear();
             Broadcast("OnGUI");
             RunCoroutines(true);
             RunDestroys();

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.GUI, GUIStyle and TextAnchor (Unity engine, immediate-mode GUI): nothing is drawn; GUI
-// keeps the text of the last label drawn.
+// keeps the texts of the labels drawn in the last frame.
 
 namespace UnityEngine
 {
@@ -22,11 +22,12 @@ namespace UnityEngine
 
     public static class GUI
     {
-        public static string LastLabel;
+        /// <summary>The labels drawn in the last frame's OnGUI; the frame loop empties it before OnGUI.</summary>
+        public static readonly System.Collections.Generic.List<string> Labels = new System.Collections.Generic.List<string>();
 
         public static void Label(Rect position, string text, GUIStyle style)
         {
-            LastLabel = text;
+            Labels.Add(text);
         }
     }
 }
