@@ -865,11 +865,16 @@ public class AlertManager : MonoBehaviour
     public void LoadAlerts(UserData data)
     {
         // Lists are emptied first because ActivateAlert only appends; loading twice without this
-        // would duplicate entries and inflate the side counters.
+        // would duplicate entries and inflate the side counters. The alerts raised before the load
+        // are no longer active, so they can be raised again.
         CurrentAlerts.Clear();
         ImportantAlerts.Clear();
         TipsAlerts.Clear();
         InfoAlerts.Clear();
+        for (int a = 0; a < AllPotentialAlerts.Length; a++)
+        {
+            AllPotentialAlerts[a].AlertActive = false;
+        }
 
         // The loaded array replaces AlertSaves outright, and ActivateAlert writes back into it by
         // index, so the loaded array needs one entry per AllPotentialAlerts slot in the same

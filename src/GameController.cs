@@ -1654,6 +1654,9 @@ public class GameController : MonoBehaviour
         Halloween_GhostsDestroyed = data.iUser.halloween_GhostsDestroyed;
 
         SetLerpedCashToCash();
+        LerpedCash = FromLerpedCash = CurrentCash;
+        CashString = FormatNumber(CurrentCash);
+        uiHandler.UpdateCashUI(CashString);
 
         farmBoundsHandler.CurrentFarmLevel = data.iUser.farmBoundsLevel;
         farmBoundsHandler.UpdateFarmBounds(true);

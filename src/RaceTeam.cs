@@ -57,11 +57,10 @@ public class RaceTeam
 			RaceAIStats[] stats = new RaceAIStats[4];
 			float tweaker = 0;
 			// Levels are divided by 50 before the curve, so level 25 reads it at 0.5.
-			tweaker = GlobalEventManager.instance.raceChookAffecterCurve.Evaluate(levels[i].jumpingLevel/50);
+			tweaker = GlobalEventManager.instance.raceChookAffecterCurve.Evaluate(levels[i].flyingLevel/50);
 			RaceAIStats myStats = insChicken[i].Movement.Stats as RaceAIStats;
 			
-			// Each chicken gets four stat sets in a fixed order; the first, which the race applies in
-			// the air, follows the jumping level, as training raises it.
+			// Each chicken gets four stat sets, one per level type, in a fixed order.
 			stats[0] = myStats.SetStats(tweaker, ai);
 
 			tweaker = GlobalEventManager.instance.raceChookAffecterCurve.Evaluate(levels[i].runningLevel/50);

@@ -507,6 +507,17 @@ public class TutorialHandler : MonoBehaviour {
             SectionsStorage[i].completedSection = data[i].completedSection;
             SectionsStorage[i].reachedStep = data[i].reachedStep;
         }
+
+        // A tutorial quit part-way resumes at the step it reached: the first section of a chain
+        // that is not completed is the one that was playing.
+        foreach (TutorialSection first in Sections) {
+            for (TutorialSection section = first; section != null; section = section.HasConnectedSection ? section.NextConnectedSection : null) {
+                if (!SectionsStorage[section.SectionID].completedSection) {
+                    ResumeSection(section, SectionsStorage[section.SectionID].reachedStep);
+                    return;
+                }
+            }
+        }
     }
 
     [Button]

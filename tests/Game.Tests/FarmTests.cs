@@ -78,7 +78,16 @@ namespace Game.Tests
 			Play.Seconds(9);
 			play.Do("call SaveLoadHandler:SaveLoadHandler.Save");
 
-			Continue();
+			// The loaded cash shows as soon as the save is loaded, with no count from $0.
+			play.Restart();
+			play.Do("click Canvas/ContinueButton");
+			GameController loaded = play.Get<GameController>("GameController");
+			for (int i = 0; i < 60 && !loaded.finishedLoading; i++)
+			{
+				play.Frames(1);
+			}
+			Assert.Contains("text   Canvas/Counters/Cash: $850", Screen());
+			play.Frames(90);
 			screen = Screen();
 			Assert.Contains("text   Canvas/Counters/Cash: $850", screen);
 			Assert.Contains("text   Canvas/Counters/Food: 10", screen);

@@ -259,7 +259,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ConnectedSectionsStartAtTheirFirstStepAndAQuitTutorialIsNotReplayed()
+		public void ConnectedSectionsStartAtTheirFirstStepAndAQuitTutorialResumesAtItsStep()
 		{
 			play.NewFarm();
 			TutorialHandler tutorial = play.Get<TutorialHandler>("TutorialHandler");
@@ -283,7 +283,8 @@ namespace Game.Tests
 			Assert.False(game.zoomingUnlocked);
 
 			// With no egg in an incubator the hatch step passes by itself.
-			for (int i = 0; i < 4; i++)
+			play.Do("click Canvas/ShopButton");
+			for (int i = 0; i < 3; i++)
 			{
 				play.Do("click Canvas/TutorialPopup");
 			}
@@ -293,7 +294,11 @@ namespace Game.Tests
 			Assert.Contains("Description: Drag with one finger to look around.", Screen());
 			Assert.True(game.panningUnlocked && game.zoomingUnlocked && game.rotatingUnlocked);
 
-			// Quit after the auto-save: the tutorial is not played again.
+			play.Do("drag 960 540 700 540");
+			Assert.Contains("Description: Pinch with two fingers to zoom.", Screen());
+
+			// Quit after the auto-save: Continue resumes the tutorial at the step it reached, not from its start;
+			// once it is done the loaded farm's alerts rise.
 			for (int i = 0; i < 61; i++)
 			{
 				EngineLoop.Step(1f);
@@ -301,9 +306,16 @@ namespace Game.Tests
 			play.Restart();
 			play.Do("click Canvas/ContinueButton");
 			play.Frames(60);
+			Assert.True(play.Get<TutorialHandler>("TutorialHandler").InTutorial);
+			Assert.Contains("Description: Pinch with two fingers to zoom.", Screen());
+			Assert.Contains("button Canvas/MissionsButton (not interactable)", Screen());
+			SkipTutorial();
+			play.Frames(2);
 			Assert.False(play.Get<TutorialHandler>("TutorialHandler").InTutorial);
 			Assert.True(GameController.instance.rotatingUnlocked);
-			Assert.Contains("button Canvas/MissionsButton\n", Screen().Replace("\r", ""));
+			string screen = Screen();
+			Assert.Contains("button Canvas/MissionsButton\n", screen.Replace("\r", ""));
+			Assert.Contains("text   Canvas/Alerts/Important/Amount: 2", screen);
 			Assert.NotNull(play.Find("SmallCoop(Clone)"));
 		}
 	}

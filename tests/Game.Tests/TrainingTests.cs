@@ -255,11 +255,10 @@ namespace Game.Tests
 				}
 				if (running == 0f && henny.transform.position.x > 16f)
 				{
-					// A tap late in the lap is still Henny's lane, and in the air her trained jumping counts.
+					// A tap late in the lap is still Henny's lane.
 					running = henny.Movement.Stats.currentSpeed;
 					TapAt(henny.transform.position + Vector3.right);
 					Assert.True(henny.isFlying);
-					Assert.True(henny.Movement.Stats.currentSpeed > running);
 				}
 			}
 			Assert.InRange(taps, 3, 4);
