@@ -15,7 +15,8 @@ namespace Host
 			EngineLoop.RegisterScene(AIScene, 20, SetUpAIScene);
 		}
 
-		/// <summary>Scene 20. The fox waits, hidden, in its den outside the farm gate (FoxAttack shows it).</summary>
+		/// <summary>Scene 20. The fox waits, hidden, in its den outside the farm gate (each raid of FoxAttack sends a
+		/// copy of it).</summary>
 		public static void SetUpAIScene()
 		{
 			SceneBuilder scene = new SceneBuilder();
@@ -132,11 +133,12 @@ namespace Host
 		}
 
 		/// <summary>The fox, hidden in its den: tagged Fox, as is its attack hitbox, which the attack clip's events
-		/// show and hide. A tap on it goes to the event director, as the fox's pointer handler would.</summary>
+		/// show and hide. A tap on it goes to the event director, as the fox's pointer handler would. The den is past
+		/// the south wall of the largest farm level (at z -25), so at every level the fox comes in through the gate.</summary>
 		static GameObject MakeFox(SceneBuilder scene)
 		{
 			const string path = "FoxDen/Fox";
-			scene.Object("FoxDen").transform.position = new Vector3(0f, 0f, -14f);
+			scene.Object("FoxDen").transform.position = new Vector3(0f, 0f, -27f);
 			GameObject fox = scene.Hidden(path);
 			fox.tag = "Fox";
 			scene.Add<Rigidbody>(path);
@@ -160,8 +162,14 @@ namespace Host
 			scene.Add<MeshRenderer>(path + "/Body");
 			scene.Add<FoxAttacking>(path + "/Steering/FoxAttacking");
 			scene.Add<Arrive>(path + "/Steering/Arrive");
-			scene.Button(path, () => GlobalEventManager.instance.FoxSelected(script));
+			scene.Button(path, script.Tapped);
 			return fox;
+		}
+
+		/// <summary>A tap on a fox, for the director. Bound to the fox itself, so a copy's tap sends the copy.</summary>
+		static void Tapped(this FoxScript fox)
+		{
+			GlobalEventManager.instance.FoxSelected(fox);
 		}
 
 		/// <summary>A dance-spot finder: a trigger (tagged DanceCol) that counts the buildings it overlaps.</summary>

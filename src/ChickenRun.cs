@@ -35,9 +35,15 @@ public class ChickenRun : ChickenEventBase
     protected override bool StartEvent()
     {
         // Started away from the race scene (the event director's button), the loader loads it and
-        // begins this event again once it is there; with no race chosen yet that is race 0.
+        // begins this event again once it is there; with no race chosen yet that is race 0. The
+        // loader is in the training centre, so away from it the race cannot start.
         if (RaceController.instance == null)
         {
+            if (ChickenRaceLoader.instance == null)
+            {
+                Debug.Log("No race loader: the race starts from the training centre");
+                return false;
+            }
             ChickenRaceLoader.instance.LoadRace(currentRace == null ? 0 : currentRace.raceId, null, currentRace != null && currentRace.isTrainigRace);
             return false;
         }

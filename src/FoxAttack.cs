@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// The fox raid: the scene's fox comes in through the gate and hunts chickens until it leaves
-/// again; the event ends when the fox is back in its den.
+/// The fox raid: a fresh copy of the scene's fox comes in through the gate and hunts chickens
+/// until it leaves again; the event ends when the fox is back in its den.
 /// </summary>
 public class FoxAttack : ChickenEventBase
 {
@@ -23,8 +23,9 @@ public class FoxAttack : ChickenEventBase
         {
             return false;
         }
-        GlobalEventManager.instance.foxInScene.SetActive(true);
-        fox = GlobalEventManager.instance.foxInScene.GetComponent<FoxScript>();
+        // A fox that has left once stays leaving, so each raid has a copy of its own in the den.
+        fox = Object.Instantiate(GlobalEventManager.instance.foxInScene.GetComponent<FoxScript>(), GlobalEventManager.instance.foxInScene.transform.parent);
+        fox.gameObject.SetActive(true);
         fox.BeginMoveToGate();
         taken = 0;
         return base.StartEvent();
@@ -73,10 +74,11 @@ public class FoxAttack : ChickenEventBase
     }
 
     /// <summary>
-    /// Called by the fox once it is back at its den and has switched itself off.
+    /// Called by the fox once it is back at its den and has switched itself off; its copy goes.
     /// </summary>
     public void DisableFox(FoxScript fox)
     {
+        Object.Destroy(fox.gameObject);
         if (!isActive)
         {
             return;

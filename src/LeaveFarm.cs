@@ -33,6 +33,7 @@ public class LeaveFarm : IState
 		// The gate may lie outside the bounds that paths are asked for, so the chicken heads
 		// straight for it until it is close, as ChickenOutOfBounds does.
 		ai.Movement.Stats.slowDownDistance = -1f;
+		ai.Movement.aStar.RemovePath();
 		ai.RequestPath();
 	}
 
@@ -50,6 +51,12 @@ public class LeaveFarm : IState
 		if (ai.AtWantedLocation())
 		{
 			ai.LeftFarm();
+		}
+		// A path request too soon after the last one is dropped, so it is asked again while the
+		// chicken has no path (her old one went when she booked the gate).
+		else if (!ai.Movement.HasPath())
+		{
+			ai.RequestPath();
 		}
 	}
 

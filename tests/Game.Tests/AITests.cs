@@ -296,6 +296,11 @@ namespace Game.Tests
 			play.Do("call GlobalEventManager:GlobalEventManager.SpawnPest");
 			Assert.True(PestEvent.instance.IsActive());
 			Assert.Equal(2, events.currentEvents.Count);
+
+			// The race needs the training centre's loader, which the farm has not.
+			play.Do("call GlobalEventManager:GlobalEventManager.DoChookRun");
+			Assert.DoesNotContain(ChickenRun.instance, events.currentEvents);
+			Assert.Equal(2, events.currentEvents.Count);
 		}
 
 		/// <summary>Ends the event by its clock at the next tick.</summary>
@@ -356,10 +361,19 @@ namespace Game.Tests
 		{
 			List<ChickenAI> hens = Farm(3);
 			OnlyWander(hens);
+			// Each hen's last path was asked for a moment ago, too soon for the gate's to be asked at once.
+			foreach (ChickenAI hen in hens)
+			{
+				hen.Movement.GetNewPath();
+			}
+			play.Do("wait 0.3");
 			play.Do("call GlobalEventManager:GlobalEventManager.ChickenGroupLeave");
 			Assert.True(ChickensLeaving.instance.IsActive());
 			List<ChickenAI> leaving = hens.Where(h => !AIManager.activeOnFarm.Contains(h)).ToList();
 			Assert.InRange(leaving.Count, 2, 3);
+			ChickenAI first = leaving.Single(h => h.CurrentInteractionPoint != null);
+			Vector3 gate = first.CurrentInteractionPoint.transform.position;
+			Assert.True(Until(() => !first.gameObject.activeSelf || first.Movement.HasPath() && Vector3.Distance(first.Movement.aStar.CurrentPath.lookPoints.Last(), gate) < 1f, 3f), Seen(leaving));
 			Assert.True(Until(() => !ChickensLeaving.instance.IsActive(), 30f), Seen(hens));
 			Assert.All(leaving, h => Assert.False(h));
 			Assert.Equal(3 - leaving.Count, chickens.Chickens.Count(c => c.isAssigned));
@@ -369,19 +383,32 @@ namespace Game.Tests
 		public void FoxComesThroughTheGateHuntsChickensThatFleeAndATapDrivesItOff()
 		{
 			List<ChickenAI> hens = Farm(3);
+			// Two farm levels up, the gate is further out.
+			play.Do("call FarmBounds:FarmBoundsHandler.UpgradeBounds");
+			play.Do("call FarmBounds:FarmBoundsHandler.UpgradeBounds");
+			Assert.True(Until(() => !FarmBoundsHandler.instance.Expanding, 3f));
 			play.Do("call GlobalEventManager:GlobalEventManager.DoFoxattack");
-			FoxScript fox = GlobalEventManager.instance.foxInScene.GetComponent<FoxScript>();
-			Assert.True(fox.gameObject.activeSelf);
+			FoxScript fox = UnityEngine.Object.FindObjectOfType<FoxScript>();
+			Assert.False(FarmBoundsHandler.instance.CurrentFarmBounds.Contains(fox.transform.position), fox.transform.position.ToString());
 			Assert.True(FoxAttack.instance.IsActive());
 			Assert.True(Until(() => fox.inFarm, 15f));
 			Assert.True(Until(() => hens.Any(h => h && h.Movement.Stats.currentSpeed == 2f), 30f));
 
-			play.Do("click FoxDen/Fox");
+			play.Do("click FoxDen/" + fox.name);
 			Assert.True(Until(() => !FoxAttack.instance.IsActive(), 30f));
-			Assert.False(fox.gameObject.activeSelf);
+			Assert.False(fox);
 			int left = hens.Count(h => h);
 			Assert.Equal(left, AIManager.activeOnFarm.Count);
 			Assert.Equal(left, chickens.Chickens.Count(c => c.isAssigned));
+
+			// The next raid's fox, tapped on its way in, turns back at the gate and goes home.
+			play.Do("call GlobalEventManager:GlobalEventManager.DoFoxattack");
+			Assert.True(FoxAttack.instance.IsActive());
+			fox = UnityEngine.Object.FindObjectOfType<FoxScript>();
+			Assert.True(Until(() => Vector3.Distance(fox.transform.position, fox.transform.parent.position) > 2f, 5f));
+			play.Do("click FoxDen/" + fox.name);
+			Assert.True(FoxAttack.instance.IsActive());
+			Assert.True(Until(() => !FoxAttack.instance.IsActive(), 15f), fox ? fox.transform.position.ToString() : "");
 		}
 
 		/// <summary>The pest that the director's button spawns (the running pest event may have spawned others).</summary>
