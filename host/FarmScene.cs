@@ -20,7 +20,7 @@ namespace Host
 		public const string BorderScene = "FarmBorder";
 
 		// The project's user layers (the game itself uses 13/19 for group triggers, 14 for pumpkins, 15 for flying).
-		public const int GroundLayer = 8, BuildingsLayer = 9, ChickensLayer = 10, UnWalkableLayer = 11, InteractionLayer = 12, PlacementLayer = 16;
+		public const int GroundLayer = 8, BuildingsLayer = 9, ChickensLayer = 10, UnWalkableLayer = 11, InteractionLayer = 12, FlyingLayer = 15, PlacementLayer = 16;
 
 		static readonly string[] LayerNames = { "Ground", "Buildings", "Chickens", "UnWalkable", "Interaction", "ChickenGroup", "Pumpkin", "Flying", "Placement", null, null, "FlyingGroup" };
 
@@ -37,6 +37,11 @@ namespace Host
 				{
 					Physics.IgnoreLayerCollision(PlacementLayer, layer);
 				}
+			}
+			// A flying chicken passes over the buildings (and the race's obstacles), the walls and the other chickens.
+			foreach (int layer in new[] { BuildingsLayer, ChickensLayer, UnWalkableLayer, FlyingLayer })
+			{
+				Physics.IgnoreLayerCollision(FlyingLayer, layer);
 			}
 			EngineLoop.RegisterScene(Farm, 2, SetUpFarm);
 			for (int level = 0; level < 4; level++)
@@ -200,7 +205,19 @@ namespace Host
 				walls.ColliderTransforms[i] = scene.Object(parent + "/Collider" + i).transform;
 				walls.ColliderTransforms[i].localPosition = places[i];
 				walls.ColliderTransforms[i].localScale = i < 2 ? new Vector3(2f * half, 1f, 0.2f) : new Vector3(0.2f, 1f, 2f * half);
-				if (real)
+				if (real && i == 0)
+				{
+					// The south wall leaves the gate's 2 units open (at this length): the gate's own collider closes it.
+					float gate = 1f / half;
+					foreach (float side in new[] { -1f, 1f })
+					{
+						BoxCollider part = walls.ColliderTransforms[i].gameObject.AddComponent<BoxCollider>();
+						part.center = new Vector3(side * (0.25f + gate / 4f), 0.6f, 0f);
+						part.size = new Vector3(0.5f - gate / 2f, 1f, 1f);
+					}
+					walls.ColliderTransforms[i].gameObject.layer = UnWalkableLayer;
+				}
+				else if (real)
 				{
 					scene.Add<BoxCollider>(parent + "/Collider" + i).center = new Vector3(0f, 0.6f, 0f);
 					walls.ColliderTransforms[i].gameObject.layer = UnWalkableLayer;

@@ -214,8 +214,7 @@ namespace Host
 			places.points = new AIInteractionPoint[3];
 			for (int i = 0; i < places.points.Length; i++)
 			{
-				places.points[i] = scene.Add<AIInteractionPoint>("RacePodium/Place" + i);
-				places.points[i].transform.localPosition = new Vector3(2f, 0f, 1.5f * i);
+				places.points[i] = Spot(scene, "RacePodium/Place" + i, new Vector3(2f, 0f, 1.5f * i));
 			}
 			track.Podiums.Add(podium);
 			// The chickens' movement keeps its targets under this object, as in the AI scene.

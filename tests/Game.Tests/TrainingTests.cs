@@ -238,24 +238,31 @@ namespace Game.Tests
 			Assert.True(crate.destructible);
 			play.Do("click RaceCanvas/RaceInfoPanel/OkButton");
 
-			// The race's clock is real time: frames in step with it, and Henny's crate tapped as she nears it.
+			// The race's clock is real time: frames in step with it. Henny (0.25 round) stands before her crate (0.4 either side
+			// of its centre) until taps break it, then before her hurdle (0.1) until a tap makes her jump.
 			ChickenAI henny = Runner(0, 0);
-			float running = 0f;
+			RaceObject hurdle = RaceController.instance.insObjects.First(o => !o.destructible && o.instantiated.transform.position.z == 0f);
+			Vector3 crateAt = crate.instantiated.transform.position, hurdleAt = hurdle.instantiated.transform.position;
+			float running = 0f, last = 0f;
 			string prompts = "";
-			int taps = 0;
+			int taps = 0, still = 0;
 			for (int i = 0; i < 2400 && henny.currentState != "RaceFinished"; i++)
 			{
 				EngineLoop.StepInRealTime();
 				TMP_Text prompt = RaceController.instance.tutChook.GetComponentInChildren<TMP_Text>();
 				prompts += prompt != null && !prompts.Contains(prompt.text) ? prompt.text + "|" : "";
-				if (crate.instantiated && henny.transform.position.x > crate.instantiated.transform.position.x - 2f && i % 6 == 0)
+				float x = henny.transform.position.x;
+				still = Math.Abs(x - last) < 1e-3f ? still + 1 : 0;
+				last = x;
+				Assert.True(crate.instantiated ? x < crateAt.x - 0.64f : running != 0f || x < hurdleAt.x - 0.34f, x.ToString());
+				if (crate.instantiated && x > crateAt.x - 1f && still > 10 && i % 6 == 0)
 				{
-					TapAt(crate.instantiated.transform.position);
+					TapAt(crateAt);
 					taps++;
 				}
-				if (running == 0f && henny.transform.position.x > 16f)
+				if (running == 0f && x > hurdleAt.x - 1f && still > 10)
 				{
-					// A tap late in the lap is still Henny's lane, and in the air her trained jumping counts.
+					// A tap at the hurdle is still Henny's lane, and in the air her trained jumping counts.
 					running = henny.Movement.Stats.currentSpeed;
 					TapAt(henny.transform.position + Vector3.right);
 					Assert.True(henny.isFlying);
@@ -296,12 +303,25 @@ namespace Game.Tests
 			Assert.Equal(2, RacingTrack.instance.teams.Count);
 			ChickenAI henny = Runner(0, 0), penny = Runner(0, 1);
 			Assert.Equal(new[] { "Henny", "Penny", "Blaze", "Comet" }, RacingTrack.instance.names.Select(n => n.text));
-			for (int i = 0; i < 1000 && henny.currentState != "RaceFinished"; i++)
+			// Taps just ahead of Henny break or jump what stands in the lane, and Penny jumps Henny, who stops past the line.
+			int frames = 0;
+			Action frame = () =>
 			{
 				play.Frames(1);
+				if (frames++ % 6 == 0)
+				{
+					TapAt(henny.transform.position + Vector3.right);
+				}
+			};
+			for (int i = 0; i < 1000 && henny.currentState != "RaceFinished"; i++)
+			{
+				frame();
 			}
 			Assert.Equal(20f, penny.transform.position.x, 1);
-			play.Frames(60);
+			for (int i = 0; i < 60; i++)
+			{
+				frame();
+			}
 			Assert.True(penny.transform.position.x > 21f);
 			Assert.Equal("Race", penny.currentState);
 		}

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Physics (Unity engine): queries against the active colliders, and the simulation step that moves
-// Rigidbodies and sends the trigger and collision messages.
+// Rigidbodies, keeps them out of solid colliders and sends the trigger and collision messages.
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
@@ -85,18 +85,18 @@ namespace UnityEngine
             }
         }
 
-        // Moves every non-kinematic body by its velocity, then compares the overlapping pairs with the last step's:
-        // OnTriggerEnter/Stay/Exit when a trigger and a Rigidbody are involved, OnCollisionEnter/Exit between solid
-        // colliders when one side is a non-kinematic body. A collider that is switched off or destroyed leaves
-        // its pairs without an Exit message, as in Unity.
+        // Moves every non-kinematic body by its velocity, held back by the solids in its way (Move), then compares the
+        // overlapping and touching pairs with the last step's: OnTriggerEnter/Stay/Exit when a trigger and a Rigidbody are
+        // involved, OnCollisionEnter/Exit between solid colliders when one side is a non-kinematic body. A collider that
+        // is switched off or destroyed leaves its pairs without an Exit message, as in Unity.
         public static void Simulate(float step)
         {
-            foreach (Rigidbody body in Object.FindObjectsOfType<Rigidbody>())
-            {
-                body.Integrate(step);
-            }
             List<Collider.Shape> shapes = Shapes(~0, QueryTriggerInteraction.Collide, true);
             Dictionary<Pair, Contact> now = new Dictionary<Pair, Contact>();
+            foreach (Rigidbody body in Object.FindObjectsOfType<Rigidbody>())
+            {
+                Move(body, body.Integrate(step), shapes, now);
+            }
             for (int i = 0; i < shapes.Count; i++)
             {
                 for (int j = i + 1; j < shapes.Count; j++)
@@ -133,6 +133,86 @@ namespace UnityEngine
                     Send(c.Key, c.Value.trigger ? "OnTriggerExit" : "OnCollisionExit", c.Value.trigger);
                 }
             }
+        }
+
+        // Moves a body axis by axis. A part of the move that would take one of its colliders into a solid that blocks it,
+        // and that it was not in already, is held back and the body's velocity along that axis stops: the two touch, a
+        // contact. So a body put inside something is not stuck there. The moved body's shapes are updated in the list.
+        private static void Move(Rigidbody body, Vector3 move, List<Collider.Shape> shapes, Dictionary<Pair, Contact> touching)
+        {
+            if (move.sqrMagnitude == 0f)
+            {
+                return;
+            }
+            List<int> own = new List<int>();
+            HashSet<Pair> inside = new HashSet<Pair>();
+            for (int i = 0; i < shapes.Count; i++)
+            {
+                if (!ReferenceEquals(shapes[i].body, body))
+                {
+                    continue;
+                }
+                own.Add(i);
+                foreach (Collider.Shape o in shapes)
+                {
+                    if (Blocks(shapes[i], o) && shapes[i].Overlaps(o))
+                    {
+                        inside.Add(new Pair(shapes[i].collider, o.collider));
+                    }
+                }
+            }
+            Vector3 velocity = body.velocity;
+            for (int axis = 0; axis < 3; axis++)
+            {
+                Vector3 part = Axis(move, axis);
+                if (part.sqrMagnitude == 0f)
+                {
+                    continue;
+                }
+                body.transform.position += part;
+                bool held = false;
+                foreach (int i in own)
+                {
+                    Collider.Shape s = shapes[i].collider.GetShape();
+                    s.body = body;
+                    foreach (Collider.Shape o in shapes)
+                    {
+                        Pair pair = new Pair(s.collider, o.collider);
+                        if (Blocks(s, o) && !inside.Contains(pair) && s.Overlaps(o))
+                        {
+                            touching[pair] = new Contact { generation = s.collider.generation + o.collider.generation };
+                            held = true;
+                        }
+                    }
+                }
+                if (held)
+                {
+                    body.transform.position -= part;
+                    velocity -= Axis(velocity, axis);
+                }
+            }
+            body.velocity = velocity;
+            foreach (int i in own)
+            {
+                Collider.Shape s = shapes[i].collider.GetShape();
+                s.body = body;
+                shapes[i] = s;
+            }
+        }
+
+        // Whether a moving body's collider is kept out of another: both solid, not of one body, on layers that meet, not
+        // an ignored pair, and the other not beneath it (one whose top is below the collider's centre is ground to walk on).
+        private static bool Blocks(Collider.Shape s, Collider.Shape o)
+        {
+            return !s.collider.isTrigger && !o.collider.isTrigger && !ReferenceEquals(s.body, o.body)
+                && (ignoredLayers[s.collider.gameObject.layer] & (1 << o.collider.gameObject.layer)) == 0
+                && o.centre.y + o.Extents().y > s.centre.y && !ignored.Contains(new Pair(s.collider, o.collider));
+        }
+
+        // The part of v along axis 0 (x), 1 (y) or 2 (z).
+        private static Vector3 Axis(Vector3 v, int axis)
+        {
+            return new Vector3(axis == 0 ? v.x : 0f, axis == 1 ? v.y : 0f, axis == 2 ? v.z : 0f);
         }
 
         private static bool Alive(Collider c)

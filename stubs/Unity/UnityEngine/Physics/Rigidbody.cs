@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.Rigidbody (Unity engine): a body whose velocity Physics.Simulate moves; no gravity or contact response.
+// Stand-in for UnityEngine.Rigidbody (Unity engine): a body whose velocity Physics.Simulate moves, held back by solid colliders;
+// no gravity.
 namespace UnityEngine
 {
     public class Rigidbody : Component
@@ -29,15 +30,17 @@ namespace UnityEngine
             transform.rotation = rot;
         }
 
-        // Kinematic bodies are moved only by the code that owns them.
-        internal void Integrate(float step)
+        // The move this step wants; kinematic bodies are moved only by the code that owns them.
+        internal Vector3 Integrate(float step)
         {
+            Vector3 move = Vector3.zero;
             if (!isKinematic)
             {
                 m_Velocity += pendingVelocityChange;
-                transform.position += m_Velocity * step;
+                move = m_Velocity * step;
             }
             pendingVelocityChange = Vector3.zero;
+            return move;
         }
     }
 }
