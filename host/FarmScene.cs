@@ -188,7 +188,8 @@ namespace Host
 			gateCollider.gameObject.layer = UnWalkableLayer;
 			gateCollider.center = new Vector3(0f, 0.6f, 0f);
 			gateCollider.size = new Vector3(2f, 1f, 0.2f);
-			gate.points = new[] { Spot(scene, "FarmBounds/Wall0/FarmGate/Point0", new Vector3(0f, 0f, 0.6f)) };
+			// The gate's point lies 2 units in, so that the fox, at it within its 1.2, is inside the walls.
+			gate.points = new[] { Spot(scene, "FarmBounds/Wall0/FarmGate/Point0", new Vector3(0f, 0f, 2f)) };
 		}
 
 		/// <summary>The four walls of a farm level (south, north, west, east) on the bounds' edges, and the colliders

@@ -113,6 +113,8 @@ public class FoxScript : MonoBehaviour, IAI {
             {
                 currentTarget = transform.parent;
                 Movement.Stats.slowDownDistance = -1;
+                // No path is asked for outside the farm, so the one that led to the gate goes.
+                astar.RemovePath();
             }
 
             if (Vector3.Distance(transform.parent.position, transform.position) < 1) {

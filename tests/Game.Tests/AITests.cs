@@ -401,11 +401,12 @@ namespace Game.Tests
 			Assert.Equal(left, AIManager.activeOnFarm.Count);
 			Assert.Equal(left, chickens.Chickens.Count(c => c.isAssigned));
 
-			// The next raid's fox, tapped on its way in, turns back at the gate and goes home.
+			// The next raid's fox, tapped on its way in once through the wall, turns back at the gate and goes home.
 			play.Do("call GlobalEventManager:GlobalEventManager.DoFoxattack");
 			Assert.True(FoxAttack.instance.IsActive());
 			fox = UnityEngine.Object.FindObjectOfType<FoxScript>();
-			Assert.True(Until(() => Vector3.Distance(fox.transform.position, fox.transform.parent.position) > 2f, 5f));
+			Assert.True(Until(() => FarmBoundsHandler.instance.CurrentFarmBounds.Contains(fox.transform.position), 10f));
+			Assert.False(fox.inFarm);
 			play.Do("click FoxDen/" + fox.name);
 			Assert.True(FoxAttack.instance.IsActive());
 			Assert.True(Until(() => !FoxAttack.instance.IsActive(), 15f), fox ? fox.transform.position.ToString() : "");
