@@ -43,6 +43,8 @@ namespace Host
 			{
 				Physics.IgnoreLayerCollision(FlyingLayer, layer);
 			}
+			// Chickens keep apart by their own steering, not by their bodies.
+			Physics.IgnoreLayerCollision(ChickensLayer, ChickensLayer);
 			EngineLoop.RegisterScene(Farm, 2, SetUpFarm);
 			for (int level = 0; level < 4; level++)
 			{

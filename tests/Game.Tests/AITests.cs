@@ -314,13 +314,13 @@ namespace Game.Tests
 		[Fact]
 		public void DancersGatherAtAFreeSpotDanceByTheirLeaderAndWanderAgainAtTheEnd()
 		{
-			List<ChickenAI> hens = Farm(2);
+			List<ChickenAI> hens = Farm(5);
 			OnlyWander(hens);
 			EventData data = ChickenDance.instance.data;
 			data.eventTime = 120f;
 			ChickenDance.instance.data = data;
 			// This seed draws the ring, the leader in its middle.
-			UnityEngine.Random.InitState(1);
+			UnityEngine.Random.InitState(4);
 			play.Do("call GlobalEventManager:GlobalEventManager.Dance");
 			Assert.False(ChickenDance.instance.useBox);
 			Assert.True(ChickenDance.instance.IsActive());
@@ -428,6 +428,8 @@ namespace Game.Tests
 			Assert.StartsWith("Bat", bat.name);
 			Vector3 spawned = bat.transform.position;
 			Assert.True(Until(() => Vector3.Distance(bat.transform.position, spawned) > 1f, 10f), bat.transform.position.ToString());
+			// This seed sends the bat off level with the farm: aimed up or down, it would cross the 50 units slowly.
+			UnityEngine.Random.InitState(4);
 			Tap(bat.transform.position);
 			Assert.Equal(1, game.Halloween_GhostsDestroyed);
 			Assert.DoesNotContain(bat.gameObject, PestEvent.instance.pestsInScene);

@@ -75,6 +75,11 @@ namespace Game.Tests
 			{
 				PumpkinAttackEvent.instance.EndEvent();
 			}
+			// An end just now, here or on a farm run before, leaves the smash cooling down for its 0.3 s.
+			while (PumpkinAttackEvent.instance.InCooldown())
+			{
+				Thread.Sleep(10);
+			}
 			PumpkinAttackEvent.instance.EventEnded += Ended;
 		}
 
