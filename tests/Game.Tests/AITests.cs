@@ -424,6 +424,8 @@ namespace Game.Tests
 		public void PestsSpawnAndWanderABatFleesATapAndAGhostDiesOnItsThirdCountingOnce()
 		{
 			Farm(1);
+			// This seed sends the bat to a point straight ahead, a way with no turn.
+			UnityEngine.Random.InitState(101);
 			Pest bat = SpawnPest();
 			Assert.StartsWith("Bat", bat.name);
 			Vector3 spawned = bat.transform.position;
