@@ -16,8 +16,8 @@ public class Pathfinding : MonoBehaviour
 	private static readonly NeighbourDirections[] directions = { NeighbourDirections.Left, NeighbourDirections.Right, NeighbourDirections.Forward, NeighbourDirections.Back };
 
 	/// <summary>
-	/// Answers with the start point, the turning points of the shortest way and the end point, or
-	/// with no points and no success when the end is unwalkable or cannot be reached.
+	/// Answers with the turning points of the shortest way (the end point last), or with no points
+	/// and no success when the end is unwalkable or cannot be reached.
 	/// </summary>
 	public void FindPath(PathRequest request, Action<PathResult> callback)
 	{
@@ -75,8 +75,9 @@ public class Pathfinding : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Walks back from the end and keeps each node where the way turns, plus the end itself and the
-	/// start: AStarMovement takes the first point as the path's start, so a straight way has two.
+	/// Walks back from the end and keeps each node where the way turns, plus the end itself. A way
+	/// without a turn also keeps its start: AStarMovement takes the first point as the start and
+	/// passes it at once, so a lone end point would end the path before a step.
 	/// </summary>
 	private Vector3[] Waypoints(Node startNode, Node targetNode)
 	{
@@ -91,7 +92,8 @@ public class Pathfinding : MonoBehaviour
 			oldX = dirX;
 			oldY = dirY;
 		}
-		waypoints.Add(new Vector3(startNode.PosX, 0, startNode.PosZ));
+		if (waypoints.Count == 1)
+			waypoints.Add(new Vector3(startNode.PosX, 0, startNode.PosZ));
 		waypoints.Reverse();
 		return waypoints.ToArray();
 	}

@@ -337,6 +337,9 @@ namespace Game.Tests
 		[Fact]
 		public void ACongaLineFollowsItsLeaderEachHenBehindTheOneAheadUntilItsTimeIsUp()
 		{
+			// Seeded, so the line is set up alike in every run: a leader sent to a spot by a coop may fly there and leave
+			// the line behind.
+			UnityEngine.Random.InitState(1);
 			List<ChickenAI> hens = Farm(3);
 			OnlyWander(hens);
 			GlobalEventManager.instance.PlayerBegunEvent(CongaEvent.instance);

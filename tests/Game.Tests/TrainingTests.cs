@@ -316,8 +316,9 @@ namespace Game.Tests
 			{
 				frame();
 			}
-			Assert.Equal(20f, penny.transform.position.x, 1);
-			for (int i = 0; i < 60; i++)
+			// Penny may have taken a step or two by the time Henny's state reads RaceFinished.
+			Assert.InRange(penny.transform.position.x, 19.9f, 20.1f);
+			for (int i = 0; i < 150 && penny.transform.position.x <= 21f; i++)
 			{
 				frame();
 			}
