@@ -281,10 +281,9 @@ public class ConstructionHandler : MonoBehaviour {
       infoRingHandler.QuickInfoHolder.gameObject.SetActive(false);
       infoRingHandler.EditHolder.gameObject.SetActive(true);
 
-      // If a building is already selected, it goes straight into edit. StartBuildingEdit returns
-      // early if something is already being constructed, but CurrentBuildingObj has been
-      // overwritten just before that call.
-      if(infoRingHandler.CurrentTarget) { //If there's a current building already selected, that needs to be edited.
+      // If a building is already selected, it goes straight into edit, unless something is
+      // already being constructed: that building stays the one moved.
+      if(infoRingHandler.CurrentTarget && !IsConstructing) { //If there's a current building already selected, that needs to be edited.
          CurrentBuildingObj = infoRingHandler.CurrentTarget.gameObject;
          StartBuildingEdit(infoRingHandler.SelectedBuildingInScene, infoRingHandler.SelectedBuilding, infoRingHandler.EditHolder);
       }
@@ -465,10 +464,9 @@ public class ConstructionHandler : MonoBehaviour {
    public void MoveBuilding(Vector3 toPos) {
       BuildingToPos = toPos;
 
-      // The bounds test uses the transform's current position, which is only updated to
-      // BuildingToPos in the following Update. IsOnFarm therefore reflects the building's position
-      // from the previous frame.
-      if(boundsHandler.CurrentFarmBounds.Contains(CurrentBuildingObj.transform.position)) {
+      // The bounds test uses the new position, as the transform only follows BuildingToPos at the
+      // end of Update.
+      if(boundsHandler.CurrentFarmBounds.Contains(toPos)) {
          IsOnFarm = true;
       } else {
          IsOnFarm = false;
@@ -668,16 +666,19 @@ public class ConstructionHandler : MonoBehaviour {
 
    //Bring the building back into editing/placing mode with the same materials, same everything - but this time as a duplicate.
    public void CloneBuilding() {
-      // This places the current building, but only if called. It doesn't check CanPlace, and if no
-      // slot is free it cancels instead.
+      // This places the current building where TryPlacing would, only when CanPlace; if no slot is
+      // free it cancels instead.
+      if(!CanPlace) {
+         return;
+      }
       StopBuilding(false); //Stop the building itself (and register it into the scene and such)
 
       //IF you can actually afford to spend money
       if(gameController.CurrentCash >= gameController.BaseBuildings[CurrentBuildingID].CurrCost) {
           StartBuilding(CurrentBuildingID, true); //Start Building but now true, and it'll be a "new one" for all intents and purpuoses - and start one of the same type.
           // The offset goes on BuildingToPos, not the transform, so it takes effect on the next
-          // Update. The bounds check there uses the pre-offset position for one frame.
-          BuildingToPos += new Vector3(3, 0, 0); //Gets offset by 3 though so it won't be ontop of the other one.
+          // Update; MoveBuilding checks the offset position against the farm.
+          MoveBuilding(BuildingToPos + new Vector3(3, 0, 0)); //Gets offset by 3 though so it won't be ontop of the other one.
       }
    }
 
