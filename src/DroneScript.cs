@@ -32,6 +32,11 @@ public class DroneScript : MonoBehaviour {
         mybuilding = GetComponentInParent<BuildingInScene>();
     }
 
+    void OnDestroy() {
+        // Leaving the shared list frees the building this drone had claimed.
+        DroneManager.drones.Remove(this);
+    }
+
     public void BeginFlyUp() {
         if (currentTarget == null) {
             return;
@@ -145,7 +150,7 @@ public class DroneScript : MonoBehaviour {
                 flyTo = currentTarget.thisBuilding.buildingPosition.Value();
                 flyTo.y = parent.position.y;
 
-                myanim.SetFloat("IdleNum", UnityEngine.Random.Range(0, 1));
+                myanim.SetFloat("IdleNum", UnityEngine.Random.Range(0f, 1f));
                 myanim.SetBool("Idle", true);
             }
             
