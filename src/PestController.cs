@@ -32,8 +32,8 @@ public class PestController : MonoBehaviour
 		p.SetTarget(wanderTarget);
 
 		List<GroupManager> ins = new List<GroupManager>();
-		// If the pest has no movement, a null group is put into the list.
-		ins.Add(p.Movement?.Group);
+		// The pest's movement is only made in its Start, so its group trigger is taken directly.
+		ins.Add(thisBoss.GetComponentInChildren<GroupManager>());
 		GroupManagement.StartNewGroup(ins, true);
 		return thisBoss;
 	}
