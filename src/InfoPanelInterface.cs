@@ -164,9 +164,11 @@ public class InfoPanelInterface : MonoBehaviour {
 		}
 
 		if (buildingToUpgrade.DoesGive (Building.GiveType.Incubation)) {
-			// For incubation buildings this overwrites the level cost written earlier with the
-			// multiplier cost, matching what the button charges.
-			costText.text = GameController.FormatNumber(buildingToUpgrade.Multiplier.MultiCurrCost);
+			// For incubation buildings below max level this overwrites the level cost written
+			// earlier with the multiplier cost, matching what the button charges.
+			if (buildingToUpgrade.CurrLevel < buildingToUpgrade.MaxLevel) {
+				costText.text = GameController.FormatNumber(buildingToUpgrade.Multiplier.MultiCurrCost);
+			}
 			incubatorSpeedHolder.SetActive (true);
 			incubatorSpeedCurText.text = buildingToUpgrade.Multiplier.Multi.ToString();
 		}
