@@ -22,12 +22,12 @@ public class FarmBounds : MonoBehaviour {
 	}
     public void UpdateBounds(Bounds _farmBounds) {
         // Extents are multiplied by 4, so every side grows fourfold, e.g. extents 10 become 40.
-        farmBoudns = new Bounds(_farmBounds.center, _farmBounds.extents * 4);
+        farmBoudns = new Bounds(_farmBounds.center, _farmBounds.size * 4);
         theFarmBounds = farmBoudns;
     }
 
     void OnDrawGizmosSelected() {
         Gizmos.color = Color.green;
-        Gizmos.DrawWireCube(theFarmBounds.center, theFarmBounds.extents);
+        Gizmos.DrawWireCube(theFarmBounds.center, theFarmBounds.size);
     }
 }
