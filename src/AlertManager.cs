@@ -417,6 +417,9 @@ public class AlertManager : MonoBehaviour
             if (AllPotentialAlerts[a].WaitForAnotherAlert && AllPotentialAlerts[AllPotentialAlerts[a].OtherAlertID].AlertActivationAmount < 1)
                 continue;
 
+            if (AllPotentialAlerts[a].WaitForAnotherAlert && AllPotentialAlerts[AllPotentialAlerts[a].OtherAlertID].AlertActive)
+                continue;
+
             if (AllPotentialAlerts[a].BuildingID == BuildingID)
                 ActivateAlert(a);
         }

@@ -212,8 +212,8 @@ public class FoxScript : MonoBehaviour, IAI {
     }
 
     bool DiceRoll() {
-        // Range returns 0..99, so a chance of 20 passes on 81..99, 19 of 100 rolls.
-        return UnityEngine.Random.Range(0, 100) > (100 - chanceToStop);
+        // Range returns 0..99, so a chance of 20 passes on 80..99, 20 of 100 rolls.
+        return UnityEngine.Random.Range(0, 100) >= (100 - chanceToStop);
     }
 
     void FixedUpdate() {

@@ -18,6 +18,10 @@ public class MassParenter : MonoBehaviour
 	[Button]
 	public void MassParent()
 	{
+		if (children == null)
+		{
+			GrabChildren();
+		}
 		// Starts at 1 because GetComponentsInChildren returns this object's own transform first.
 		for (int i = 1; i < children.Length; i++)
 		{

@@ -14,9 +14,8 @@ public class RenameChildObjects : MonoBehaviour {
 		foreach (Transform child in transforms) {
 			string name = child.name;
 
-			// An empty ToReplace makes string.Replace throw, so both fields must be set before
-			// pressing the button.
-			if (name.Contains(ToReplace)) {
+			// An empty ToReplace would make string.Replace throw, so it renames nothing.
+			if (!string.IsNullOrEmpty(ToReplace) && name.Contains(ToReplace)) {
 				Debug.Log(name + " contains " + ToReplace);
 				name = name.Replace(ToReplace, ReplaceWith);
 				Debug.Log("now it is " + name);
