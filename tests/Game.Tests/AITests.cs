@@ -431,6 +431,7 @@ namespace Game.Tests
 			UnityEngine.Random.InitState(101);
 			Pest bat = SpawnPest();
 			Assert.StartsWith("Bat", bat.name);
+			Assert.True(bat.GetComponentInChildren<GroupManager>().HasGroup());
 			Vector3 spawned = bat.transform.position;
 			Assert.True(Until(() => Vector3.Distance(bat.transform.position, spawned) > 1f, 10f), bat.transform.position.ToString());
 			// This seed sends the bat off level with the farm: aimed up or down, it would cross the 50 units slowly.

@@ -255,6 +255,15 @@ namespace Game.Tests
 			Assert.True(Construction.IsConstructing);
 			play.Frames(1);
 			Assert.InRange(Construction.CurrentBuildingObj.transform.position.x, 2.9f, 3f);
+
+			// A building selected while the ghost is out stays when the mode opens and closes; the ghost goes.
+			GameObject placed = Game.inScene[0].gameObject;
+			play.Do("click Canvas/ShopButton");
+			TapOn(placed);
+			play.Do("click Canvas/ConstructionModeButton");
+			play.Do("click Canvas/ConstructionModeButton");
+			Assert.True(placed != null);
+			Assert.Equal(2, Object.FindObjectsOfType<BuildingInScene>().Length);
 		}
 
 		[Fact]
@@ -386,12 +395,19 @@ namespace Game.Tests
 			Assert.False(Shown("Canvas/ShopPanel/Production/MediumCoop/Locked"));
 			string screen = play.Do("screen");
 			Assert.True(screen.IndexOf("Production/MediumCoop/Name") < screen.IndexOf("Production/LargeCoop/Name"));
+			// FarmBounds takes the level 0 bounds with each extent four times over.
+			Assert.Equal(bounds.Level0Bounds.extents * 4, new GameObject("Bounds").AddComponent<FarmBounds>().theFarmBounds.extents);
 		}
 
 		[Fact]
 		public void PlacingIsRefusedOnAnOverlapExceptForPathsAndPastTheBuildingCap()
 		{
 			NewFarm();
+			// A ghost dragged just past the farm's edge may not be placed.
+			Shop("Path");
+			play.Do("drag 960 540 " + ScreenPoint(new Vector3(10.5f, 0f, 0f)));
+			Assert.False(Construction.CanPlace);
+			play.Do("click Canvas/ConstructionUI/CancelButton");
 			Game.Buildings = Game.Buildings.Take(2).ToArray();
 			Shop("Feeder");
 			play.Do("wait 0.3");
@@ -401,6 +417,8 @@ namespace Game.Tests
 			Assert.False(Construction.CanPlace);
 			play.Do("click Canvas/ConstructionUI/BuyButton");
 			Assert.True(Construction.IsConstructing);
+			Assert.Equal(850, Game.CurrentCash);
+			play.Do("click Canvas/ConstructionUI/CloneButton");
 			Assert.Equal(850, Game.CurrentCash);
 			play.Do("click Canvas/ConstructionUI/CancelButton");
 
@@ -505,6 +523,15 @@ namespace Game.Tests
 			Assert.Equal(cash - 6 * 2, Game.CurrentCash);
 			Assert.True(Until(() => drone.atStation, 5f));
 			Assert.True(Vector3.Distance(drone.transform.position, home) < 2f);
+
+			// The hub removed while its drone has claimed the feeder leaves the feeder free to claim.
+			BuildingInScene target = play.Find("Feeder(Clone)").GetComponent<BuildingInScene>();
+			feeder.DrainingClass().UsedAmount = 4;
+			Assert.True(Until(() => drone.currentTarget == target, 6f));
+			Delete(play.Find("DroneHub(Clone)"));
+			Assert.Equal("Delete Building", Warning());
+			play.Do("click Canvas/InfoRing/Ring/Edit/DeleteButton");
+			Assert.True(Until(() => DroneManager.CanRefilObject(target), 2f));
 		}
 	}
 }
