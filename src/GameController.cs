@@ -1623,9 +1623,8 @@ public class GameController : MonoBehaviour
         {
             if (Buildings[i] == null)
                 Buildings[i] = new Building();
-            // The last entry of the saved buildings array is never read, because of the Length - 1
-            // bound. Slots past the save length keep whatever they already held.
-            if (i < data.iUser.buildingsData.Length - 1)
+            // Slots past the save length keep whatever they already held.
+            if (i < data.iUser.buildingsData.Length)
             {
                 if (data.iUser.buildingsData[i].ID != -1)
                 {

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -136,9 +137,19 @@ namespace Game.Tests
 			Play.Seconds(61);
 			Assert.True(File.Exists(play.SaveFile(2)));
 			Assert.Equal(2, PlayerPrefs.GetInt("LastSave"));
+			// The feeder moves to the last slot of the newest file, and is loaded from there.
+			XDocument moved = XDocument.Load(play.SaveFile(2));
+			XElement[] slots = moved.Descendants("buildingsData").Single().Elements().ToArray();
+			XElement last = new XElement(slots[0]);
+			last.Element("ID").Value = (slots.Length - 1).ToString();
+			slots[^1].ReplaceWith(last);
+			slots[0].Element("ID").Value = "-1";
+			moved.Save(play.SaveFile(2));
 
 			Continue();
 			Assert.Contains("text   Canvas/Counters/Cash: $700", Screen());
+			Assert.Equal("Feeder", play.Get<GameController>("GameController").Buildings[slots.Length - 1].Name);
+			Assert.NotNull(play.Find("Feeder(Clone)"));
 
 			// The newest file breaks; the other one is two hours old.
 			File.WriteAllText(play.SaveFile(2), "<UserData />");
