@@ -464,8 +464,8 @@ public class SaveLoadHandler : MonoBehaviour
         StartCoroutine(ShowLoadScreen());
         LoadXML();
 
-        // An empty file skips loading entirely and leaves the current game state in place.
-        if (_data.ToString() != string.Empty)//We're loading from a save that exists, we load everything from here.
+        // An empty file, like a malformed one, deserializes to null and so fails IsBrokenSave.
+        if (_data != null)//We're loading from a save that exists, we load everything from here.
         {
             myData = (UserData)DeserializeObject(_data);
 
@@ -537,7 +537,7 @@ public class SaveLoadHandler : MonoBehaviour
 
         LoadXML();
 
-        if (_data.ToString() != string.Empty)//We're loading from a save that exists, we load everything from here.
+        if (_data != null)//We're loading from a save that exists, we load everything from here.
         {
             myData = (UserData)DeserializeObject(_data);
 
@@ -608,7 +608,15 @@ public class SaveLoadHandler : MonoBehaviour
         MemoryStream memoryStream = new MemoryStream(StringToUTF8ByteArray(pXmlizedString));
         XmlTextWriter xmlTextWriter = new XmlTextWriter(memoryStream, Encoding.UTF8);
 
-        return xs.Deserialize(memoryStream);
+        // A malformed or cut-off file gives null, which IsBrokenSave takes as broken.
+        try
+        {
+            return xs.Deserialize(memoryStream);
+        }
+        catch (InvalidOperationException)
+        {
+            return null;
+        }
     }
 
     /// <summary>
@@ -670,13 +678,14 @@ public class SaveLoadHandler : MonoBehaviour
         {
             r = File.OpenText(_FileLocation + "\\" + _FileName);
         }
-        else if (LastSuccessfulSave == 2)
+        else if (LastSuccessfulSave == 2 && File.Exists(_FileLocation + "\\" + _SecondFileName))
         {
             r = File.OpenText(_FileLocation + "\\" + _SecondFileName);
         }
 
-        string _info = r.ReadToEnd();
-        r.Close();
+        // Until a second save is written there is no second file; it reads as empty.
+        string _info = r != null ? r.ReadToEnd() : string.Empty;
+        r?.Close();
 
         _data = _info;
     }

@@ -164,6 +164,14 @@ namespace Game.Tests
 			Assert.Contains("You were offline for 2 hours, offline generation is capped at 3 hours.", screen);
 			// Offline draining stops at 1 without a drone (and the tick may have taken that one since).
 			Assert.InRange(play.Get<GameController>("GameController").Buildings[0].Gives[0].UsedAmount, 0, 1);
+
+			// An empty newest file (cut off between delete and write) or a truncated one falls back the same way.
+			foreach (string broken in new[] { "", first.Substring(0, first.Length / 2) })
+			{
+				File.WriteAllText(play.SaveFile(2), broken);
+				Continue();
+				Assert.Contains("text   Canvas/Counters/Cash: $850", Screen());
+			}
 		}
 
 		[Fact]
