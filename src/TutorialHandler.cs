@@ -50,6 +50,10 @@ public class TutorialHandler : MonoBehaviour {
     float BlinkTime;
     float BlinkSinVal;
 
+    // Set once a hand-hold section disables the buttons, so the tutorial's end enables them again
+    // even when its last section is not hand-hold.
+    bool ButtonsHandHeld;
+
     #region All the Buttons of the UI (Except the outer most's controlling buttons)
 
     [ListDrawerSettings(Expanded = false)]
@@ -260,6 +264,7 @@ public class TutorialHandler : MonoBehaviour {
         // Hand-hold mode disables every collected button; the step's own events are then expected
         // to re-enable whatever it needs.
         if (CurrentSection.HandHoldMode) {
+            ButtonsHandHeld = true;
             for (int i = 0; i < AllButtons.Length; i++) {
                 AllButtons[i].interactable = false;
             }
@@ -292,7 +297,7 @@ public class TutorialHandler : MonoBehaviour {
         TutorialPopUpObject.SetActive(true);
 
         // Turn on/off the continue button according to whether the step has to wait for something
-        if (CurrentSection.CurrentStep.WaitFor == TutorialStep.WaitForType.TutorialPanelPress) {
+        if (CurrentSection.CurrentStep.WaitFor == TutorialStep.WaitForType.TutorialPanelPress || CurrentSection.CurrentStep.OptionalCompletion) {
             TutorialContinueObject.SetActive(true);
         } else {
             TutorialContinueObject.SetActive(false);
@@ -338,16 +343,16 @@ public class TutorialHandler : MonoBehaviour {
         // If no sections connected, then end tutorial completely
         } else {
 
-            // If Handhold mode is toggled, set all buttons interactable = true once tutorial completed
-            if (CurrentSection.HandHoldMode) {
+            // If Handhold mode was toggled, set all buttons interactable = true once tutorial completed
+            if (ButtonsHandHeld) {
+                ButtonsHandHeld = false;
                 for (int i = 0; i < AllButtons.Length; i++) {
                     AllButtons[i].interactable = true;
                 }
 
                 for (int i = 0; i < AllShopButtons.Length; i++) {
-                    // Unlike StartSection, there is no null check here, so a null entry in
-                    // AllShopButtons throws.
-                    AllShopButtons[i].enabled = true;
+                    if (AllShopButtons[i] != null)
+                        AllShopButtons[i].enabled = true;
                 }
 
                 for (int i = 0; i < AllConstructionButton.Length; i++) {

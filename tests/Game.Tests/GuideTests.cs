@@ -128,6 +128,10 @@ namespace Game.Tests
 		public void TheTutorialWalksANewFarmFromBuildingToItsFirstChickenAndTheCameraThenFreesTheButtonsAndSaves()
 		{
 			play.NewFarm();
+			// A last section without hand-hold still frees the buttons held before it, past a missing shop button.
+			TutorialHandler tutorial = play.Get<TutorialHandler>("TutorialHandler");
+			tutorial.Sections[0].NextConnectedSection.NextConnectedSection.HandHoldMode = false;
+			tutorial.AllShopButtons = tutorial.AllShopButtons.Append(null).ToArray();
 			play.Do("click Canvas/TutorialPopup");
 			Place("SmallCoop");
 			Place("Feeder");
