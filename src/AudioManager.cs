@@ -359,6 +359,8 @@ public class AudioManager : MonoBehaviour
         AmbientAudioSource.volume = SpacialSoundVolume * AmbientSounds[SoundID].VolumeAffector;
         AmbientAudioSource.loop = looping;
         AmbientAudioSource.Play();
+        // A fade-out still running for the previous clip no longer applies.
+        fadeOutAmbient = false;
     }
 
     public void StopAmbient(int SoundID, bool fadeOut)
@@ -426,8 +428,10 @@ public class AudioManager : MonoBehaviour
     {
         SpacialSoundVolume = SoundEffectSlider.value;
         PlayerPrefs.SetFloat("SEVol", SpacialSoundVolume);
-        // Ambient is rescaled with entry 0's affector regardless of which ambient clip is playing.
-        AmbientAudioSource.volume = SpacialSoundVolume * AmbientSounds[0].VolumeAffector;
+        // Ambient is rescaled with the affector of the ambient clip that is loaded.
+        for (int i = 0; i < AmbientSounds.Length; i++)
+            if (AmbientSounds[i].Clip == AmbientAudioSource.clip)
+                AmbientAudioSource.volume = SpacialSoundVolume * AmbientSounds[i].VolumeAffector;
 
         for (int i = 0; i < ChookPerformers.Length; i++)
             ChookPerformers[i].source.volume = SpacialSoundVolume * ChookPerformers[i].currentSoundAffector;
@@ -443,8 +447,11 @@ public class AudioManager : MonoBehaviour
     {
         MusicVolume = MusicSlider.value;
         PlayerPrefs.SetFloat("MusicVol", MusicVolume);
-        // Music affector is not applied here, unlike PlayMusic.
         MusicAudioSource.volume = MusicVolume;
+        // The playing track's affector applies, as in PlayMusic.
+        for (int i = 0; i < MusicSounds.Length; i++)
+            if (MusicSounds[i].Clip == MusicAudioSource.clip)
+                MusicAudioSource.volume = MusicVolume * MusicSounds[i].VolumeAffector;
     }
 
     [Button(ButtonSizes.Medium, ButtonStyle.FoldoutButton)]

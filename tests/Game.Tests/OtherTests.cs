@@ -344,6 +344,16 @@ namespace Game.Tests
 			play.Frames(30);
 			Assert.False(ambient.isPlaying);
 			Assert.Equal(0.4f, ambient.volume);
+			// Rain back while its fade runs plays on at its volume.
+			weather.CurrentForecast = WeatherProperties.Forecast.Raining;
+			play.Frames(1);
+			weather.CurrentForecast = WeatherProperties.Forecast.Sunny;
+			play.Frames(10);
+			weather.CurrentForecast = WeatherProperties.Forecast.Raining;
+			play.Frames(70);
+			Assert.True(ambient.isPlaying);
+			Assert.Equal(0.4f, ambient.volume);
+			weather.CurrentForecast = WeatherProperties.Forecast.Sunny;
 
 			TapOn(play.Find("Incubator(Clone)"));
 			play.Do("click Canvas/InfoRing/Ring/Buttons/EggShopButton");
