@@ -467,9 +467,8 @@ public class ChickenMenu : MonoBehaviour {
                     chickenLegendaryEffect.text = string.Format("+{0} Max Happiness", selectedLegendary.LegendEffect.EffectAmount);
                     break;
                 case ChickenLegendary.legendEffect.effectType.OfflineEarningCap:
-                    // Amounts below 1 use the singular "Hour". Note that 1 itself falls through to
-                    // "Hours".
-                    if (selectedLegendary.LegendEffect.EffectAmount < 1)
+                    // Only an amount of exactly 1 uses the singular "Hour".
+                    if (selectedLegendary.LegendEffect.EffectAmount == 1)
                     {
                         chickenLegendaryEffect.text = string.Format("+{0} Hour to Max Offline Earnings", selectedLegendary.LegendEffect.EffectAmount);
                     }
@@ -841,10 +840,8 @@ public class ChickenMenu : MonoBehaviour {
     {
         if (!renamingChicken) { return; }
 
-        // The name is read from the displayed text component rather than the input field's text
-        // property.
-        selectedChicken.myChickenInfo.Name = chickenRenameInputField.textComponent.text;
-        selectedChicken.myChickenInfo.myBio.chickenName = chickenRenameInputField.textComponent.text;
+        selectedChicken.myChickenInfo.Name = chickenRenameInputField.text;
+        selectedChicken.myChickenInfo.myBio.chickenName = chickenRenameInputField.text;
 
         for (int i = 0; i < chickensUI.Count; i++)
         {
