@@ -571,6 +571,12 @@ public class ChickenHandler : MonoBehaviour
             default:
                 break;
         }
+        // Egg costs follow the counts down, as they follow them up in AddIncubatingEgg.
+        BaseEggNormal.CalculateCurrentCost(ChickenAmountNormal + currentIncubatingNormalEggs, ChickenAmountTotalWithEggs);
+        BaseEggRare.CalculateCurrentCost(ChickenAmountRare + currentIncubatingRareEggs, ChickenAmountTotalWithEggs);
+        BaseEggGolden.CalculateCurrentCost(ChickenAmountGolden + currentIncubatingGoldenEggs, ChickenAmountTotalWithEggs);
+        uiHandler.UpdateEggCost();
+        uiHandler.UpdateEggShopValues(uiHandler.selectedEgg);
         GameController.CalcAllResources();
 
         SteamAchievementHelper.Instance.SetStat("CHOOKS_OVERALL", ChickenAmountTotal);

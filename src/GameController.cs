@@ -485,6 +485,9 @@ public class GameController : MonoBehaviour
 
                     //Higher dot product = more similar
                     curTouchDist = Vector2.Distance(touch1.position, touch2.position);
+                    // A new pinch starts from its own distance, not where the last one ended.
+                    if (touch1.phase == TouchPhase.Began || touch2.phase == TouchPhase.Began)
+                        lastTouchDist = curTouchDist;
 
                     float dotProduct = Vector2.Dot(touch1.deltaPosition.normalized, touch2.deltaPosition.normalized); //Assigned touch 0 and 1 respectively
 
@@ -1841,16 +1844,16 @@ public class GameController : MonoBehaviour
 
     public void DebugAddCash()
     {
-        CurrentCash += (100000);
+        AddCash(100000);
 
     }
 
     public void DebugToggleShadows()
     {
-        if (QualitySettings.shadowDistance == 250)
+        if (QualitySettings.shadowDistance == 200)
             QualitySettings.shadowDistance = 0;
         else if (QualitySettings.shadowDistance == 0)
-            QualitySettings.shadowDistance = 250;
+            QualitySettings.shadowDistance = 200;
     }
 
     /// <summary>
