@@ -63,9 +63,8 @@ public class RaceController : MonoBehaviour
                     while (pos.x < (racingTrack.trackLength - 2.5f) * (x + 1))
                     {
 
-                        // n > count lets one obstacle more than numberOfObsticles be placed per
-                        // lap.
-                        if (n > currentLevel.numberOfObsticles) { break; }
+                        // At most numberOfObsticles are placed per lap.
+                        if (n >= currentLevel.numberOfObsticles) { break; }
                         pos.x += dstToCheck;
 
                         RaceObject r = null;
@@ -150,8 +149,8 @@ public class RaceController : MonoBehaviour
         }
 
             
-            // Chance weights fill chancees but the pick below is uniform, so weights have no
-            // effect on it.
+            // Each object is entered in chancees once per 10 of its chance, and the pick below
+            // draws from those entries.
             for (int i = 0; i < toDebug.Count; i++){
                 for (int c = 0; c < Mathf.RoundToInt((toDebug[i].chanceToSpawn / 10)); c++)
                 {
@@ -160,7 +159,7 @@ public class RaceController : MonoBehaviour
             }
 
 
-        ran2 = Random.Range(0, toDebug.Count);
+        ran2 = chancees[Random.Range(0, chancees.Count)];
 
         // Objects that would not fit before 5 units from the lap's end are refused.
         if ((pos.x + toDebug[ran2].width + maxRandomDistance) > (racingTrack.trackLength * (y + 1)) - 5f)

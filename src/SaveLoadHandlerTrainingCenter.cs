@@ -47,10 +47,10 @@ public class SaveLoadHandlerTrainingCenter : MonoBehaviour
         // Setup the file location.
         _FileLocation = Application.persistentDataPath;
 
-        // Both keys read as 0 when missing, and then neither file is opened, so a first run loads
-        // nothing.
+        // A missing LastSave reads as 0, and then neither file is opened, so a first run loads
+        // nothing; a missing CurrentSave is the first file, as the farm takes it.
         LastSuccessfulSave = PlayerPrefs.GetInt("LastSave");
-        CurrentSave = PlayerPrefs.GetInt("CurrentSave");
+        CurrentSave = PlayerPrefs.GetInt("CurrentSave", 1);
         myData = new UserData();
         _FileName = "SaveData"+ Environment.UserName + ".xml";
         _SecondFileName = "SecondSaveData"+ Environment.UserName + ".xml";

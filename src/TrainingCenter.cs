@@ -323,9 +323,8 @@ public class TrainingCenter : MonoBehaviour
     {
         if(CurrentCash >= RacerUnlocks[_slot].Cost)
         {
-            // Cash is taken directly here rather than through RemoveCash, so the counter animation
-            // is not restarted.
-            CurrentCash -= RacerUnlocks[_slot].Cost;
+            // Taken through RemoveCash, so the cash text counts down to the new balance.
+            RemoveCash(RacerUnlocks[_slot].Cost);
             RacerUnlocks[_slot].Unlocked = 1;
             PlayerPrefs.SetInt("Racer" + _slot, 1);
 
@@ -400,7 +399,7 @@ public class TrainingCenter : MonoBehaviour
                 _selectedRacerIDs.Add(_selectedRacers[i].ID);
             }
 
-            ApplyTrainingEXP(_selectedStat, 1, _selectedRacerIDs,20);
+            ApplyTrainingEXP(_selectedStat, _difficulty, _selectedRacerIDs,20);
         }
         else
         {

@@ -750,8 +750,8 @@ public class UIHandlerTrainingCenter : MonoBehaviour
     }
 
     /// <summary>
-    /// A feed can be chosen only once a racer is selected. Choosing a feed does not refresh the
-    /// cost text, so the cost updates on the next racer change.
+    /// A feed can be chosen only once a racer is selected. Choosing a feed refreshes the cost text
+    /// to that feed's price.
     /// </summary>
     public void FeedingSelectFeed(int _feedID)
     {
@@ -764,6 +764,7 @@ public class UIHandlerTrainingCenter : MonoBehaviour
         SelectedFeedID = _feedID;
 
         FeedingPanelDescriptionText.text = string.Format("Give {0} {1}", SelectedRacerNameFeeding, trainingCenter.Feed[SelectedFeedID].Name);
+        FeedingPanelCostText.text = FormatNumber(trainingCenter.CurrentFeedingCost(SelectedChickenRacersFeeding.Count, SelectedFeedID));
 
         FeedingIncreaseStep(2);
     }

@@ -153,7 +153,12 @@ namespace Game.Tests
 			Assert.Contains("ExperiencePanel/Racer0/ExperiencePercentageText: 1/40", screen);
 
 			// Long trained, a level short of the cap: the next session (Henny is still selected) ends at level 50.
-			ChickenRacer henny = UnityEngine.Object.FindObjectOfType<TrainingCenter>().Racers[0];
+			TrainingCenter center = UnityEngine.Object.FindObjectOfType<TrainingCenter>();
+			ChickenRacer henny = center.Racers[0];
+			// A session of difficulty 2 (score 20) pays 2 + 20 * 3 / 2.
+			center.DoTraining(new System.Collections.Generic.List<ChickenRacer> { henny }, ChickenRacer.Stat.Running, 0, 2);
+			play.Frames(70);
+			Assert.Equal("+32 Exp", Text("TCCanvas/ExperiencePanel/Racer0/ExperienceGainedText"));
 			henny.Jumping.Level = 49;
 			henny.Jumping.NeededXP = henny.HowMuchXPNeededAtLevel(henny.Jumping, 49);
 			henny.Jumping.CurrentXP = henny.Jumping.NeededXP - 10;
@@ -166,13 +171,18 @@ namespace Game.Tests
 			play.Do("click TCCanvas/ExperiencePanel/CloseButton");
 			play.Do("tap 960 540");
 			play.Do("click " + Feeding + "Racer0");
+			// Corn unlocked: choosing it shows its price.
+			PlayerPrefs.SetInt("Feed1", 1);
+			center.CheckUnlockedFeed();
+			play.Do("click " + Feeding + "Feed1");
+			Assert.Equal("$400", Text(Feeding + "FeedingPanelCostText"));
 			play.Do("click " + Feeding + "Feed0");
 			Assert.Equal("Give Henny Seed", Text(Feeding + "FeedingPanelDescriptionText"));
 			play.Do("click " + Feeding + "StartButton");
 			play.Do("click " + Feeding + "StartButton");
 			play.Frames(70);
 			Assert.Equal(120, henny.Stamina);
-			Assert.Equal(0, UnityEngine.Object.FindObjectOfType<TrainingCenter>().CurrentCash);
+			Assert.Equal(0, center.CurrentCash);
 			Assert.Equal("120", Text("TCCanvas/ExperiencePanel/Racer0/CurrentStatLevelText"));
 		}
 
@@ -204,8 +214,14 @@ namespace Game.Tests
 			play.Do("click " + RaceMenu + "Tier1Button");
 			ChooseRace(1, 2);
 			Assert.Equal("Start Race!", Text(RaceMenu + "InfoPanel/StartButton/StartButtonText"));
+			// A hurdle of chance 0 beside race 1's own is never laid.
+			RaceWave race = RaceWavePresets.Instance.waves[1];
+			race.obsticlesToJump.Add(new RaceObject { toIns = race.obsticlesToJump[0].toIns, width = 1, widthCheck = Vector3.one });
+			UnityEngine.Random.InitState(2);
 			play.Do("click " + RaceMenu + "InfoPanel/StartButton");
 			play.Frames(10);
+			race.obsticlesToJump.RemoveAt(1);
+			Assert.DoesNotContain(RaceController.instance.insObjects, o => o.chanceToSpawn == 0);
 			Assert.Equal(Scenes.RaceScene, SceneManager.GetSceneAt(0).name);
 			Assert.Equal(1, SceneManager.sceneCount);
 			Assert.Equal(new[] { "Henny", "Penny", "Rusty" }, RacingTrack.instance.names.Select(n => n.text));
@@ -340,6 +356,14 @@ namespace Game.Tests
 			play.Do("click Canvas/TrainingCentreButton");
 			play.Frames(50);
 			Assert.Equal("Henny", Text(Racers + "Racer0/NameText"));
+
+			// Started on its own, with no preferences yet, the centre saves to the first file.
+			using (Play alone = new Play())
+			{
+				SceneManager.LoadScene(Scenes.TrainingCenterScene);
+				Play.Seconds(7);
+				Assert.True(File.Exists(alone.SaveFile(1)));
+			}
 		}
 	}
 }
