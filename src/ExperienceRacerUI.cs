@@ -315,7 +315,7 @@ public class ExperienceRacerUI : MonoBehaviour
 
 			_toEXP = _racer.HowMuchXPNeededAtLevel (_stat, _intialLevel + _levelsCountup);
 
-			_neededEXP = _stat.NeededXP;
+			_neededEXP = _toEXP;
 			_lerpPercentage = 0;
 
 		} else {

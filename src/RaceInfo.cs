@@ -8,7 +8,8 @@ public class RaceInfo : MonoBehaviour
 	public bool showingInfo = true;
 	void Start()
 	{
-		// The window shows unless a stored 1 says not to.
+		// The window shows unless a stored 1 says not to; that choice is kept until changed.
+		dontShow = PlayerPrefs.GetInt("DontShow") == 1;
 		if(PlayerPrefs.GetInt("DontShow") == 0)
 			EnableWindow();
 	}

@@ -33,10 +33,10 @@ public class RaceSO : ScriptableObject
 		for(int i = 0; i < numberOfOpponents; i ++ ){
 			if(opponentTeams.Count-1 < i){
 				opponentTeams.Add(new RaceTeam());
-				// New teams get only capacity, not entries, so they stay empty until the next
-				// UpdateList call.
-				opponentTeams[i].chooksMats = new List<Material>(minimumRelayLengths);
-				opponentTeams[i].levels = new List<playerChookStats>(minimumRelayLengths);
+				// New teams get one empty entry per relay leg.
+				opponentTeams[i].chooksMats = new List<Material>(new Material[minimumRelayLengths]);
+				opponentTeams[i].levels = new List<playerChookStats>(new playerChookStats[minimumRelayLengths]);
+				opponentTeams[i].stamina = new List<int>(new int[minimumRelayLengths]);
 			}else{
 				for(int c = 0; c < minimumRelayLengths; c++) {
 					if(opponentTeams[i].levels.Count < minimumRelayLengths)

@@ -51,10 +51,8 @@ public class RacingTrack : MonoBehaviour
         int totalGroupCount = currentRace.numberOfPlayerLanes + currentRace.numOpponents;
         for (int i = 0; i < teams.Count; i++)
         {
-            // Because ?: binds looser than + and <, the z value is 0.5 whenever i * laneWidth +
-            // totalGroupCount is at least 3, and otherwise the centring offset for fewer than
-            // three lanes.
-            Vector3 endPosition = new Vector3(trackLength * currentRace.relayLaps, 0, i * laneWidth + totalGroupCount < 3 ? 0.5f * (3 - (currentRace.numberOfPlayerLanes + currentRace.numOpponents)) : 0.5f);
+            // The lane's end, centred as SetTrack lays the lanes when there are fewer than three.
+            Vector3 endPosition = new Vector3(trackLength * currentRace.relayLaps, 0, i * laneWidth + (totalGroupCount < 3 ? 0.5f * (3 - (currentRace.numberOfPlayerLanes + currentRace.numOpponents)) : 0));
 
             // Outside race id 0, only player teams are followed.
             if (!teams[i].isPlayerRaceTeam && ChickenRun.instance.currentRace.raceId != 0)

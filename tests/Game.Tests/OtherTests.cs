@@ -253,7 +253,7 @@ namespace Game.Tests
 			race.minimumRelayLengths = 2;
 			race.numberOfOpponents = 2;
 			play.Do("call Races/Race1:RaceSO.UpdateList");
-			Assert.Equal(new[] { 2, 0 }, race.opponentTeams.Select(t => t.levels.Count));
+			Assert.Equal(new[] { 2, 2 }, race.opponentTeams.Select(t => t.levels.Count));
 			Assert.Equal(new[] { 150, 0 }, race.opponentTeams[0].stamina);
 			play.Do("call Races/Race1:RaceSO.UpdateList");
 			Assert.All(race.opponentTeams, t => Assert.Equal(2, t.chooksMats.Count));
