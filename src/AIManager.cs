@@ -121,9 +121,8 @@ public class AIManager : MonoBehaviour {
     }
 
     public static void RemoveChickenFromFarm(ChickenAI chicken) {
-        // Legendary chickens are never added to allAIInScene, so this whole block, including the
-        // LegendaryHasLeft event, is skipped for them.
-        if(allAIInScene.Contains(chicken)) {
+        // Legendary chickens are never added to allAIInScene, so they are found in activeLegendary.
+        if(allAIInScene.Contains(chicken) || activeLegendary.Contains(chicken as LegendaryChickenAI)) {
             if(activeOnFarm.Contains(chicken)) {
                 activeOnFarm.Remove(chicken);
             }
@@ -176,9 +175,9 @@ public class AIManager : MonoBehaviour {
         tempBuddyList.AddRange(activeOnFarm);
         tempBuddyList.Remove(requesting);
 
-        // The int overload of Random.Range excludes the upper bound, so the last chicken in the
-        // list is never picked.
-        int rand = Random.Range(0, tempBuddyList.Count - 1);
+        // The int overload of Random.Range excludes the upper bound, so every chicken in the list
+        // can be picked.
+        int rand = Random.Range(0, tempBuddyList.Count);
 
         return tempBuddyList[rand];
     }
@@ -272,13 +271,14 @@ public class AIManager : MonoBehaviour {
                     if(coops[i] == null) continue;
 
                     for(int x = 0; x < coops[i].availablePoints.Count; x++) {
-                        // Uses ids[i], which GetBuildings keeps in step with coops[i]. Up to one
-                        // chicken is released per free point in one pass, even though the inner
+                        // Uses ids[i], which GetBuildings keeps in step with coops[i]. One
+                        // chicken is released each timeBetween seconds, even though the inner
                         // index is not used.
                         ChickenInCoop theChook = inCoops.Find(aChook => aChook.coopID == ids[i]);
                         if(theChook.theChook == null) continue;
                         ChickenExitCoop(theChook.theChook);
                         lastChookExit = TimeOfDay.TotalTimeInSeconds;
+                        return;
                     }
                 }
             }
