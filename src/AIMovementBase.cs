@@ -36,7 +36,7 @@ public class AIMovementBase : IMovementManager {
     public Rigidbody myRigidbody { get; protected set; }
     public AIStats Stats { get; set; }
     public GroupManager Group {
-        get; protected set;
+        get; set;
     }
 
     public void SetWanderTarget(Transform target) {

@@ -60,7 +60,7 @@ public class ChickenAI : MonoBehaviour, IAI {
 
     public ChickenAI buddyChicken;
 
-    public GroupManager MyGroup { get => Movement.Group; set => MyGroup = value; }
+    public GroupManager MyGroup { get => Movement.Group; set => Movement.Group = value; }
 
     public bool isPerching;
 
@@ -176,7 +176,7 @@ public class ChickenAI : MonoBehaviour, IAI {
         Movement.usingAStar = true;
         // A chicken that starts inside its coop is handed to the AIManager and left inactive;
         // BeginExitCoop is what sets aiActive again.
-        if(ThisChicken.isInCoop && GetType() != typeof(LegendaryChickenAI)) {
+        if(GetType() != typeof(LegendaryChickenAI) && ThisChicken.isInCoop) {
             AIManager.ChickenEnterCoop(this);
             Debug.Log("in COop");
         }
@@ -447,6 +447,7 @@ public class ChickenAI : MonoBehaviour, IAI {
         // true only when a state change was made.
         if (CanPerformAction()) {
             if (GetNextAction()) {
+                _timeOfLastPerform = TimeOfDay.TotalTimeInSeconds;
                 return true;
             }
         }
@@ -905,7 +906,7 @@ public class ChickenAI : MonoBehaviour, IAI {
 
         // Unlike ChangeState, this ignores canChangeState, so it can pull a chicken out of a
         // locked action.
-        if (_myStateMachiene == null || _myStateMachiene.CurrentState.NameID == this.name) { return; }
+        if (_myStateMachiene == null || _myStateMachiene.CurrentState.NameID == state.NameID) { return; }
         _myStateMachiene.ChangeState(state);
         lastStateChangeTime = TimeOfDay.TotalTimeInSeconds;
         timeStartState = TimeOfDay.TotalTimeInSeconds;
@@ -914,7 +915,7 @@ public class ChickenAI : MonoBehaviour, IAI {
     public void ChangeState(IState state) {
         if (!gameObject.activeInHierarchy) { return; }
 
-        if (_myStateMachiene == null || _myStateMachiene.CurrentState.NameID == this.name || !canChangeState) { return; }
+        if (_myStateMachiene == null || _myStateMachiene.CurrentState.NameID == state.NameID || !canChangeState) { return; }
         _myStateMachiene.ChangeState(state);
         lastStateChangeTime = TimeOfDay.TotalTimeInSeconds;
         timeStartState = TimeOfDay.TotalTimeInSeconds;

@@ -38,7 +38,7 @@ public class LegendaryChickenAI : ChickenAI
 		base.Update();
 		// Only a chicken whose name contains this text toggles hover, hovering whenever it is not
 		// flying.
-		if(ThisChicken.Name.Contains("Popahkay")){
+		if(ThisChicken != null && ThisChicken.Name.Contains("Popahkay")){
 			if(isFlying)
 				hoverScript.shouldHover = false;
 			else
