@@ -79,6 +79,7 @@ public class BiteChicken : IState
             if (ai.MyGroup.ThisAIsGroup() == null || ai.MyGroup.ThisAIsGroup().info.inGroup.Count <= 1)
             {
                 ai.ChangeState(Wander.instance);
+                return;
             }
             if (ai.nipped)
             {
@@ -108,6 +109,7 @@ public class BiteChicken : IState
             {
                 ai.buddyChicken.ChangeState(Wander.instance);
                 ai.ChangeState(Wander.instance);
+                return;
             }
 
             if (ai.AtWantedLocation())

@@ -79,6 +79,7 @@ public class Chess : IState
         if (ai.buddyChicken?.currentState != NameID)
         {
             ai.ChangeState(Wander.instance);
+            return;
         }
         if (ai.AtWantedLocation() && ai.isPerching)
         {

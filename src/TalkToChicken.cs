@@ -58,6 +58,7 @@ public class TalkToChicken : IState
 		if(ai.buddyChicken.currentState != NameID)
 		{
 			ai.ChangeState(Wander.instance);
+			return;
 		}
 
 		if (ai.AtWantedLocation())
