@@ -7,12 +7,12 @@ public static class ChickenAssigner {
 
         // Keeps drawing random base buildings until one has a helper type that is not None or Nest
         // and is not a Production building. The loop never ends if no building qualifies.
-        int num = UnityEngine.Random.Range(0, GameController.instance.BaseBuildings.Length - 1);
+        int num = UnityEngine.Random.Range(0, GameController.instance.BaseBuildings.Length);
 
         while (GameController.instance.BaseBuildings[num].Category == BuildingCategory.Production  ||
             GameController.instance.BaseBuildings[num].aiHelperTyper == AIInteractionEnum.None || GameController.instance.BaseBuildings[num].aiHelperTyper == AIInteractionEnum.Nest)
         {
-            num = UnityEngine.Random.Range(0, GameController.instance.BaseBuildings.Length - 1);
+            num = UnityEngine.Random.Range(0, GameController.instance.BaseBuildings.Length);
         }
         Building building = GameController.instance.BaseBuildings[num];
         AIInteractionEnum faveOBJ = building.aiHelperTyper;
@@ -21,7 +21,7 @@ public static class ChickenAssigner {
 
         // The bio is the chicken's name followed by a random line from the chosen building's
         // chickenBios.
-        string chickenBio = string.Format ("{0} {1}", name, building.chickenBios [UnityEngine.Random.Range (0, building.chickenBios.Length - 1)]);
+        string chickenBio = string.Format ("{0} {1}", name, building.chickenBios [UnityEngine.Random.Range (0, building.chickenBios.Length)]);
 
 		bio.InitBio (name, chickenBio, faveOBJ);
 

@@ -70,7 +70,7 @@ public class ChickenEmoteHandler : MonoBehaviour {
 
     public void PlaySpeechBubble(int index) {
         if (index == -1) {
-            talkParticlesRenderer.material = talkParticleMats[UnityEngine.Random.Range(0, talkParticleMats.Length - 1)];
+            talkParticlesRenderer.material = talkParticleMats[UnityEngine.Random.Range(0, talkParticleMats.Length)];
         }
         else {
             talkParticlesRenderer.material = talkParticleMats[index];
