@@ -106,17 +106,19 @@ public class PathRequestManager : MonoBehaviour {
             }
 
             if(currentRequests.Count > 0) {
-                lock(currentRequests) {
-                    // Dequeuing shrinks Count as i grows, so one pass handles about half of the
-                    // queued requests, and the rest wait for the next wake.
-                    for(int i = 0; i < currentRequests.Count; i++) {
-                        if(instance.abort || !shouldRun) {
-                            return;
-                        }
-
-                        PathRequest currentRequest = currentRequests.Dequeue();
-                        instance.pathfinding.FindPath(currentRequest, FinishProcessingPath);
+                // Dequeuing shrinks Count as i grows, so one pass handles about half of the
+                // queued requests, and the rest wait for the next wake. Only the dequeue holds the
+                // lock, so the main thread is not kept waiting through a search.
+                for(int i = 0; i < currentRequests.Count; i++) {
+                    if(instance.abort || !shouldRun) {
+                        return;
                     }
+
+                    PathRequest currentRequest;
+                    lock(currentRequests) {
+                        if(!currentRequests.TryDequeue(out currentRequest)) return;
+                    }
+                    instance.pathfinding.FindPath(currentRequest, FinishProcessingPath);
                 }
             }
         }

@@ -26,10 +26,10 @@ public class Unit : MonoBehaviour {
     }
 
     /// <summary>
-    /// targetIndex is never reset here, so a later path starts from the previous index, and one
-    /// that is already too high ends right away.
+    /// targetIndex starts again at 0, so a later path is followed from its first waypoint.
     /// </summary>
     IEnumerator FollowPath() {
+        targetIndex = 0;
         Vector3 currentWaypoint = path[0];
 
         while (true) {
