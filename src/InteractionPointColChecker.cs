@@ -134,9 +134,8 @@ public class InteractionPointColChecker : ConstructionCollisionBase<SphereCollid
 			return;
 		}
 		SetPos(currentHelper.Points[currentIndex].transform, true);
-		// The count restarts after moving, so only overlaps reported at the new position decide
-		// that point.
-		intersectingColliders = 0;
+		// The count carries through the move: an overlap covering the old and the new position
+		// sends no new Enter, and one left behind sends its Exit.
 		timeOfMove = TimeOfDay.TotalTimeInSeconds;
 		timeSet = TimeOfDay.TotalTimeInSeconds;
 		justPlaced = true;
