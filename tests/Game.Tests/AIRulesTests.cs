@@ -73,6 +73,19 @@ namespace Game.Tests
 			}
 			Assert.Equal(6f, length, 3);
 
+			// A unit given a second path follows it from its first point (Unit.cs:32 went on from the first one's end).
+			Unit unit = new GameObject("Unit").AddComponent<Unit>();
+			unit.transform.position = start;
+			foreach (Vector3[] way in new[] { path, path.Reverse().Append(start).ToArray() })
+			{
+				unit.OnPathFound(way, true);
+				for (int i = 0; i < 40; i++)
+				{
+					EngineLoop.Step();
+				}
+				Assert.True(way.Last() == unit.transform.position);
+			}
+
 			Request(start, new Vector3(-1.8f, 0, 1.8f));
 			Assert.False(found);
 			Assert.Empty(path);

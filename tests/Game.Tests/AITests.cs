@@ -159,6 +159,12 @@ namespace Game.Tests
 			OnlyWander(new[] { chick });
 			chick.EndSpawnState();
 			Assert.True(Until(() => chick.currentState == "Wander", 5f));
+			// Asked for the state it is in, it stays in it (ChickenAI.cs:917 compared the state with its name).
+			float since = chick.lastStateChangeTime;
+			chick.ChangeState(Wander.instance);
+			Assert.Equal(since, chick.lastStateChangeTime);
+			// The last base building can be a favourite too (ChickenAssigner.cs:10 never drew it).
+			Assert.Contains(AIInteractionEnum.JukeBox, Enumerable.Range(0, 100).Select(i => ChickenAssigner.AssignFavouriteOBject(chick, "Hen").favType).ToList());
 			Action(chick, "Eat").forceAction = true;
 			BuildingInScene feeder = game.inScene.First(b => b.thisBuilding.Name == "Feeder");
 			Assert.True(Until(() => chick.currentState == "Eat" && chick.AtWantedLocation(), 60f), Seen(new[] { chick }));
@@ -170,6 +176,26 @@ namespace Game.Tests
 			Assert.Null(UnityEngine.Object.FindObjectOfType<ConstructionHandler>().CurrentBuilding);
 			Assert.True(Until(() => Bubble(chick) != null, 2f));
 			Assert.Contains(Bubble(chick), new[] { "Happy", "Love" });
+
+			// A jukebox whose three spots are all covered may not be placed, though going from spot to spot the checker
+			// leaves one cover as it meets the next (InteractionPointColChecker.cs:139 counted each spot afresh).
+			ConstructionHandler build = UnityEngine.Object.FindObjectOfType<ConstructionHandler>();
+			Vector3 at = new Vector3(1f, 0f, -7f);
+			foreach (float angle in new[] { 0f, 120f, 240f })
+			{
+				GameObject cover = new GameObject("Cover");
+				cover.layer = 9;
+				cover.transform.position = at + Quaternion.Euler(0f, angle, 0f) * new Vector3(0f, 0f, -0.95f);
+				cover.AddComponent<BoxCollider>().size = Vector3.one * 0.3f;
+			}
+			build.StartBuilding(17, true);
+			play.Frames(1);
+			build.MoveBuilding(at);
+			play.Do("wait 1");
+			Assert.False(build.interactionColChecker.canPlace);
+			build.MoveBuilding(at + new Vector3(-2.5f, 0f, 0f));
+			Assert.True(Until(() => build.interactionColChecker.canPlace, 3f));
+			build.StopBuilding(true);
 		}
 
 		[Fact]
@@ -208,6 +234,16 @@ namespace Game.Tests
 
 			play.Do("call AIManager/Popahkay:LegendaryChickenAI.EnterTheFarm");
 			Assert.Equal("EnterFarm", legend.currentState);
+
+			// Leaving, it is taken off the farm's lists (AIManager.cs:126 looked for it among the others only).
+			legend.BeginLeaveFarm();
+			Assert.DoesNotContain(legend, AIManager.activeOnFarm);
+			Assert.DoesNotContain(legend, AIManager.activeLegendary);
+			// One without chicken data of its own still comes alive (ChickenAI.cs:179 threw in its Start).
+			ChickenAI bare = UnityEngine.Object.Instantiate(chickens.LegendaryChooks[1].Prefab).GetComponent<ChickenAI>();
+			bare.startState = SpawnState.instance;
+			play.Frames(2);
+			Assert.Equal("Spawn", bare.currentState);
 		}
 
 		[Fact]
@@ -271,6 +307,30 @@ namespace Game.Tests
 			Assert.True(hen.Movement.aStar.CurrentPath.lookPoints.Length > 1);
 			Assert.True(PathRequestManager.instance.pathsCompleted > 0);
 			Assert.True(Until(() => hen.AtWantedLocation(), 40f), Seen(new[] { hen }));
+
+			// The worker keeps the queue locked only while it takes a request: with its answer held back, the frames
+			// can still hand it more (PathRequest.cs:109 held the lock through the search).
+			Queue<PathRequest> queue = (Queue<PathRequest>)typeof(PathRequestManager).GetField("currentRequests", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+			object answers = typeof(PathRequestManager).GetField("results", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(PathRequestManager.instance);
+			bool free;
+			lock (answers)
+			{
+				lock (queue)
+				{
+					queue.Enqueue(new PathRequest(hen.transform.position, Vector3.zero, (p, s, r) => { }));
+				}
+				for (int i = 0; i < 150 && queue.Count > 0; i++)
+				{
+					Thread.Sleep(20);
+				}
+				Thread.Sleep(200);
+				free = Monitor.TryEnter(queue, 1000);
+				if (free)
+				{
+					Monitor.Exit(queue);
+				}
+			}
+			Assert.True(free);
 		}
 
 		[Fact]
@@ -316,6 +376,17 @@ namespace Game.Tests
 		{
 			List<ChickenAI> hens = Farm(5);
 			OnlyWander(hens);
+			// A building destroyed on a dance spot stops blocking it (DanceLocationFinder.cs:15 had no Exit to count).
+			DanceLocationFinder spot = UnityEngine.Object.FindObjectsOfType<DanceLocationFinder>()[0];
+			GameObject shed = new GameObject("Shed");
+			shed.layer = 9;
+			shed.transform.position = spot.transform.position;
+			shed.AddComponent<BoxCollider>();
+			play.Frames(2);
+			Assert.False(spot.CanDance());
+			UnityEngine.Object.Destroy(shed);
+			play.Frames(2);
+			Assert.True(spot.CanDance());
 			EventData data = ChickenDance.instance.data;
 			data.eventTime = 120f;
 			ChickenDance.instance.data = data;
