@@ -7,14 +7,12 @@ public class FindHelper {
     {
         // Only active objects are returned by FindObjectsOfType, so a matching component on an
         // inactive object is never found.
-        UnityEngine.Object[] tmp = UnityEngine.Object.FindObjectsOfType(typeof(T));
+        UnityEngine.Object[] found = UnityEngine.Object.FindObjectsOfType(typeof(T));
 
-        foreach (Behaviour tmpObj in tmp) {
-        	Behaviour go = (Behaviour)(object)tmpObj;
-
-            if (go.tag == tag)
+        foreach (Behaviour behaviour in found) {
+            if (behaviour.tag == tag)
             {
-                return tmpObj;
+                return behaviour;
             }
         }
 
