@@ -58,7 +58,7 @@ public class InteractionPointColChecker : ConstructionCollisionBase<SphereCollid
 	{
 		// Leaving the object stored in prev does not count as an exit, so its overlap is not taken
 		// off the tally.
-		if ((bool)prev && (Object)other.gameObject == (Object)prev)
+		if (prev && other.gameObject == prev)
 		{
 			return;
 		}
@@ -89,13 +89,13 @@ public class InteractionPointColChecker : ConstructionCollisionBase<SphereCollid
 	{
 		if (!constructionHandler.IsConstructing || currentHelper == null)
 		{
-			if (justPlaced && currentHelper != null && (Object)currentHelper.thisTransform != (Object)null)
+			if (justPlaced && currentHelper != null && currentHelper.thisTransform != null)
 			{
 				currentHelper.UpdatePointPoisitions();
 			}
 			return;
 		}
-		if (canBePlaced.Contains(item: true))
+		if (canBePlaced.Contains(true))
 		{
 			canPlace = true;
 		}
@@ -114,14 +114,14 @@ public class InteractionPointColChecker : ConstructionCollisionBase<SphereCollid
 		// yet, so nothing is recorded.
 		if (intersectingColliders <= 0 && currentIndex > -1)
 		{
-			canBePlaced.Add(item: true);
+			canBePlaced.Add(true);
 		}
 		currentIndex++;
 		// When a pass over all points ends, canPlace is set from that pass alone, then the index
 		// and results are reset for the next pass.
 		if (currentIndex >= currentHelper.Points.Length)
 		{
-			if (!canBePlaced.Contains(item: true))
+			if (!canBePlaced.Contains(true))
 			{
 				canPlace = false;
 			}
