@@ -7,14 +7,14 @@ public static class ChickenAssigner {
 
         // Keeps drawing random base buildings until one has a helper type that is not None or Nest
         // and is not a Production building. The loop never ends if no building qualifies.
-        int num = UnityEngine.Random.Range(0, GameController.instance.BaseBuildings.Length);
+        int index = UnityEngine.Random.Range(0, GameController.instance.BaseBuildings.Length);
 
-        while (GameController.instance.BaseBuildings[num].Category == BuildingCategory.Production  ||
-            GameController.instance.BaseBuildings[num].aiHelperTyper == AIInteractionEnum.None || GameController.instance.BaseBuildings[num].aiHelperTyper == AIInteractionEnum.Nest)
+        while (GameController.instance.BaseBuildings[index].Category == BuildingCategory.Production  ||
+            GameController.instance.BaseBuildings[index].aiHelperTyper == AIInteractionEnum.None || GameController.instance.BaseBuildings[index].aiHelperTyper == AIInteractionEnum.Nest)
         {
-            num = UnityEngine.Random.Range(0, GameController.instance.BaseBuildings.Length);
+            index = UnityEngine.Random.Range(0, GameController.instance.BaseBuildings.Length);
         }
-        Building building = GameController.instance.BaseBuildings[num];
+        Building building = GameController.instance.BaseBuildings[index];
         AIInteractionEnum faveOBJ = building.aiHelperTyper;
 
         ChickenBio bio = new ChickenBio();
