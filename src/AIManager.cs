@@ -17,7 +17,7 @@ public struct ChickenInCoop {
 /// </summary>
 public class AIManager : MonoBehaviour {
     public static AIManager instance;
-    private static Transform t;
+    private static Transform managerTransform;
     public static List<ChickenAI> allAIInScene = new List<ChickenAI>();
     public static List<ChickenAI> activeOnFarm = new List<ChickenAI>();
     public static List<ChickenInCoop> inCoops = new List<ChickenInCoop>();
@@ -56,7 +56,7 @@ public class AIManager : MonoBehaviour {
         inCoops.Clear();
         allAIInScene.Clear();
 
-        t = transform;
+        managerTransform = transform;
 
         coops.Clear();
     }
@@ -183,16 +183,16 @@ public class AIManager : MonoBehaviour {
     }
 
     public static Transform AIManagerTransform() {
-        return t;
+        return managerTransform;
     }
 
     public static GameObject SpawnAI(Chicken thisChicken, ChickenAI chickenPrefab, BuildingInScene whatIncubator) {
-        ChickenAI temp = Instantiate(chickenPrefab.gameObject, whatIncubator.chickenSpawnPoint.position, Quaternion.identity).GetComponent<ChickenAI>();
-        temp.startState = SpawnState.instance;
-        temp.ThisChicken = thisChicken;
-        AddChickenToFarm(temp);
+        ChickenAI ai = Instantiate(chickenPrefab.gameObject, whatIncubator.chickenSpawnPoint.position, Quaternion.identity).GetComponent<ChickenAI>();
+        ai.startState = SpawnState.instance;
+        ai.ThisChicken = thisChicken;
+        AddChickenToFarm(ai);
 
-        return temp.gameObject;
+        return ai.gameObject;
     }
 
     public static Transform GetRandomChicken() {
