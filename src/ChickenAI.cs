@@ -405,11 +405,11 @@ public class ChickenAI : MonoBehaviour, IAI {
     private void OnHatch(int ID) {
         // The newest chick is taken to be the last entry in allAIInScene, so its position decides
         // whether this chicken is close enough to react.
-        Vector3 helperPos = AIManager.allAIInScene[AIManager.allAIInScene.Count - 1].myTransform.position;
+        Vector3 chickPos = AIManager.allAIInScene[AIManager.allAIInScene.Count - 1].myTransform.position;
 
-        float dstToHelper = Vector3.Distance(helperPos, myTransform.position);
+        float dstToChick = Vector3.Distance(chickPos, myTransform.position);
 
-        if (dstToHelper > maxDstForBuildingPlaceEmote) { return; }
+        if (dstToChick > maxDstForBuildingPlaceEmote) { return; }
 
         talkHandler.PlayEmote(EmoteType.Love, UnityEngine.Random.Range(0f, 1f));
     }
