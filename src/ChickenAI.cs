@@ -575,8 +575,7 @@ public class ChickenAI : MonoBehaviour, IAI {
 
     //Roll a Dice, output is range 0-100
     public int DiceRoll() {
-        int diceRollResult = _rnd.Next(0, 100);
-        return diceRollResult;
+        return _rnd.Next(0, 100);
     }
 
     public void CantGetPath() {
@@ -1448,8 +1447,7 @@ public class ChickenAI : MonoBehaviour, IAI {
             TargetObject(Camera.main.gameObject);
             // Movement stays locked until StopInteraction clears lockMovement.
             lockMovement = true;
-            var randomNum = UnityEngine.Random.Range(0, 2);
-            MyAnim.SetAnimatorFloat("InteractionNum", randomNum);
+            MyAnim.SetAnimatorFloat("InteractionNum", UnityEngine.Random.Range(0, 2));
             MyAnim.EnableAnimation("Interaction");
         }
     }
@@ -1473,8 +1471,7 @@ public class ChickenAI : MonoBehaviour, IAI {
             MyAnim.DisableAnimation("Dance");
         }
         else {
-            var randomNum = UnityEngine.Random.Range(0, 2);
-            MyAnim.SetAnimatorFloat("DanceNum", randomNum);
+            MyAnim.SetAnimatorFloat("DanceNum", UnityEngine.Random.Range(0, 2));
             MyAnim.EnableAnimation("Dance");
         }
     }

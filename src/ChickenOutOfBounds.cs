@@ -55,10 +55,7 @@ public class ChickenOutOfBounds : IState
         ai.Movement.MoveWanderTargetToRandomLocation();
         Node closestNode = Grid.instance.NodeFromWorldPoint(ai.myTransform.position);
 
-        Node closestUndersideNode = Grid.instance.GetClosestWalkableNode(closestNode);
-
-
-        return closestUndersideNode;
+        return Grid.instance.GetClosestWalkableNode(closestNode);
     }
 
     public void TickState(ChickenAI ai)

@@ -82,8 +82,7 @@ public class DanceState : IState
                         }
                     }
                     // Range(0, 2) gives 0 or 1, choosing between two dances.
-                    int dance = Random.Range(0, 2);
-                    ai.MyAnim.SetAnimatorFloat("DanceNum", dance);
+                    ai.MyAnim.SetAnimatorFloat("DanceNum", Random.Range(0, 2));
                 }
                 if(ChickenDance.instance.CheckDanceSync(ai))
                 {

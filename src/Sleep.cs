@@ -38,8 +38,7 @@ public class Sleep : IState
 			Debug.Log("AI Couldnt Start");
 		}
 
-		Vector3 pos = ai.GetPointPosition();
-		ai.Movement.MoveWanderTargetToLocation(pos, false);
+		ai.Movement.MoveWanderTargetToLocation(ai.GetPointPosition(), false);
 		ai.RequestPath();
 		ai.ResumeMovement();
 		ai.Movement.Stats.slowDownDistance = 4f;
@@ -76,7 +75,6 @@ public class Sleep : IState
 			ai.CurrentInteractionHelper = GetHelper(coop);
 			ai.BeginAction(coop);
 
-			Vector3 pos = ai.GetPointPosition();
 			ai.Movement.MoveWanderTargetToLocation(ai.GetPointPosition(), false);
 			ai.RequestPath();
 		}
