@@ -21,17 +21,17 @@ public class ChickenMovement : AIMovementBase {
         base.Update();
         // MoveSpeed is velocity relative to current speed. When current speed is 3 or more, it is
         // scaled against 3 and doubled, e.g. 4.5 m/s gives 3.
-        float num = this.myRigidbody.velocity.magnitude / Stats.currentSpeed;
+        float moveSpeed = this.myRigidbody.velocity.magnitude / Stats.currentSpeed;
         if (Stats.currentSpeed >= 3f)
         {
-            num = this.myRigidbody.velocity.magnitude / 3f;
-            num *= 2f;
+            moveSpeed = this.myRigidbody.velocity.magnitude / 3f;
+            moveSpeed *= 2f;
         }
 
         ChickenAnimatorController myAnim = myAI.MyAnim;
         if (myAnim != null)
         {
-            myAnim.SetAnimatorFloat("MoveSpeed", num);
+            myAnim.SetAnimatorFloat("MoveSpeed", moveSpeed);
         }
     }
     // The legendaries' ChookSpeed effect adds its percentage to the farm chickens' speed.
