@@ -66,7 +66,7 @@ public class PathRequestManager : MonoBehaviour {
     }
 
     IEnumerator CreateThreads() {
-        int toDo = 0;
+        int threadCount = 0;
         // The one second wait lets other components finish starting before the worker begins
         // reading the queue.
         yield return new WaitForSeconds(1f);
@@ -74,12 +74,12 @@ public class PathRequestManager : MonoBehaviour {
         if (Environment.ProcessorCount >= 2) {
             // For example, 8 cores gives 4 here, but only this count is recorded; a single worker
             // thread is started either way.
-            toDo = Environment.ProcessorCount / 2;
+            threadCount = Environment.ProcessorCount / 2;
         }
 
-        activeThreads = toDo;
+        activeThreads = threadCount;
 
-        if(toDo == 0) {
+        if(threadCount == 0) {
             usingThreading = false;
         }
 
