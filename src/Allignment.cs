@@ -23,20 +23,20 @@ public class Allignment : SteeringBehaviourBase
 		if (myAI.Group == null)
 			return desiredVelocity;
 
-		List<GroupManager> temp = null;
+		List<GroupManager> groupMembers = null;
 		int counter = 0;
 		if(myAI.Group.ThisAIsGroup() != null)
 		{
-			temp = myAI.Group.ThisAIsGroup().info.inGroup;
+			groupMembers = myAI.Group.ThisAIsGroup().info.inGroup;
 			for (int i = 0; i < myAI.Group.ThisAIsGroup().info.inGroup.Count; i++)
 			{
-				float dst = (temp[i].Transform.position - myAI.myTransform.position).magnitude;
+				float dst = (groupMembers[i].Transform.position - myAI.myTransform.position).magnitude;
 				if (dst > maxDst)
 				{
 					continue;
 				}
 				counter += 1;
-				desiredVelocity += temp[i].Movement.myRigidbody.velocity;
+				desiredVelocity += groupMembers[i].Movement.myRigidbody.velocity;
 			}
 		}
 		else
