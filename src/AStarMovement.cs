@@ -202,8 +202,7 @@ public class AStarMovement : MovementBase<AIMovementBase>
         }
 
         // Steering is the desired velocity (direction times maxForce) minus the current velocity.
-        Vector3 vectorToTarget = GetDirToNextPoint() * myAI.Stats.maxForce - myAI.velocity;
-        return vectorToTarget;
+        return GetDirToNextPoint() * myAI.Stats.maxForce - myAI.velocity;
     }
 
 

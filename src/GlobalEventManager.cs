@@ -281,9 +281,7 @@ public class GlobalEventManager : MonoBehaviour
 
     public GameObject SpawnPumpkin(Vector3 pos, Quaternion rot)
     {
-        GameObject pumpkin = Instantiate(pumpkinPrefab, pos, rot, transform);
-
-        return pumpkin;
+        return Instantiate(pumpkinPrefab, pos, rot, transform);
     }
 
     public void DestroyPumkin(GameObject pumkin)
