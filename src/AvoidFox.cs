@@ -32,7 +32,7 @@ public class AvoidFox : SteeringBehaviourBase
 			desiredVelocity += myAI.myVehicle.GenerateFleeVector(PestEvent.instance.pestsInScene[i].transform);
 			numOfPestsInRange++;
         }
-		// The flee vectors are averaged so several foxes do not add up to a bigger force.
+		// The flee vectors are averaged so several pests do not add up to a bigger force.
 		if(numOfPestsInRange > 0)
 			desiredVelocity /= (float)numOfPestsInRange;
 
