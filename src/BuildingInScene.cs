@@ -304,7 +304,7 @@ public class BuildingInScene : MonoBehaviour
             PopupHash = Animator.StringToHash("Pop");
 
 
-        AudioManager.instance.PlayUISound(0);
+        AudioManager.instance.PlayUISound((int)AudioManager.UISound.Click);
         CoopIncomeAnimator.SetTrigger(PopupHash);
         HideBuildingAlert();
     }

@@ -32,7 +32,7 @@ public class ConstructionButton : MonoBehaviour, IPointerDownHandler, IPointerUp
         // Listeners fire only while placement is allowed, whatever the button type, and before
         // this button's own action runs.
         if (constructionHandler.CanPlace&&onClick!=null)onClick();
-        AudioManager.instance.PlayUISound(0);
+        AudioManager.instance.PlayUISound((int)AudioManager.UISound.Click);
         switch (WhatThisDoes)
         {
             case WhatButton.Buy:

@@ -2150,7 +2150,7 @@ public class GameController : MonoBehaviour
 
     public void ToggleShadows()
     {
-        AudioManager.instance.PlayUISound(0);
+        AudioManager.instance.PlayUISound((int)AudioManager.UISound.Click);
         // The key is created first so it exists even before the toggle is written.
         if (!PlayerPrefs.HasKey("ShadowsOn"))
         {
@@ -2201,7 +2201,7 @@ public class GameController : MonoBehaviour
     {
         IsQuitting = true;
         AIManager.instance.OnDisable();
-        AudioManager.instance.PlayUISound(0);
+        AudioManager.instance.PlayUISound((int)AudioManager.UISound.Click);
         saveLoadHandler.Save();
         SteamAchievementHelper.Instance.DisposeEverything();
         // The quit is delayed 0.5 s after saving so the UI sound can play.

@@ -11,7 +11,7 @@ public class InfoPanelButton : MonoBehaviour, IPointerDownHandler {
 	 	This will upgrade the selected building based on if it has incubation or not.
 	*/
 	public void OnPointerDown(PointerEventData eventData) {	
-		AudioManager.instance.PlayUISound(0);
+		AudioManager.instance.PlayUISound((int)AudioManager.UISound.Click);
 
 		// Incubation buildings are paid for through the multiplier cost and upgrade path; all
 		// other buildings use the level cost.

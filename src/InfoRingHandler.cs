@@ -99,7 +99,7 @@ public class InfoRingHandler : MonoBehaviour
     /// </summary>
     public void ShowInfoPanel()
     {
-        AudioManager.instance.PlayUISound(0);
+        AudioManager.instance.PlayUISound((int)AudioManager.UISound.Click);
         UpgradeInterface.ShowPanel(SelectedBuilding);
         ShowingInfoPanel = true;
     }
@@ -109,7 +109,7 @@ public class InfoRingHandler : MonoBehaviour
     /// </summary>
     public void RefillBuilding()
     {
-        AudioManager.instance.PlayUISound(0);
+        AudioManager.instance.PlayUISound((int)AudioManager.UISound.Click);
         if (uIHandler.gameController.RefillBuilding(SelectedBuilding))
             SelectedBuildingInScene.HideResourceAlert();
         else

@@ -11,7 +11,7 @@ public class ShopPanelTitleButton : MonoBehaviour, IPointerClickHandler
 
     public void OnPointerClick(PointerEventData eventData)
     {
-        AudioManager.instance.PlayUISound(0);
+        AudioManager.instance.PlayUISound((int)AudioManager.UISound.Click);
         uiHandler.ToggleShopPanel();
 
         TutorialHandler tutorial = TutorialHandler.instance;
