@@ -926,11 +926,11 @@ public class GameController : MonoBehaviour
         CurrentOverallHappiness = Mathf.Min((100 + LegendaryHappinessCapEffect), CurrentOverallHappiness);
 
         //Base is 1, In order to get 300% you need 20 points of happiness => current is 1 + (CurrentOverallHappiness / 10) : 1 + (20/10) = 1 + 2 = 3
-        float happinessmth = CurrentOverallHappiness;
+        float overallHappiness = CurrentOverallHappiness;
 
         // Each 10 points of happiness adds 1x to the income multiplier, clamped to the range 0.1
         // to 10. For example, 20 gives 3, and -15 gives -0.5, which clamps to 0.1.
-        HappinessIncomeMulti = 1 + ((happinessmth) / 10);
+        HappinessIncomeMulti = 1 + ((overallHappiness) / 10);
         HappinessIncomeMulti = Mathf.Clamp(HappinessIncomeMulti, 0.1f, 10f);
 
 
@@ -961,7 +961,7 @@ public class GameController : MonoBehaviour
         {
             // The fill is happiness as a fraction of the current cap. For example, 60 with a cap
             // of 120 gives 0.5.
-            HappinessNormalized = happinessmth / (100 + LegendaryHappinessCapEffect);
+            HappinessNormalized = overallHappiness / (100 + LegendaryHappinessCapEffect);
             UnhappinessBarWantedFill = 0;
             UnhappinessBarPrevFill = uiHandler.UnhappinessBar.fillAmount;
             HappinessBarWantedFill = HappinessNormalized;
@@ -970,7 +970,7 @@ public class GameController : MonoBehaviour
         }
         else
         {
-            HappinessNormalized = Mathf.Abs(happinessmth) / (100 + LegendaryHappinessCapEffect);
+            HappinessNormalized = Mathf.Abs(overallHappiness) / (100 + LegendaryHappinessCapEffect);
             HappinessBarWantedFill = 0;
             HappinessBarPrevFill = uiHandler.HappinessBar.fillAmount;
             UnhappinessBarWantedFill = HappinessNormalized;
@@ -2227,32 +2227,32 @@ public class GameController : MonoBehaviour
     {
         //x = cost , y = game effect 
         //Step 1: Find the base effect, using the float amount when there is no whole amount
-        float f0;
+        float baseEffect;
         // Some gives have a float amount only. Those use the float amount plus any matching
         // max-level bonus.
         if (gives.GiveAmount == 0 && gives.FloatGiveAmount > 0)
         {
-            f0 = gives.FloatGiveAmount;
+            baseEffect = gives.FloatGiveAmount;
             if (building.GiveMaxLevelBonus && building.MaxLevelBonus.Type == gives.Type)
-                f0 += building.MaxLevelBonus.FloatGiveAmount;
+                baseEffect += building.MaxLevelBonus.FloatGiveAmount;
         }
         else
         {
-            f0 = gives.GiveAmount;
+            baseEffect = gives.GiveAmount;
             if (building.GiveMaxLevelBonus && building.MaxLevelBonus.Type == gives.Type)
-                f0 += building.MaxLevelBonus.GiveAmount;
+                baseEffect += building.MaxLevelBonus.GiveAmount;
         }
 
         //The amount it increases is
-        float f1 = gives.LevelAmount;
+        float effectPerLevel = gives.LevelAmount;
 
         //So then to grab the final cost of the gives value, we are going to grab the maxlevel of the gives class
         float finalEffect;
         // A give MaxLevel of 0 means it follows the building's max level.
         if (gives.MaxLevel == 0)
-            finalEffect = f0 + (f1 * (building.MaxLevel - 1));
+            finalEffect = baseEffect + (effectPerLevel * (building.MaxLevel - 1));
         else
-            finalEffect = f0 + (f1 * (gives.MaxLevel - 1));
+            finalEffect = baseEffect + (effectPerLevel * (gives.MaxLevel - 1));
 
         //Then we need to calculated the overall cost, this is easy, the building cost and the increase per level to maxed
         float CostBase = building.BaseCost;
