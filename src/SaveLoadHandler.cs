@@ -991,21 +991,21 @@ public class SaveLoadHandler : MonoBehaviour
 
             if (data.iUser.missionSaves.Length < missionsHandler.MissionSaves.Length)
             {
-                MissionSave[] AlertSaveData = new MissionSave[missionsHandler.MissionSaves.Length];
+                MissionSave[] MissionSaveData = new MissionSave[missionsHandler.MissionSaves.Length];
 
-                for (int i = 0; i < AlertSaveData.Length; i++)
+                for (int i = 0; i < MissionSaveData.Length; i++)
                 {
                     if (i < data.iUser.missionSaves.Length)
                     {
-                        AlertSaveData[i] = data.iUser.missionSaves[i];
+                        MissionSaveData[i] = data.iUser.missionSaves[i];
                     }
                     else
                     {
-                        AlertSaveData[i] = missionsHandler.MissionSaves[i];
+                        MissionSaveData[i] = missionsHandler.MissionSaves[i];
                     }
                 }
 
-                data.iUser.missionSaves = AlertSaveData;
+                data.iUser.missionSaves = MissionSaveData;
             }
 
             // The completed-missions count is recomputed from the mission flags rather than taken
