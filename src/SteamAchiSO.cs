@@ -13,15 +13,15 @@ public class SteamAchiSO : SerializedScriptableObject {
 	public void GetMissionsToAchievements() {
 		// This needs a MissionsHandler in the open scene; with none, the loop below throws and the
 		// dictionary is left cleared.
-		MissionsHandler tmpHandler = FindObjectOfType<MissionsHandler>();
+		MissionsHandler missionsHandler = FindObjectOfType<MissionsHandler>();
 
 		AchievementIDs.Clear();
 
 		// Keys are positions in AllMissions, so reordering or inserting missions shifts every key
 		// and the asset must be regenerated.
-		for (int i = 0; i < tmpHandler.AllMissions.Count; i++) {
-			if (tmpHandler.AllMissions[i].HasSteamAchievement) {
-				AchievementIDs.Add(i, tmpHandler.AllMissions[i].SteamAchievementID);
+		for (int i = 0; i < missionsHandler.AllMissions.Count; i++) {
+			if (missionsHandler.AllMissions[i].HasSteamAchievement) {
+				AchievementIDs.Add(i, missionsHandler.AllMissions[i].SteamAchievementID);
 			}
 		}
 	}
