@@ -1,4 +1,4 @@
-using global::System;
+using System;
 
 /// <summary>
 /// The part of a mission's state that is saved; it is matched to a Mission by ID.
