@@ -250,16 +250,16 @@ public class MissionRequirements
 	/// </summary>
 	public float CurrentProgressPercentage()
 	{
-		float num = NeededAmount;
+		float neededAmount = NeededAmount;
 		float currentProgress = CurrentProgress;
 		if (currentProgress <= 0f)
 		{
 			return currentProgress;
 		}
-		if (currentProgress >= num)
+		if (currentProgress >= neededAmount)
 		{
 			return 1f;
 		}
-		return currentProgress / num;
+		return currentProgress / neededAmount;
 	}
 }
