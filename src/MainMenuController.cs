@@ -72,7 +72,7 @@ public class MainMenuController : MonoBehaviour
 		_FileLocation = Application.persistentDataPath;
 		// The save file name contains the OS user name, so each account on the machine has its own
 		// save.
-		_FileName = "SaveData" + global::System.Environment.UserName + ".xml";
+		_FileName = "SaveData" + System.Environment.UserName + ".xml";
 		SavePresent = CheckForSave();
 		// Exactly one of New Game and Continue is shown, depending on whether a save file exists.
 		NewGameButton.gameObject.SetActive(!SavePresent);
@@ -95,7 +95,7 @@ public class MainMenuController : MonoBehaviour
 
 	public void CancelNewGame()
 	{
-		NewGameWarningPanel.SetActive(value: false);
+		NewGameWarningPanel.SetActive(false);
 		UIAudioSource.Play();
 	}
 
@@ -107,7 +107,7 @@ public class MainMenuController : MonoBehaviour
 	{
 		if (!LoadingScene)
 		{
-			LoadingPanel.SetActive(value: true);
+			LoadingPanel.SetActive(true);
 			MusicAudioSource.enabled = false;
 			ChookAudioSource.enabled = false;
 			SceneManager.LoadSceneAsync(2);
@@ -117,12 +117,12 @@ public class MainMenuController : MonoBehaviour
 
 	public void ShowResetWarning()
 	{
-		NewGameWarningPanel.SetActive(value: true);
+		NewGameWarningPanel.SetActive(true);
 	}
 
 	public void HideResetWarning()
 	{
-		NewGameWarningPanel.SetActive(value: false);
+		NewGameWarningPanel.SetActive(false);
 	}
 
 	/// <summary>
@@ -134,18 +134,18 @@ public class MainMenuController : MonoBehaviour
 		SetupNewSave();
 		HideResetWarning();
 		HideOptions();
-		NewGameButton.gameObject.SetActive(value: true);
-		ContinueButton.gameObject.SetActive(value: false);
+		NewGameButton.gameObject.SetActive(true);
+		ContinueButton.gameObject.SetActive(false);
 	}
 
 	public void ShowExitPanel()
 	{
-		ExitWarningPanel.SetActive(value: true);
+		ExitWarningPanel.SetActive(true);
 	}
 
 	public void HideExitPanel()
 	{
-		ExitWarningPanel.SetActive(value: false);
+		ExitWarningPanel.SetActive(false);
 	}
 
 	public void Exit()
@@ -172,17 +172,17 @@ public class MainMenuController : MonoBehaviour
 		UIAudioSource.Play();
 		if (OptionsPanelObject.activeSelf)
 		{
-			OptionsPanelObject.SetActive(value: false);
+			OptionsPanelObject.SetActive(false);
 			return;
 		}
 		SetSliders();
-		OptionsPanelObject.SetActive(value: true);
+		OptionsPanelObject.SetActive(true);
 	}
 
 	public void HideOptions()
 	{
 		UIAudioSource.Play();
-		OptionsPanelObject.SetActive(value: false);
+		OptionsPanelObject.SetActive(false);
 	}
 
 	public void ToggleShadows()
