@@ -653,7 +653,7 @@ public class ChickenHandler : MonoBehaviour
         LeaveTimeMultiplier = 2 - (1 * (1 + Mathf.Abs(tempHappinessFloat + tempMinHappinessFloat) / 50));
         LeaveTimeAdditive = LeaveTimeBase * LeaveTimeMultiplier;
 
-        List<int> NumberList = new List<int>();
+        List<int> assignedChickenIDs = new List<int>();
 
         for (int i = 0; i < Chickens.Length; i++)
         {
@@ -662,14 +662,14 @@ public class ChickenHandler : MonoBehaviour
                 continue;
             }
 
-            NumberList.Add(Chickens[i].ID);
+            assignedChickenIDs.Add(Chickens[i].ID);
         }
 
         // Nothing happens when there are no assigned chickens. In that case no departure is
         // scheduled.
-        if (NumberList.Count > 0)
+        if (assignedChickenIDs.Count > 0)
         {
-            LeaveChickenID = NumberList[Random.Range(0, NumberList.Count)];
+            LeaveChickenID = assignedChickenIDs[Random.Range(0, assignedChickenIDs.Count)];
 
             LeaveTimeCurrent = Time.time + LeaveTimeAdditive;
 
@@ -745,10 +745,10 @@ public class ChickenHandler : MonoBehaviour
             }
         }
 
-        int Random = UnityEngine.Random.Range(0, AvaliableNames.Count);
-        string ChosenName = AvaliableNames[Random];
+        int nameIndex = UnityEngine.Random.Range(0, AvaliableNames.Count);
+        string ChosenName = AvaliableNames[nameIndex];
 
-        AvaliableNames.RemoveAt(Random);
+        AvaliableNames.RemoveAt(nameIndex);
 
         return ChosenName;
     }
@@ -760,21 +760,21 @@ public class ChickenHandler : MonoBehaviour
     /// </summary>
     public int RandomMaterialID(Chicken.ChickenRarity whatRarity)
     {
-        int _value = 0;
+        int materialID = 0;
         switch (whatRarity)
         {
             case Chicken.ChickenRarity.Normal:
-                _value = UnityEngine.Random.Range(0, ChickenNormalMaterials.Length);
+                materialID = UnityEngine.Random.Range(0, ChickenNormalMaterials.Length);
                 break;
             case Chicken.ChickenRarity.Rare:
-                _value = UnityEngine.Random.Range(0, ChickenRareMaterials.Length);
+                materialID = UnityEngine.Random.Range(0, ChickenRareMaterials.Length);
                 break;
             case Chicken.ChickenRarity.Golden:
-                _value = UnityEngine.Random.Range(0, ChickenGoldenMaterials.Length);
+                materialID = UnityEngine.Random.Range(0, ChickenGoldenMaterials.Length);
                 break;
         }
 
-        return _value;
+        return materialID;
     }
 
     public Material GrabChickenMaterial(Chicken.ChickenRarity whatRarity, int materialID)
