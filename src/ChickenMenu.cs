@@ -857,10 +857,8 @@ public class ChickenMenu : MonoBehaviour {
 
         // Every occurrence of the old name in the bio is replaced, including any that appear
         // inside other words.
-        string ReplacedDescription =
+        selectedChicken.myChickenInfo.myBio.bio =
             selectedChicken.myChickenInfo.myBio.bio.Replace(_previousName, selectedChicken.myChickenInfo.Name);
-
-        selectedChicken.myChickenInfo.myBio.bio = ReplacedDescription;
         ChickenSelectedBio.text = selectedChicken.myChickenInfo.myBio.bio;
 
         chickenSelectedName.text = selectedChicken.myChickenInfo.Name;
