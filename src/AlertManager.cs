@@ -643,7 +643,7 @@ public class AlertManager : MonoBehaviour
         if (gameController.usingTargetCam)
             return;
 
-        AudioManager.instance.PlayUISound(0);
+        AudioManager.instance.PlayUISound((int)AudioManager.UISound.Click);
 
         AlertPopupPrevButton.SetActive(false);
         AlertPopupNextButton.SetActive(false);
@@ -763,7 +763,7 @@ public class AlertManager : MonoBehaviour
 
     public void DismissAlert()
     {
-        AudioManager.instance.PlayUISound(0);
+        AudioManager.instance.PlayUISound((int)AudioManager.UISound.Click);
         AlertPopup.gameObject.SetActive(false);
 
         // A warning alert takes priority: while it is active, dismissing only clears the warning
@@ -900,7 +900,7 @@ public class AlertManager : MonoBehaviour
         // The start prompt is removed from the lists before the event begins, so it cannot be
         // reopened while the event runs.
         DeactivateAlert(PopupAlertID);
-        AudioManager.instance.PlayUISound(0);
+        AudioManager.instance.PlayUISound((int)AudioManager.UISound.Click);
         AlertPopup.gameObject.SetActive(false);
         ViewingFromManualPress = false;
 

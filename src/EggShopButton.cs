@@ -27,7 +27,7 @@ public class EggShopButton : MonoBehaviour, IPointerDownHandler
         //if not unlocked
         if (!Unlocked) { return; }
 
-        AudioManager.instance.PlayUISound(0);
+        AudioManager.instance.PlayUISound((int)AudioManager.UISound.Click);
 
         //if want to buy it
         if (ShouldPurchase)

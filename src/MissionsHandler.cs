@@ -148,7 +148,7 @@ public class MissionsHandler : MonoBehaviour
             return;
 
         Mission mission = AllMissions[index];
-        AudioManager.instance.PlayUISound(0);
+        AudioManager.instance.PlayUISound((int)AudioManager.UISound.Click);
 
         mission.Ready = false;
         mission.Completed = true;
@@ -356,7 +356,7 @@ public class MissionsHandler : MonoBehaviour
 
     public void ToggleMissionsPanel()
     {
-        AudioManager.instance.PlayUISound(0);
+        AudioManager.instance.PlayUISound((int)AudioManager.UISound.Click);
         MissionsPanel.SetActive(!MissionsPanel.activeSelf);
         CheckMissions();
     }

@@ -495,7 +495,7 @@ public class TutorialHandler : MonoBehaviour {
     public void PressedTutorialHolder() {
         // only pressable if player is done
         if (CurrentSection.CurrentStep.WaitFor == TutorialStep.WaitForType.TutorialPanelPress || CurrentSection.CurrentStep.OptionalCompletion) {
-            AudioManager.instance.PlayUISound(0);
+            AudioManager.instance.PlayUISound((int)AudioManager.UISound.Click);
             EnterNextStep();
         }
     }
