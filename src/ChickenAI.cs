@@ -498,7 +498,7 @@ public class ChickenAI : MonoBehaviour, IAI {
     /// 0 to 99 roll, and the highest draw wins.
     /// </summary>
     private bool GetNextAction() {
-        int mostChances = -1;
+        int winningIndex = -1;
         int currentMax = 0;
 
         for (int i = 0; i < myActions.myActions.Length; i++) {
@@ -515,20 +515,20 @@ public class ChickenAI : MonoBehaviour, IAI {
                 int currentDice = DiceRoll();
                 if (currentDice > currentMax) {
                     currentMax = currentDice;
-                    mostChances = i;
+                    winningIndex = i;
                 }
             }
         }
 
-        if (mostChances == -1) {
+        if (winningIndex == -1) {
             return false;
         }
 
         // Picking the same action twice in a row is refused, so the caller falls back to
         // wandering.
-        if(lastAction != null && myActions.myActions[mostChances] == lastAction) { return false; }
-        ChangeState(myActions.myActions[mostChances].variables.name);
-        lastAction = myActions.myActions[mostChances];
+        if(lastAction != null && myActions.myActions[winningIndex] == lastAction) { return false; }
+        ChangeState(myActions.myActions[winningIndex].variables.name);
+        lastAction = myActions.myActions[winningIndex];
         return true;
     }
     public void RequestPath() {
