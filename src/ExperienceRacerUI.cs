@@ -218,8 +218,8 @@ public class ExperienceRacerUI : MonoBehaviour
 
 			// Setting starting stat level
 			_intialStam = _stat.Level;
-			// 50 is the level cap; a capped stat gets no XP and no animation.
-			if (_intialStam >= 50) {
+			// A stat at the level cap gets no XP and no animation.
+			if (_intialStam >= ChickenRacer.MaxLevel) {
 				CurrentStatLevelText.text = string.Format ("Lvl {0}", _intialStam);
 				ExperienceGainedText.text = string.Format ("+0 Exp");
 				ExperiencePercentageText.text = string.Format ("Max Level!");
@@ -302,8 +302,8 @@ public class ExperienceRacerUI : MonoBehaviour
 
 			CurrentStatLevelText.text = string.Format ("Lvl {0}", _intialLevel + _levelsCountup);
 			// Stops at the level cap by closing the window, so no further segments run.
-			if (_intialLevel + _levelsCountup >= 50) {
-				CurrentStatLevelText.text = string.Format ("Lvl {0}", 50);
+			if (_intialLevel + _levelsCountup >= ChickenRacer.MaxLevel) {
+				CurrentStatLevelText.text = string.Format ("Lvl {0}", ChickenRacer.MaxLevel);
 				ExperienceGainedText.text = string.Format ("+0 Exp");
 				ExperiencePercentageText.text = string.Format ("Max Level!");
 				ExperiencePercentageImage.fillAmount = 1;
@@ -321,8 +321,8 @@ public class ExperienceRacerUI : MonoBehaviour
 		} else {
 			Debug.Log ("Finished levelling, time for leftoverEXP -> " + _leftOverEXP);
 
-			if (_intialLevel + _levelsGained >= 50) {
-				CurrentStatLevelText.text = string.Format ("Lvl {0}", 50);
+			if (_intialLevel + _levelsGained >= ChickenRacer.MaxLevel) {
+				CurrentStatLevelText.text = string.Format ("Lvl {0}", ChickenRacer.MaxLevel);
 				ExperienceGainedText.text = string.Format ("+0 Exp");
 				ExperiencePercentageText.text = string.Format ("Max Level!");
 				ExperiencePercentageImage.fillAmount = 1;

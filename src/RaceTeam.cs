@@ -56,20 +56,20 @@ public class RaceTeam
 		for(int i = 0; i < insChicken.Count; i ++ ){
 			RaceAIStats[] stats = new RaceAIStats[4];
 			float tweaker = 0;
-			// Levels are divided by 50 before the curve, so level 25 reads it at 0.5.
-			tweaker = GlobalEventManager.instance.raceChookAffecterCurve.Evaluate(levels[i].flyingLevel/50);
+			// Levels are divided by the level cap before the curve, so level 25 reads it at 0.5.
+			tweaker = GlobalEventManager.instance.raceChookAffecterCurve.Evaluate(levels[i].flyingLevel/ChickenRacer.MaxLevel);
 			RaceAIStats myStats = insChicken[i].Movement.Stats as RaceAIStats;
 			
 			// Each chicken gets four stat sets, one per level type, in a fixed order.
 			stats[0] = myStats.SetStats(tweaker, ai);
 
-			tweaker = GlobalEventManager.instance.raceChookAffecterCurve.Evaluate(levels[i].runningLevel/50);
+			tweaker = GlobalEventManager.instance.raceChookAffecterCurve.Evaluate(levels[i].runningLevel/ChickenRacer.MaxLevel);
 			stats[1] = myStats.SetStats(tweaker, ai);
 
-			tweaker = GlobalEventManager.instance.raceChookAffecterCurve.Evaluate(levels[i].jumpingLevel/50);
+			tweaker = GlobalEventManager.instance.raceChookAffecterCurve.Evaluate(levels[i].jumpingLevel/ChickenRacer.MaxLevel);
 			stats[2] = myStats.SetStats(tweaker, ai);
 
-			tweaker = GlobalEventManager.instance.raceChookAffecterCurve.Evaluate(levels[i].fourthLevel/50);
+			tweaker = GlobalEventManager.instance.raceChookAffecterCurve.Evaluate(levels[i].fourthLevel/ChickenRacer.MaxLevel);
 			stats[3] = myStats.SetStats(tweaker, ai);
 			chookStats.Add(stats);
 		}
