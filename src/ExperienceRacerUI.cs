@@ -145,7 +145,7 @@ public class ExperienceRacerUI : MonoBehaviour
 		default:
 			break;
 		}
-		int _intialStam = 0;
+		int _initialValue = 0;
 
 		// Checks if using Feed
 		if (experiencePanel.LeveledStamina) {
@@ -154,31 +154,31 @@ public class ExperienceRacerUI : MonoBehaviour
 			StatImage.sprite = experiencePanel.StaminaSprite;
 			
 			// Setting starting stamina amount
-			_intialStam = _racer.Stamina;
+			_initialValue = _racer.Stamina;
 
 
 			// If already maxed out stamina
-			if (_intialStam >= _feed.MaxStamina) {
+			if (_initialValue >= _feed.MaxStamina) {
 				Debug.Log ("Racer " + RacerID + "'s Stamina is already greater than Feed Limit");
-				CurrentStatLevelText.text = string.Format ("{0}", _intialStam);
+				CurrentStatLevelText.text = string.Format ("{0}", _initialValue);
 				ExperienceGainedText.text = string.Format ("{0} Cap", _feed.Name);
 				ExperiencePercentageText.text = "Maxed Stamina!";
 				ExperiencePercentageImage.fillAmount = 1;
 				return;
 			} 
 			// If gained stamina goes over the limit
-			else if (_intialStam + _gainedEXPAmount > _feed.MaxStamina) {
+			else if (_initialValue + _gainedEXPAmount > _feed.MaxStamina) {
 				Debug.Log ("Racer " + RacerID + "'s Stamina plus gained stamina is greater than Feed Limit");
 
 				// Take the gained stamina down to whatever is left until the feed cap is reached
-				_gainedEXP = (uint)(_feed.MaxStamina - _intialStam);
-				CurrentStatLevelText.text = string.Format ("{0}", _intialStam);
+				_gainedEXP = (uint)(_feed.MaxStamina - _initialValue);
+				CurrentStatLevelText.text = string.Format ("{0}", _initialValue);
 				ExperienceGainedText.text = string.Format ("+{0} Stamina", GameController.FormatNumberNoCash (_gainedEXP));
 				_currPercentage = 1;
 				_fromPercentage = 1;
 
-				_fromEXP = (uint)_intialStam;
-				_toEXP = (uint)_intialStam + _gainedEXP;
+				_fromEXP = (uint)_initialValue;
+				_toEXP = (uint)_initialValue + _gainedEXP;
 				// Stamina is written to the racer here, before the animation plays.
 				_racer.Stamina += (int)_gainedEXP;
 
@@ -186,13 +186,13 @@ public class ExperienceRacerUI : MonoBehaviour
 			// If the player's stamina is going to be lower than the feed limit
 			else {
 				Debug.Log ("Racer " + RacerID + "'s Stamina plus is less than Feed Limit");
-				CurrentStatLevelText.text = string.Format ("{0}", _intialStam);
+				CurrentStatLevelText.text = string.Format ("{0}", _initialValue);
 				ExperienceGainedText.text = string.Format ("+{0} Stamina", GameController.FormatNumberNoCash (_gainedEXP));
 				_currPercentage = 1;
 				_fromPercentage = 1;
 
-				_fromEXP = (uint)_intialStam;
-				_toEXP = (uint)_intialStam + _gainedEXPAmount;
+				_fromEXP = (uint)_initialValue;
+				_toEXP = (uint)_initialValue + _gainedEXPAmount;
 				_racer.Stamina += (int)_gainedEXPAmount;
 			}
 		} else {
@@ -217,10 +217,10 @@ public class ExperienceRacerUI : MonoBehaviour
 			}
 
 			// Setting starting stat level
-			_intialStam = _stat.Level;
+			_initialValue = _stat.Level;
 			// A stat at the level cap gets no XP and no animation.
-			if (_intialStam >= ChickenRacer.MaxLevel) {
-				CurrentStatLevelText.text = string.Format ("Lvl {0}", _intialStam);
+			if (_initialValue >= ChickenRacer.MaxLevel) {
+				CurrentStatLevelText.text = string.Format ("Lvl {0}", _initialValue);
 				ExperienceGainedText.text = string.Format ("+0 Exp");
 				ExperiencePercentageText.text = string.Format ("Max Level!");
 				ExperiencePercentageImage.fillAmount = 1;
@@ -231,7 +231,7 @@ public class ExperienceRacerUI : MonoBehaviour
 			_fromEXP = _stat.CurrentXP;
 			_neededEXP = _stat.NeededXP;
 
-			CurrentStatLevelText.text = string.Format ("Lvl {0}", _intialStam);
+			CurrentStatLevelText.text = string.Format ("Lvl {0}", _initialValue);
 			ExperienceGainedText.text = string.Format ("+{0} Exp", GameController.FormatNumberNoCash (_gainedEXP));
 
 			// _leftOverEXP receives the XP that remains after the last level-up, and the final
