@@ -431,7 +431,7 @@ public class RaceMenuHandler : MonoBehaviour
 						break;
 					}
 					_tempStats = new playerChookStats (AssignedRacers [i].Running.Level, AssignedRacers [i].Flapping.Level, AssignedRacers [i].Jumping.Level, 0, _tempChook.Name);
-					_tempStam = (int)AssignedRacers [i].Stamina;
+					_tempStam = AssignedRacers [i].Stamina;
 
 					// And assigning those infos
 
@@ -480,7 +480,7 @@ public class RaceMenuHandler : MonoBehaviour
 						break;
 					}
 					_tempStats = new playerChookStats (AssignedRacers [i].Running.Level, AssignedRacers [i].Flapping.Level, AssignedRacers [i].Jumping.Level, 0, _tempChook.Name);
-					_tempStam = (int)AssignedRacers [i].Stamina;
+					_tempStam = AssignedRacers [i].Stamina;
 
 					// And assigning those infos
 					_chooksMats.Add (_tempMat);
