@@ -156,12 +156,10 @@ public class TrainingCenter : MonoBehaviour
         //Raycast using the Graphics Raycaster and mouse click position
         _UIRaycastResult.Clear();
         CanvasRaycaster.Raycast(_UIEventData, _UIRaycastResult);
-        RaycastHit r;
-        r = new RaycastHit();
         if (_UIRaycastResult.Count > 0)
         {
             //UI got clicked, so nothing in the mask counts
-            rayHit = r;
+            rayHit = new RaycastHit();
             
             return false;
         }
