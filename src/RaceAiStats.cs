@@ -12,12 +12,12 @@ public class RaceAIStats : AIStats {
 	public float accTweak;
 
 	public RaceAIStats SetStats(float multiplyer, bool isAI){
-		bool g = false;
+		bool lucky = false;
 		if(isAI) {
 			// Range(0,10) is 0..9, so this is true only for 9, a one-in-ten chance.
-			g = Random.Range(0, 10) > 8;
+			lucky = Random.Range(0, 10) > 8;
 		}
-		float tweaker = g ? 0.15f : -0.15f;
+		float tweaker = lucky ? 0.15f : -0.15f;
 		// AI always ends with zero offset, so the random roll above never matters; non-AI always
 		// gets -0.15.
 		if(isAI)
