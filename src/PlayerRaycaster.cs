@@ -64,14 +64,12 @@ public class PlayerRaycaster : MonoBehaviour
                         int laneZ = Mathf.Abs(Mathf.FloorToInt((((segmentWidth / 2f) + Mathf.Clamp(localPoint.z, 0, (6 * track.laneWidth))) / segmentWidth)) * track.currentRace.relayLaps);
                         // Each full track length along x adds one to the slot, picking the relay
                         // lap.
-                        int laneZ2 = Mathf.FloorToInt(Mathf.Abs(localPoint.x) / track.trackLength);
+                        int laneX = Mathf.FloorToInt(Mathf.Abs(localPoint.x) / track.trackLength);
                     Debug.Log("Lane Z: " + laneZ);
-                    Debug.Log("Lane x: " + laneZ2);
-                    Debug.Log((laneZ2 + laneZ));
+                    Debug.Log("Lane x: " + laneX);
+                    Debug.Log((laneX + laneZ));
 
-                    int toSend = laneZ2 + laneZ;
-
-                    ChickenRun.instance.LaneTapped(toSend, hit);
+                    ChickenRun.instance.LaneTapped(laneX + laneZ, hit);
                 }
             }
         }
