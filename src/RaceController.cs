@@ -124,58 +124,58 @@ public class RaceController : MonoBehaviour
         slowDownActive = false;
     }
 
-    RaceObject PlaceObject(ref Vector3 pos, int y){
+    RaceObject PlaceObject(ref Vector3 pos, int lap){
         
         chancees.Clear();
 
         // Outside training, 7..9 picks destroy lists, about 30%, otherwise jump lists.
         int ran = Random.Range(0, 10);
-        int ran2 = 0;
+        int picked = 0;
 
-        List<RaceObject> toDebug;
+        List<RaceObject> obstacles;
 
         // Training races use jump obstacles first and only take destroy ones when there are none.
         if(currentLevel.isTrainigRace){
             if(obsticlesToJump.Count > 0)
-                toDebug = obsticlesToJump;
+                obstacles = obsticlesToJump;
             else
-                toDebug = obsticlesToDestroy;
+                obstacles = obsticlesToDestroy;
             
         }else{
             if (ran > 6)
-                toDebug = obsticlesToDestroy;
+                obstacles = obsticlesToDestroy;
             else
-                toDebug = obsticlesToJump;
+                obstacles = obsticlesToJump;
         }
 
             
             // Each object is entered in chancees once per 10 of its chance, and the pick below
             // draws from those entries.
-            for (int i = 0; i < toDebug.Count; i++){
-                for (int c = 0; c < Mathf.RoundToInt((toDebug[i].chanceToSpawn / 10)); c++)
+            for (int i = 0; i < obstacles.Count; i++){
+                for (int c = 0; c < Mathf.RoundToInt((obstacles[i].chanceToSpawn / 10)); c++)
                 {
                     chancees.Add(i);
                 }
             }
 
 
-        ran2 = chancees[Random.Range(0, chancees.Count)];
+        picked = chancees[Random.Range(0, chancees.Count)];
 
         // Objects that would not fit before 5 units from the lap's end are refused.
-        if ((pos.x + toDebug[ran2].width + maxRandomDistance) > (racingTrack.trackLength * (y + 1)) - 5f)
+        if ((pos.x + obstacles[picked].width + maxRandomDistance) > (racingTrack.trackLength * (lap + 1)) - 5f)
             return null;
         
 
         // A fresh copy keeps the template's tap count untouched when this one is hit.
         RaceObject r = new RaceObject();
 
-        r.toIns = toDebug[ran2].toIns;
-        r.numberOfTapsToDestroy = toDebug[ran2].numberOfTapsToDestroy;
-        r.width = toDebug[ran2].width;
-        r.widthCheck = toDebug[ran2].widthCheck;
-        r.chanceToSpawn = toDebug[ran2].chanceToSpawn;
-        r.destructible = toDebug[ran2].destructible;
-        r.rotation = toDebug[ran2].rotation;
+        r.toIns = obstacles[picked].toIns;
+        r.numberOfTapsToDestroy = obstacles[picked].numberOfTapsToDestroy;
+        r.width = obstacles[picked].width;
+        r.widthCheck = obstacles[picked].widthCheck;
+        r.chanceToSpawn = obstacles[picked].chanceToSpawn;
+        r.destructible = obstacles[picked].destructible;
+        r.rotation = obstacles[picked].rotation;
 
         GameObject thisOBJ = Instantiate(r.toIns, racingTrack.transform);
 
