@@ -36,11 +36,11 @@ public class RaceObject
         if(numberOfTapsToDestroy <= 0){
             // The first child is a break effect, freed from the parent before it is destroyed and
             // removed after three seconds.
-            GameObject newObj = instantiated.transform.GetChild(0).gameObject;
-            newObj.SetActive(true);
-            newObj.transform.parent = RacingTrack.instance.transform;
+            GameObject breakEffect = instantiated.transform.GetChild(0).gameObject;
+            breakEffect.SetActive(true);
+            breakEffect.transform.parent = RacingTrack.instance.transform;
             GameObject.Destroy(instantiated);
-            GameObject.Destroy(newObj, 3f);
+            GameObject.Destroy(breakEffect, 3f);
         }
     }
 }
