@@ -28,14 +28,14 @@ public class MassParenter : MonoBehaviour
 			// Only direct children are wrapped; deeper descendants keep their own parents.
 			if (!(children[i].parent != base.transform))
 			{
-				GameObject gameObject = new GameObject();
-				gameObject.transform.parent = base.transform;
-				gameObject.transform.localPosition = children[i].localPosition;
-				gameObject.transform.localRotation = Quaternion.identity;
-				gameObject.name = children[i].name + "Parent";
+				GameObject wrapper = new GameObject();
+				wrapper.transform.parent = base.transform;
+				wrapper.transform.localPosition = children[i].localPosition;
+				wrapper.transform.localRotation = Quaternion.identity;
+				wrapper.name = children[i].name + "Parent";
 				// The wrapper has identity rotation, so the child keeps its own rotation, now
 				// relative to the wrapper.
-				children[i].parent = gameObject.transform;
+				children[i].parent = wrapper.transform;
 			}
 		}
 	}
