@@ -16,11 +16,11 @@ public class RaceWavePresets : ScriptableObject
     {
         get
         {
-            var scrpableObject = Resources.FindObjectsOfTypeAll<RaceWavePresets>();
+            var presets = Resources.FindObjectsOfTypeAll<RaceWavePresets>();
 
-            if (scrpableObject.Length > 0)
+            if (presets.Length > 0)
             {
-                instace = scrpableObject[0];
+                instace = presets[0];
             }
             else
             {
