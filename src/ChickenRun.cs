@@ -222,8 +222,8 @@ public class ChickenRun : ChickenEventBase
     /// </summary>
     public void LaneTapped(int slot, RaycastHit hit)
     {
-        RaceObject obj = RaceController.instance.GetObj(hit.transform.gameObject);
-        if (obj == null || !obj.destructible)
+        RaceObject obstacle = RaceController.instance.GetObj(hit.transform.gameObject);
+        if (obstacle == null || !obstacle.destructible)
         {
             LaneTapped(slot);
             return;
@@ -231,7 +231,7 @@ public class ChickenRun : ChickenEventBase
         ChickenAI ai = RunnerInLane(slot);
         if (ai != null)
         {
-            ai.TapDestructible(obj);
+            ai.TapDestructible(obstacle);
         }
     }
 

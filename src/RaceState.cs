@@ -124,12 +124,12 @@ public class RaceState : IState
 			// Find out how far forward the ray is for it to hit transform
 			float forward = rh.distance;
 
-			RaceObject obj = RaceController.instance.GetObj(rh.transform.gameObject);
+			RaceObject obstacle = RaceController.instance.GetObj(rh.transform.gameObject);
 
-			if (obj == null)
+			if (obstacle == null)
 				return;
 
-			if(obj.destructible)
+			if(obstacle.destructible)
 			{
 				// The race 0 tutorial slows the chicken to half speed near a destructible so the
 				// prompt can be read.
@@ -141,10 +141,10 @@ public class RaceState : IState
 				}
 				if (forward < 1.75f)
 				{
-					ai.TapDestructible(obj);
+					ai.TapDestructible(obstacle);
 				}
 				// Once no taps remain, normal running stats and animation speed come back.
-				if (obj.numberOfTapsToDestroy <= 0)
+				if (obstacle.numberOfTapsToDestroy <= 0)
 				{
 					RaceController.instance.DisableCanvas(false);
 					ai.ApplyRaceStats(1);
