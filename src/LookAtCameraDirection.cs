@@ -27,11 +27,11 @@ public class LookAtCameraDirection : MonoBehaviour
 			{
 				// Reversed by default, because a text mesh seen from the camera reads correctly
 				// only when its forward axis points away from the viewer.
-				base.transform.forward = -vCamera.forward;
+				transform.forward = -vCamera.forward;
 			}
 			else
 			{
-				base.transform.forward = vCamera.forward;
+				transform.forward = vCamera.forward;
 			}
 		}
 	}

@@ -26,10 +26,10 @@ public class MassParenter : MonoBehaviour
 		for (int i = 1; i < children.Length; i++)
 		{
 			// Only direct children are wrapped; deeper descendants keep their own parents.
-			if (!(children[i].parent != base.transform))
+			if (children[i].parent == transform)
 			{
 				GameObject wrapper = new GameObject();
-				wrapper.transform.parent = base.transform;
+				wrapper.transform.parent = transform;
 				wrapper.transform.localPosition = children[i].localPosition;
 				wrapper.transform.localRotation = Quaternion.identity;
 				wrapper.name = children[i].name + "Parent";
