@@ -756,7 +756,7 @@ public class ChickenAI : MonoBehaviour, IAI {
         flyTimeSet = true;
     }
 
-    public bool BeginFLy() {
+    public bool BeginFly() {
         if(!isStuck) { return false; }
         // Flying is allowed only while stuck and after timeTillFlyToPos (10 seconds) since
         // BeginCheckFlyTo began checking.
@@ -892,7 +892,7 @@ public class ChickenAI : MonoBehaviour, IAI {
         states.Add(PlayInPool.instance);
         states.Add(ArcadeCabinet.instance);
         states.Add(RunToCoop.runToCoop);
-        states.Add(DanceState.instace);
+        states.Add(DanceState.instance);
         states.Add(BiteChicken.instance);
         states.Add(ExitCoop.instance);
         states.Add(Chess.instance);

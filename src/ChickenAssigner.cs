@@ -3,7 +3,7 @@ using UnityEngine;
 
 public static class ChickenAssigner {
 
-	public static ChickenBio AssignFavouriteOBject(ChickenAI ai, string name) {
+	public static ChickenBio AssignFavouriteObject(ChickenAI ai, string name) {
 
         // Keeps drawing random base buildings until one has a helper type that is not None or Nest
         // and is not a Production building. The loop never ends if no building qualifies.

@@ -63,7 +63,7 @@ public class ChickenDance : ChickenEventBase
 
         for (int i = 0; i < dancers.Count; i++)
         {
-            dancers[i].ChangeState(DanceState.instace);
+            dancers[i].ChangeState(DanceState.instance);
         }
         return true;
     }

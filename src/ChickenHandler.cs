@@ -403,7 +403,7 @@ public class ChickenHandler : MonoBehaviour
         
         // tempChickObj is the object AddChicken just spawned for this egg.
         ChickenAI newChickenAI = tempChickObj.GetComponent<ChickenAI>();
-        newChickenAI.ThisChicken.myBio = ChickenAssigner.AssignFavouriteOBject(newChickenAI, newChickenAI.ThisChicken.Name);
+        newChickenAI.ThisChicken.myBio = ChickenAssigner.AssignFavouriteObject(newChickenAI, newChickenAI.ThisChicken.Name);
 
         // Resetting IncEggID and IsActive frees both the incubator and the slot for the next
         // purchase. Hatched is cleared so that a reused slot starts fresh.

@@ -3,7 +3,7 @@ using UnityEngine;
 public class DanceState : IState
 {
     public string NameID { get; } = "DanceState";
-    public static DanceState instace = new DanceState();
+    public static DanceState instance = new DanceState();
     public void EndState(ChickenAI ai)
     {
         if (ai.MyGroup.isLeader)

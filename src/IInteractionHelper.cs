@@ -8,7 +8,7 @@ public interface IInteractionHelper
 	AIInteractionPoint[] Points { get; }
 	Transform thisTransform { get; }
 
-	void UpdatePointPoisitions();
+	void UpdatePointPositions();
 	bool RegisterAIToHelper(ChickenAI ai);
 	AIInteractionPoint GetPoint(ChickenAI ai);
 	void UnRegisterAIToHelper(ChickenAI ai);

@@ -108,7 +108,7 @@ public class InteractionHelperBase : MonoBehaviour, IInteractionHelper
 			availablePoints.Add(point);
 	}
 
-	public virtual void UpdatePointPoisitions()
+	public virtual void UpdatePointPositions()
 	{
 		for (int i = 0; i < points.Length; i++)
 		{
@@ -126,7 +126,7 @@ public class InteractionHelperBase : MonoBehaviour, IInteractionHelper
 	/// </summary>
 	public virtual void UpdateNextPoint(InteractionPointColChecker collisionChecker)
 	{
-		UpdatePointPoisitions();
+		UpdatePointPositions();
 		availablePoints.Clear();
 		for (int i = 0; i < points.Length; i++)
 		{

@@ -91,7 +91,7 @@ public class InteractionPointColChecker : ConstructionCollisionBase<SphereCollid
 		{
 			if (justPlaced && currentHelper != null && currentHelper.thisTransform != null)
 			{
-				currentHelper.UpdatePointPoisitions();
+				currentHelper.UpdatePointPositions();
 			}
 			return;
 		}

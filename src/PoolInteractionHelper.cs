@@ -60,13 +60,13 @@ public class PoolInteractionHelper : InteractionHelperBase {
 		return jumpBoard;
 	}
 
-	public override void UpdatePointPoisitions(){
+	public override void UpdatePointPositions(){
 
 		for(int i = 0; i < parents.Length; i ++ ){
 			parents[i].OnUpdatePosition();
 		}
 
-		base.UpdatePointPoisitions();
+		base.UpdatePointPositions();
 	}
 	/// <summary>
 	/// Parents refresh their positions before the base picks the next point, then a child-holding

@@ -164,7 +164,7 @@ namespace Game.Tests
 			chick.ChangeState(Wander.instance);
 			Assert.Equal(since, chick.lastStateChangeTime);
 			// The last base building can be a favourite too (ChickenAssigner.cs:10 never drew it).
-			Assert.Contains(AIInteractionEnum.JukeBox, Enumerable.Range(0, 100).Select(i => ChickenAssigner.AssignFavouriteOBject(chick, "Hen").favType).ToList());
+			Assert.Contains(AIInteractionEnum.JukeBox, Enumerable.Range(0, 100).Select(i => ChickenAssigner.AssignFavouriteObject(chick, "Hen").favType).ToList());
 			Action(chick, "Eat").forceAction = true;
 			BuildingInScene feeder = game.inScene.First(b => b.thisBuilding.Name == "Feeder");
 			Assert.True(Until(() => chick.currentState == "Eat" && chick.AtWantedLocation(), 60f), Seen(new[] { chick }));
