@@ -26,7 +26,7 @@ public class GlobalEventManager : MonoBehaviour
     public GameObject foxInScene;
 
     public SphereCollider sphereTriggerCollider;
-    private DanceLocationFinder spereFinder;
+    private DanceLocationFinder sphereFinder;
     public BoxCollider boxTriggerCollider;
     private DanceLocationFinder boxFinder;
     public bool isNight;
@@ -66,7 +66,7 @@ public class GlobalEventManager : MonoBehaviour
 
         // Finders are parented under the AI manager; CanDance index 0 asks the sphere one, any
         // other index the box one.
-        spereFinder = Instantiate(sphereTriggerCollider, AIManager.AIManagerTransform()).gameObject.GetComponent<DanceLocationFinder>();
+        sphereFinder = Instantiate(sphereTriggerCollider, AIManager.AIManagerTransform()).gameObject.GetComponent<DanceLocationFinder>();
         boxFinder = Instantiate(boxTriggerCollider, AIManager.AIManagerTransform()).gameObject.GetComponent<DanceLocationFinder>();
 
         DontDestroyOnLoad(this);
@@ -284,9 +284,9 @@ public class GlobalEventManager : MonoBehaviour
         return Instantiate(pumpkinPrefab, pos, rot, transform);
     }
 
-    public void DestroyPumkin(GameObject pumkin)
+    public void DestroyPumpkin(GameObject pumpkin)
     {
-        Destroy(pumkin);
+        Destroy(pumpkin);
     }
 
     public GameObject GetClosestPumpkin(Vector3 pos)
@@ -431,7 +431,7 @@ public class GlobalEventManager : MonoBehaviour
     {
         if (colIndex == 0)
         {
-            return spereFinder.CanDance();
+            return sphereFinder.CanDance();
         }
         return boxFinder.CanDance();
     }

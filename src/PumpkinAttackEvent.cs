@@ -19,14 +19,14 @@ public class PumpkinAttackEvent : ChickenEventBase
     private int score;
     private int maxOnScreen = 15;
 
-    private LayerMask pumkinLayer;
+    private LayerMask pumpkinLayer;
 
     public PumpkinAttackEvent()
     {
         //Init the event name
         nameID = "PumpkinSmash";
         // Raycasts only hit physics layer 14.
-        pumkinLayer = 1 << 14;
+        pumpkinLayer = 1 << 14;
     }
 
     public void SpawnPumpkin()
@@ -190,7 +190,7 @@ public class PumpkinAttackEvent : ChickenEventBase
         Ray ray = Camera.main.ScreenPointToRay(position);
         // A 0.2 radius sphere cast up to 100 units; on a miss the default hit has a null
         // transform.
-        if (Physics.SphereCast(ray, 0.2f, out hit, 100, pumkinLayer))
+        if (Physics.SphereCast(ray, 0.2f, out hit, 100, pumpkinLayer))
         {
             return hit;
         }

@@ -40,6 +40,6 @@ public class PumpkinScript : MonoBehaviour
     /// </summary>
     public void Explode()
     {
-        GlobalEventManager.instance.DestroyPumkin(gameObject);
+        GlobalEventManager.instance.DestroyPumpkin(gameObject);
     }
 }
