@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class FarmBounds : MonoBehaviour {
 
-	public static Bounds farmBoudns;
+	public static Bounds farmBounds;
     public Bounds theFarmBounds;
     public static FarmBounds instance;
 	// Use this for initialization
@@ -22,8 +22,8 @@ public class FarmBounds : MonoBehaviour {
 	}
     public void UpdateBounds(Bounds _farmBounds) {
         // Extents are multiplied by 4, so every side grows fourfold, e.g. extents 10 become 40.
-        farmBoudns = new Bounds(_farmBounds.center, _farmBounds.size * 4);
-        theFarmBounds = farmBoudns;
+        farmBounds = new Bounds(_farmBounds.center, _farmBounds.size * 4);
+        theFarmBounds = farmBounds;
     }
 
     void OnDrawGizmosSelected() {

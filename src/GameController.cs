@@ -1305,11 +1305,11 @@ public class GameController : MonoBehaviour
 
     public void SwitchLegendaryCamera(bool toLegendaryCam, Transform target, Vector3 position, float waitTime, ChickenAI ai)
     {
-        // The coroutine later calls this with a null ai, so currrentEntering has to survive from
+        // The coroutine later calls this with a null ai, so currentEntering has to survive from
         // the opening call until the closing one.
         usingTargetCam = toLegendaryCam;
         if (ai)
-            currrentEntering = ai;
+            currentEntering = ai;
 
         if(usingTargetCam)
         {
@@ -1327,9 +1327,9 @@ public class GameController : MonoBehaviour
             LegendaryCamera.m_LookAt = null;
             // The closing call assumes an opening call stored a ChickenAI, and hands it back to
             // the Wander state.
-            currrentEntering.canChangeState = true;
-            currrentEntering.ChangeState(Wander.instance);
-            currrentEntering = null;
+            currentEntering.canChangeState = true;
+            currentEntering.ChangeState(Wander.instance);
+            currentEntering = null;
 
         }
     }
@@ -2260,9 +2260,9 @@ public class GameController : MonoBehaviour
 
         // The total cost grows linearly, as base level cost times increaser times the number of
         // levels. For example, 50 × (1.5 × 4) = 300 for a max level of 5.
-        float TotalCostIncreaase = CostIncreasePerLevel * (building.LevelCostIncreaser * (building.MaxLevel - 1));
+        float TotalCostIncrease = CostIncreasePerLevel * (building.LevelCostIncreaser * (building.MaxLevel - 1));
 
-        float finalCost = CostBase + TotalCostIncreaase;
+        float finalCost = CostBase + TotalCostIncrease;
         //Then the final calculation is final cost /final effect;
         return (finalCost / finalEffect);
     }
@@ -2365,7 +2365,7 @@ public class GameController : MonoBehaviour
         }
     }
 
-    private ChickenAI currrentEntering;
+    private ChickenAI currentEntering;
 
     [System.Serializable]
     public struct BuildingPrefab

@@ -6,19 +6,19 @@ public static class TimeOfDay
 	/// Measures real time from first use of the class; it is not scaled, so pausing the game does
 	/// not stop it.
 	/// </summary>
-	private static readonly Stopwatch gameColck;
+	private static readonly Stopwatch gameClock;
 
 		static TimeOfDay ()
 		{
-			gameColck = new Stopwatch ();
-			gameColck.Start ();
+			gameClock = new Stopwatch ();
+			gameClock.Start ();
 		}
 
 		public static float TotalTimeInSeconds 
 		{
 			get
 			{   
-				return (float)gameColck.Elapsed.TotalSeconds;
+				return (float)gameClock.Elapsed.TotalSeconds;
 			}
 		}
 	}
