@@ -601,10 +601,10 @@ public class ChickenHandler : MonoBehaviour
     /// </summary>
     public void CalculateEggLaySpeed()
     {
-        float HappiessLayValue = GameController.CurrentOverallHappiness;
+        float HappinessLayValue = GameController.CurrentOverallHappiness;
 
         CurrentEggLaySpeed = Mathf.Max(Mathf.Max
-            (0.1f, 1 - GameController.LegendaryEggLaySpeedCapEffect), (BaseEggLaySpeed - HappiessLayValue / 25));
+            (0.1f, 1 - GameController.LegendaryEggLaySpeedCapEffect), (BaseEggLaySpeed - HappinessLayValue / 25));
     }
     #endregion
 
