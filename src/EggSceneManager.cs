@@ -12,7 +12,7 @@ public class EggSceneManager : MonoBehaviour
     /// TimeOfDay passes timeBetweenEggHatches.
     /// </summary>
     float lastHatch;
-    int currentIdex;
+    int currentIndex;
     public List<EggScript> eggs = new List<EggScript>();
 
     public GameObject chookModel;
@@ -45,16 +45,16 @@ public class EggSceneManager : MonoBehaviour
 
         // Once every egg has started, the last one is flagged so its hatch sets the static dance
         // flag. With an empty list this indexes -1 and throws.
-        if (currentIdex >= eggs.Count)
+        if (currentIndex >= eggs.Count)
         {
-            eggs[currentIdex-1].isLast = true;
+            eggs[currentIndex-1].isLast = true;
             return;
         }
 
         if(TimeOfDay.TotalTimeInSeconds-lastHatch > timeBetweenEggHatches)
         {
-            eggs[currentIdex].BeginHatch();
-            currentIdex++;
+            eggs[currentIndex].BeginHatch();
+            currentIndex++;
             lastHatch = TimeOfDay.TotalTimeInSeconds;
         }
     }

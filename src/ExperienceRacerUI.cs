@@ -45,7 +45,7 @@ public class ExperienceRacerUI : MonoBehaviour
 	uint _leftOverEXP;
 	uint _neededEXP;
 
-	int _intialLevel;
+	int _initialLevel;
 	int _levelsGained;
 
 	int _levelsCountdown;
@@ -238,7 +238,7 @@ public class ExperienceRacerUI : MonoBehaviour
 			// segment fills to it.
 			_levelsGained = _racer.HowManyLevels (_stat, _gainedEXP, out _leftOverEXP);
 			_levelsCountdown = _levelsGained;
-			_intialLevel = _stat.Level;
+			_initialLevel = _stat.Level;
 
 			if (_levelsGained == 0) {
 				_toEXP = _fromEXP + _gainedEXP;
@@ -300,9 +300,9 @@ public class ExperienceRacerUI : MonoBehaviour
 			_levelsCountup++;
 			_levelsCountdown--;
 
-			CurrentStatLevelText.text = string.Format ("Lvl {0}", _intialLevel + _levelsCountup);
+			CurrentStatLevelText.text = string.Format ("Lvl {0}", _initialLevel + _levelsCountup);
 			// Stops at the level cap by closing the window, so no further segments run.
-			if (_intialLevel + _levelsCountup >= ChickenRacer.MaxLevel) {
+			if (_initialLevel + _levelsCountup >= ChickenRacer.MaxLevel) {
 				CurrentStatLevelText.text = string.Format ("Lvl {0}", ChickenRacer.MaxLevel);
 				ExperienceGainedText.text = string.Format ("+0 Exp");
 				ExperiencePercentageText.text = string.Format ("Max Level!");
@@ -313,7 +313,7 @@ public class ExperienceRacerUI : MonoBehaviour
 
 			_fromEXP = 0;
 
-			_toEXP = _racer.HowMuchXPNeededAtLevel (_stat, _intialLevel + _levelsCountup);
+			_toEXP = _racer.HowMuchXPNeededAtLevel (_stat, _initialLevel + _levelsCountup);
 
 			_neededEXP = _toEXP;
 			_lerpPercentage = 0;
@@ -321,7 +321,7 @@ public class ExperienceRacerUI : MonoBehaviour
 		} else {
 			Debug.Log ("Finished levelling, time for leftoverEXP -> " + _leftOverEXP);
 
-			if (_intialLevel + _levelsGained >= ChickenRacer.MaxLevel) {
+			if (_initialLevel + _levelsGained >= ChickenRacer.MaxLevel) {
 				CurrentStatLevelText.text = string.Format ("Lvl {0}", ChickenRacer.MaxLevel);
 				ExperienceGainedText.text = string.Format ("+0 Exp");
 				ExperiencePercentageText.text = string.Format ("Max Level!");
@@ -336,7 +336,7 @@ public class ExperienceRacerUI : MonoBehaviour
 			_lerpPercentage = 0;
 
 			_neededEXP = _stat.NeededXP;
-			CurrentStatLevelText.text = string.Format ("Lvl {0}", _intialLevel + _levelsGained);
+			CurrentStatLevelText.text = string.Format ("Lvl {0}", _initialLevel + _levelsGained);
 		}
 	}
 }

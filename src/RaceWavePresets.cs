@@ -6,7 +6,7 @@ using Sirenix.OdinInspector;
 [CreateAssetMenu(fileName = "RacePresets", menuName = "CheekyChooks/Races/RacePresets")]
 public class RaceWavePresets : ScriptableObject
 {
-    private static RaceWavePresets instace;
+    private static RaceWavePresets instance;
 
     /// <summary>
     /// Each read searches all loaded instances and re-caches the first one, so the cached field is
@@ -20,14 +20,14 @@ public class RaceWavePresets : ScriptableObject
 
             if (presets.Length > 0)
             {
-                instace = presets[0];
+                instance = presets[0];
             }
             else
             {
-                instace = CreateInstance<RaceWavePresets>();
+                instance = CreateInstance<RaceWavePresets>();
             }
 
-            return instace;
+            return instance;
         }
     }
     void Start()
